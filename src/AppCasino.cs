@@ -345,7 +345,7 @@ public class AppCasino : AppBase
 
             // Funds are checked before asking, so the player is never asked to confirm a spin they
             // can't afford. StartSpin charges separately.
-            if (PanelMain.Instance.HyperbitCheck(GameVars.SpinStandardCost, true, IAPSource.StandardSpin) == false)
+            if (PanelMain.Instance.HyperbitCheck(GameVars.SpinStandardCost, true, IAPSource.Casino) == false)
                 return;
 
             string msg = string.Format("Spend {0} Hb on Spin?", GameVars.SpinStandardCost);

@@ -112,7 +112,7 @@ public class AppExchange : AppBase
         MenuItemStoreExchange mis = (MenuItemStoreExchange)item;
 
         // Stops before the balance check, so a player short of hyperbits sees that message first.
-        if (!PanelMain.Instance.HyperbitCheck(mis.Hyperbits, true, IAPSource.StandardSpin))
+        if (!PanelMain.Instance.HyperbitCheck(mis.Hyperbits, true, IAPSource.Casino))
             return;
 
         // Once the coin balance has reached the game's largest number, no more premium currency is

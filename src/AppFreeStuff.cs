@@ -207,7 +207,7 @@ public class AppFreeStuff : AppBase
 					mi.Icon.spriteName, "NAH", string.Empty, "OK!",
 					(int btnId, string btnStr) => 
 					{
-						if(btnId==PopupWindow.MidBtnID)
+						if(btnId==3)
 						{			
 							string _url = "fb://page/100000000000001";
 							ClaimURLRewardStart(mi, _url);
@@ -221,7 +221,7 @@ public class AppFreeStuff : AppBase
 					mi.Icon.spriteName, "NAH", string.Empty, "OK!",
 					(int btnId, string btnStr) => 
 					{
-						if(btnId==PopupWindow.MidBtnID)
+						if(btnId==3)
 						{
 							string _url = "twitter://user?screen_name=QuameFen";
 							ClaimURLRewardStart(mi, _url);
@@ -235,7 +235,7 @@ public class AppFreeStuff : AppBase
 					mi.Icon.spriteName, "NAH", string.Empty, "OK!",
 					(int btnId, string btnStr) => 
 					{
-						if(btnId==PopupWindow.MidBtnID)
+						if(btnId==3)
 						{
 							ClaimURLRewardStart(mi, "http://x.co/BBLearnBit");
 						}
@@ -248,7 +248,7 @@ public class AppFreeStuff : AppBase
                 mi.Icon.spriteName, "NAH", string.Empty, "OK!",
                 (int btnId, string btnStr) =>
                 {
-                    if (btnId == PopupWindow.MidBtnID)
+                    if (btnId == 3)
                     {
                         if (Application.platform == RuntimePlatform.IPhonePlayer)
                         {
@@ -267,7 +267,7 @@ public class AppFreeStuff : AppBase
                 mi.Icon.spriteName, "NAH", string.Empty, "OK!",
                 (int btnId, string btnStr) =>
                 {
-                    if (btnId == PopupWindow.MidBtnID)
+                    if (btnId == 3)
                     {
                         ClaimURLRewardStart(mi, "http://x.co/BBRedditFS");
                     }
@@ -340,7 +340,7 @@ public class AppFreeStuff : AppBase
 			_miInvite.Icon.spriteName, "NAH", string.Empty, "OK!",
 			(int btnId, string btnStr) => 
 			{
-				if(btnId==PopupWindow.MidBtnID)
+				if(btnId==3)
 				{
 					StartInviteNext();
 				}
@@ -388,7 +388,7 @@ public class AppFreeStuff : AppBase
                     _miInvite.Icon.spriteName, "NAH", string.Empty, "YES!",
                     (int btnId, string btnStr) =>
                     {
-                        if (btnId == PopupWindow.MidBtnID)
+                        if (btnId == 3)
                         {
                             StartInviteNext();
                         }
@@ -451,7 +451,7 @@ public class AppFreeStuff : AppBase
 					string.Empty, "NAH", string.Empty, "OK!",
 					(int btnId2, string btnStr2) => 
 					{
-						if(btnId2==PopupWindow.MidBtnID)
+						if(btnId2==3)
 						{
 							MyFlurry.LogEvent(FlurryEvent.PushStart);
 

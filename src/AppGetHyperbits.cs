@@ -88,7 +88,7 @@ public class AppGetHyperbits : AppBase
                 PopupWindow.Instance.Show(PopupWindowStyle.Phone, "DEBUG", _msg, string.Empty, "NO", string.Empty, "YES!",
                     (int btnID, string btn) =>
                     {
-                        if (btnID == PopupWindow.MidBtnID)
+                        if (btnID == 3)
                         {
                             // In the free debug build, confirming calls the same success handler a
                             // real purchase would, without going through the store.
@@ -98,7 +98,7 @@ public class AppGetHyperbits : AppBase
             }
             else
             {
-                MyIAP.PurchaseSku(mi.sku, IAPSource.HbShop);
+                MyIAP.PurchaseSku(mi.sku, IAPSource.Store);
             }
 
         }

@@ -230,10 +230,10 @@ public class AppInvestments : AppBase
 		{
 			BigNum2.BigFloat bftTotal = BF.FromBigInt(bintTotal);
 			bintTotal = BF.ToBigInt(bftTotal * BF.num((double)Bonus));
-            labelFVEarning.text = string.Format("EARNING: [00FF00]{0}/sec", FizzPow.SizeSuffixBig(bintTotal, "{0:0.##}"));
+            labelFVEarning.text = string.Format("EARNING: [00FF00]{0}/sec", QuameFen.SizeSuffixBig(bintTotal, "{0:0.##}"));
         } else
         {
-            labelFVEarning.text = string.Format("EARNING: [00FF00]{0}/sec", FizzPow.SizeSuffixBig(bintTotal, "{0:0.##}"));
+            labelFVEarning.text = string.Format("EARNING: [00FF00]{0}/sec", QuameFen.SizeSuffixBig(bintTotal, "{0:0.##}"));
         }
 
 
@@ -251,7 +251,7 @@ public class AppInvestments : AppBase
             buttonBuy.isEnabled = true;
 
 			labelButtonBuy.text = "INVEST";
-			labelFVQty.text = string.Format("Quantity: [00FF00]{0}\n[FFFFFF]Price: {1}", ie.qty, FizzPow.SizeSuffixBig(ie.price));
+			labelFVQty.text = string.Format("Quantity: [00FF00]{0}\n[FFFFFF]Price: {1}", ie.qty, QuameFen.SizeSuffixBig(ie.price));
 		}
 
 		string finalString = string.Empty;
@@ -447,7 +447,7 @@ public class AppInvestments : AppBase
 		
 		foreach (InvestmentEntry ie in inputList)
 		{
-			goClone = FizzPow.ProperClone(goMenuItem, gridMenu.transform);
+			goClone = QuameFen.ProperClone(goMenuItem, gridMenu.transform);
 			goClone.name = string.Format("Inv_Item {0:d3}", count);
 			mi = goClone.GetComponent<MenuItemInvestments>();
 			mi.SetEntry(ie);

@@ -109,7 +109,7 @@ public class AppNotifications : MonoBehaviour {
 	
 	static IEnumerator ShowMessageDelayedCR(float delay, string message) {
 		yield return new WaitForSeconds(delay);
-		PopupWindow.Instance.Show(PopupWindowStyle.PushMsg, "FROM QUAMEFEN", message, "Email-Notification", "", "OK!");
+		PopupWindow.Instance.Show(PopupWindowStyle.PushMsg, "FROM QUAMEFEN", message, "Email-Notification", "", "OK!", string.Empty, null);
 	}
 	
 	void OnTokenAvailable(string token) {		

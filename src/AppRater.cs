@@ -84,18 +84,18 @@ public class AppRater
 		                          string.Empty, "MEH", string.Empty, "LOVE IT!",
 		(btnId, btnStr) => {
 			PanelMain.Instance.EventEnsureTime(20f);
-			if (btnId == (int)PopupResponse.Close)
+			if (btnId == 4)
 				return;
 
 			// Any answer except Close stores the current version and build, so this version is not
 			// asked again.
 			DontAskAgainThisVersion();
 
-			if (btnId == (int)PopupResponse.Button4) {
+			if (btnId == 3) {
 				PopupWindow.Instance.Show(PopupWindowStyle.Main, string.Empty, "Great! Could you leave\nus a nice review?\n\nIt really helps.",
 				                          string.Empty, "NO THANKS", string.Empty, "SURE!",
 				                          (btnId2, btnStr2) => {
-					if (btnId2 == (int)PopupResponse.Button4) {
+					if (btnId2 == 3) {
 						// The store page opens on a delay, through a coroutine on PanelMain so it
 						// outlives this static class.
 						PanelMain.Instance.StartCoroutine(OpenReviewPageCR());
@@ -107,7 +107,7 @@ public class AppRater
 				PopupWindow.Instance.Show(PopupWindowStyle.Main, string.Empty, "Could you tell us how\nwe could improve?",
 				                          string.Empty, "NO THANKS", string.Empty, "SURE!",
 				                          (btnId3, btnStr3) => {
-					if (btnId3 == (int)PopupResponse.Button4) {
+					if (btnId3 == 3) {
 						PanelMain.Instance.StartCoroutine(StartFeedbackCR());
 					}
 				});

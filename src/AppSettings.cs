@@ -160,9 +160,9 @@ public class AppSettings : AppBase
 		                          , string.Empty, "RESET!"
 		                          , (btnID, str) => {
 			// Only the third button ("RESET!") resets; "NAH" and closing the popup do nothing.
-			if (btnID == PopupWindow.Button_3)
+			if (btnID == 3)
 			{
-				PanelMain.Instance.ResetGame();
+				PanelMain.Instance.ResetGame(false);
 			}
 		});
 	}
@@ -303,7 +303,7 @@ public class AppSettings : AppBase
 
 	public void Click_DebugNextDay()
 	{
-		PanelMain.Instance.DebugNextDay();
+		PanelMain.Instance.DebugNextDay(false);
 		SmartPhone.Instance.ClosePhone();
 	}
 
@@ -322,7 +322,7 @@ public class AppSettings : AppBase
 
 	public void Click_DebugAwardOffline()
 	{
-		PanelMain.Instance.OfflineAward ();
+		PanelMain.Instance.OfflineAward (false, true);
 	}
 	
 	public void Click_DebugAutoTapToggle()

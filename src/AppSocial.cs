@@ -281,7 +281,7 @@ public class AppSocial : AppBase
 			PopupWindow.Instance.Show(PopupWindowStyle.Main, string.Empty, "Sign out of Google Play Game Services?" ,string.Empty, "NAH"
 			                          , string.Empty, "YES!"
 			                          , (btnId, btnStr) => {
-				if (btnId == PopupWindow.Button_3)
+				if (btnId == 3)
 				{
 					PlayGameServices.signOut();
 				}

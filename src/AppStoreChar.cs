@@ -70,7 +70,7 @@ public class AppStoreChar : AppBase
 				return;
 
 			SmartPhone.Instance.ClosePhone();
-			Avatar.Instance.StartCustomizer();
+			Avatar.Instance.StartCustomizer(false, true);
 			break;
 		default:
 			D.Log("Clicked: " + w.type);

@@ -230,7 +230,7 @@ public class AppStorePets : AppBase
 	void BuyPet(MenuItemUpgrades mi)
 	{
 		// do we have enough?
-		if(!PanelMain.Instance.HyperbitCheck(mi.ue.row._hbcost, true, IAPSource.BuyPet))
+		if(!PanelMain.Instance.HyperbitCheck(mi.ue.row._hbcost, true, IAPSource.Pets))
 			return;
 
 		// spend it silently

@@ -65,7 +65,7 @@ public class AppStoreRoom : AppBase
 	void BuyCatHb(MenuItemStoreRoom mi)
 	{
 		// do we have enough?
-		if(!PanelMain.Instance.HyperbitCheck(mi.Hyperbits, true, IAPSource.BuyCat))
+		if(!PanelMain.Instance.HyperbitCheck(mi.Hyperbits, true, IAPSource.Pets))
 			return;
 		
 		// spend it silently
@@ -107,7 +107,7 @@ public class AppStoreRoom : AppBase
 
 		
 		// trigger IAP request!
-		MyIAP.PurchaseSku(IAPsku.Sku_Cat);
+		MyIAP.PurchaseSku(IAPsku.Sku_Cat, IAPSource.Pets);
 	}
 
 	// our MyIAPThing will call this after purchase success event / cedits added so we don't have multiple places to do this

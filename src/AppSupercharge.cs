@@ -103,7 +103,7 @@ public class AppSupercharge : AppBase
 			{
 				// This first check only tests the balance. Each branch below spends separately, so
 				// no buff is granted unless its own spend succeeds.
-				if (PanelMain.Instance.HyperbitCheck (mi.Hyperbits, true, IAPSource.SuperchargeStore) == false)
+				if (PanelMain.Instance.HyperbitCheck (mi.Hyperbits, true, IAPSource.Supercharge) == false)
 				{
 					return;
 				}
@@ -301,7 +301,7 @@ public class AppSupercharge : AppBase
 					}
 				);
 		} else {
-			MyIAP.PurchaseSku (ski, IAPSource.SuperchargeStore, false);
+			MyIAP.PurchaseSku (ski, IAPSource.Supercharge, false);
 		}
 	}
 
@@ -328,7 +328,7 @@ public class AppSupercharge : AppBase
 				}
 			);
 		} else {
-			MyIAP.PurchaseSku (IAPsku.Sku_HbDoubler, IAPSource.SuperchargeStore, false);
+			MyIAP.PurchaseSku (IAPsku.Sku_HbDoubler, IAPSource.Supercharge, false);
 		}
 	}
 
@@ -424,7 +424,7 @@ public class AppSupercharge : AppBase
 				}
 			);
 		} else {
-			MyIAP.PurchaseSku (IAPsku.Sku_CoinDoubler, IAPSource.SuperchargeStore, false);
+			MyIAP.PurchaseSku (IAPsku.Sku_CoinDoubler, IAPSource.Supercharge, false);
 		}
 	}
 
@@ -469,19 +469,19 @@ public class AppSupercharge : AppBase
 		} else {
 			switch (mi.type) {
 			case StoreSuperchargeItem.AutoClicker1:
-				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner1, IAPSource.SuperchargeStore, false);
+				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner1, IAPSource.Supercharge, false);
 				break;
 			case StoreSuperchargeItem.AutoClicker2:
-				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner2, IAPSource.SuperchargeStore, false);
+				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner2, IAPSource.Supercharge, false);
 				break;
 			case StoreSuperchargeItem.AutoClicker3:
-				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner3, IAPSource.SuperchargeStore, false);
+				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner3, IAPSource.Supercharge, false);
 				break;
 			case StoreSuperchargeItem.AutoClicker4:
-				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner4, IAPSource.SuperchargeStore, false);
+				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner4, IAPSource.Supercharge, false);
 				break;
 			case StoreSuperchargeItem.AutoClicker5:
-				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner5, IAPSource.SuperchargeStore, false);
+				MyIAP.PurchaseSku (IAPsku.Sku_AutoMiner5, IAPSource.Supercharge, false);
 				break;
 			}
 		}

@@ -233,7 +233,7 @@ public class AppTimeTravel : AppBase
         PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, body, string.Empty,
                 "NAH", string.Empty, "YES!", (int btnId, string btnStr) =>
         {
-            if (btnId == PopupWindow.BUTTON_RIGHT)
+            if (btnId == 3)
             {
                 SmartPhone.Instance.OpenExternalApp(BBAppSelection.MoreHelp, 8);
             }
@@ -310,7 +310,7 @@ public class AppTimeTravel : AppBase
         PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, body, string.Empty,
                 "NO", string.Empty, "BUY!", (int btnID, string btn) =>
         {
-            if (btnID == PopupWindow.BUTTON_RIGHT)  // BUY
+            if (btnID == 3)  // BUY
             {
                 // **** SPEND ****
                 // Hyperbit withdraw response - if result is false then SmartPhone App will be closed.
@@ -355,7 +355,7 @@ public class AppTimeTravel : AppBase
         PopupWindow.Instance.Show(PopupWindowStyle.Phone, "TIME TRAVEL", body, "App-Icon-TimeTravelBig",
                 "NOPE", string.Empty, "YES!", (int btnID, string str) =>
         {
-            if (btnID == PopupWindow.BUTTON_RIGHT)  // YES!
+            if (btnID == 3)  // YES!
             {
                 // save the unlock
                 if (--_unlocksAvail < 0)
@@ -383,9 +383,9 @@ public class AppTimeTravel : AppBase
                 // nothing
             });
         }
-        else if (OfflineRewards._state != OfflineRewards.State.Start)
+        else if (OfflineRewards._state != OfflineRewards.ThisState.none)
         {
-            // Leaving is blocked until offline rewards are back in their Start state. Pressing OK
+            // Leaving is blocked until offline rewards are back in their none state. Pressing OK
             // then closes the phone.
             body = "Please CLAIM your offline earnings before leaving this era.";
             PopupWindow.Instance.Show(PopupWindowStyle.Phone, "TIME TRAVEL", body, "ExchangeCoin4",
@@ -417,7 +417,7 @@ public class AppTimeTravel : AppBase
                 PopupWindow.Instance.Show(PopupWindowStyle.Phone, "TIME TRAVEL", body, "App-Icon-TimeTravelBig",
                         "NOPE", string.Empty, "YES!", (int btnID, string str) =>
                 {
-                    if (btnID == PopupWindow.BUTTON_RIGHT)
+                    if (btnID == 3)
                     {
                         DoTimeTravel(era);
                     }

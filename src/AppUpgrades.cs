@@ -73,7 +73,7 @@ public class AppUpgrades : AppBase
                                    "NAH", string.Empty, "YES!",
                                    (btnId, btnStr) =>
                                    {
-                                       if (btnId == PopupWindow.kIdButton3)
+                                       if (btnId == 3)
                                        {
                                            SmartPhone.Instance.OpenExternalApp(BBAppSelection.MoreHelp, 5);
                                        }
@@ -656,7 +656,7 @@ public class AppUpgrades : AppBase
                                        "NOPE", string.Empty, "YES!",
                                        (btnID, btnStr) =>
                                        {
-                                           if (btnID == PopupWindow.kIdButton3)
+                                           if (btnID == 3)
                                            {
                                                foreach (UpgradeEntry ue in GameDB.Instance._dbUpgrade)
                                                {
@@ -1134,7 +1134,7 @@ public class AppUpgrades : AppBase
                                            "BACK", string.Empty, "GO!",
                                            (btnID, result) =>
                                            {
-                                               if (btnID == PopupWindow.kIdButton3)
+                                               if (btnID == 3)
                                                {
                                                    FullView_Close(false);
                                                    if (ueScroll != null)

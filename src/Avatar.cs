@@ -797,21 +797,21 @@ public class Avatar : MonoBehaviour
 
         // Each current field value is passed as the default, so missing keys keep what Start or
         // the field initialisers set.
-        CharName = MySettings.Load<String>(SaveKeys.charName, CharName);
+        CharName = MySettings.Load(SaveKeys.charName, CharName);
         _LabelCharName.text = CharName;
         Bugsnag.AddToTab("user", "charName", CharName);				// Add user id/name to bugsnag.
 
-        _SkinColor = MySettings.Load<int>(SaveKeys.charSkinColor, _SkinColor); 
-        _HairColor = MySettings.Load<int>(SaveKeys.charHairColor, _HairColor);    
-        _ShirtColor = MySettings.Load<int>(SaveKeys.charShirtColor, _ShirtColor);
-        _HairType = MySettings.Load<int>(SaveKeys.charHairType, _HairType);        
-        _ShirtType = MySettings.Load<int>(SaveKeys.charShirtType, _ShirtType);
-        _FacialHairType = MySettings.Load<int>(SaveKeys.charFacialHairType, _FacialHairType);   
-        _FacialHairColor = MySettings.Load<int>(SaveKeys.charFacialHairColor, _FacialHairColor);
-        _HatType = MySettings.Load<int>(SaveKeys.charHatType, _HatType);
-        _GlassesType = MySettings.Load<int>(SaveKeys.charGlassesType, _GlassesType);
+        _SkinColor = MySettings.Load(SaveKeys.charSkinColor, _SkinColor); 
+        _HairColor = MySettings.Load(SaveKeys.charHairColor, _HairColor);    
+        _ShirtColor = MySettings.Load(SaveKeys.charShirtColor, _ShirtColor);
+        _HairType = MySettings.Load(SaveKeys.charHairType, _HairType);        
+        _ShirtType = MySettings.Load(SaveKeys.charShirtType, _ShirtType);
+        _FacialHairType = MySettings.Load(SaveKeys.charFacialHairType, _FacialHairType);   
+        _FacialHairColor = MySettings.Load(SaveKeys.charFacialHairColor, _FacialHairColor);
+        _HatType = MySettings.Load(SaveKeys.charHatType, _HatType);
+        _GlassesType = MySettings.Load(SaveKeys.charGlassesType, _GlassesType);
 
-        Gender = (AvatarGender)MySettings.Load<int>(SaveKeys.charGender, (int)Gender);
+        Gender = (AvatarGender)MySettings.Load(SaveKeys.charGender, (int)Gender);
     }
 
     //================================================================================

@@ -601,7 +601,7 @@ public class EmailRewards : MonoBehaviour {
 		// The instant reward waits in half-second steps until no random event is showing, no tap
 		// buff is running and no in-app purchase is processing, so its popup does not overlap
 		// them.
-		while ( RandomEvent.Instance.isVisible || PanelMain.Instance._currentTapBuff != TapBuffType.none || MyIAP._isProcessing ) {
+		while ( RandomEvent.Instance.isVisible || PanelMain.Instance._currentTapBuff != BuffTapType.none || MyIAP._isProcessing ) {
 			yield return new WaitForSeconds(0.5f);
 		}
 
@@ -794,14 +794,14 @@ public class EmailRewards : MonoBehaviour {
 			case EmailTypes.video:
 			VideoMediation.ShowVideo( MyAdLocation.emailReward, _VideoProviders, (result)=> {
 				PanelMain.Instance.EventEnsureTime( 5 );
-				if ( result == VideoMediation.Result.Success) {
+				if ( result == (int)VideoMediation.VideoResult.success) {
 					++_VideoViewCount;
 					MySettings.Save( SaveKeys.emailVideoCount, _VideoViewCount);
 					DoReward( false );
 				} else {
 					// The failure message appears only for Failed; other non-success results reset
 					// the email without a message.
-					if ( result == VideoMediation.Result.Failed ) {
+					if ( result == (int)VideoMediation.VideoResult.failed ) {
 						PopupWindow.Instance.Show(PopupWindowStyle.Phone, "OOPS", "Either something went wrong or you canceled before finishing the video.", string.Empty, string.Empty, "OK", string.Empty, (btnID,result2)=> { });
 					}
 					ResetEmail();
@@ -812,12 +812,12 @@ public class EmailRewards : MonoBehaviour {
 			case EmailTypes.interstitial:
 			VideoMediation.ShowAd( MyAdLocation.emailReward, MyAdProviders.all, (result)=> {
 				PanelMain.Instance.EventEnsureTime( 5 );
-				if ( result == VideoMediation.Result.Success) {
+				if ( result == (int)VideoMediation.VideoResult.success) {
 					++_AdViewCount;
 					MySettings.Save( SaveKeys.emailAdCount, _AdViewCount);
 					DoReward( false );
 				} else {
-					if ( result == VideoMediation.Result.Failed ) {
+					if ( result == (int)VideoMediation.VideoResult.failed ) {
 						PopupWindow.Instance.Show(PopupWindowStyle.Phone, "OOPS", "Something went wrong.", string.Empty, string.Empty, "OK", string.Empty, (btnID,result2)=> { });
 					}
 					ResetEmail();

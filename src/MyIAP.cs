@@ -17,6 +17,13 @@ public enum IAPSource {
 	Store,
 	Casino, 
 	Supercharge,
+	CharCustomize,
+	CardDouble,
+	CardReveal,
+	CardSkip,
+	TimeTravelUnlock,
+	FPNews,
+	SBSale,
 }
 
 public enum IAPsku {
@@ -180,7 +187,7 @@ public partial class MyIAP : MonoBehaviour {
 		// A saved purchase token means an earlier purchase has not finished validating. New
 		// purchases stay blocked until ClearSavedTransaction empties it, which happens on verify
 		// or on failure.
-		string validateSig = PanelMain.Instance.SettingLoadPrefsEnc<string>(SaveKeys.ValidateREC);
+		string validateSig = PanelMain.Instance.SettingLoadPrefsEnc<string>(SaveKeys.ValidateREC, string.Empty);
 		if(!string.IsNullOrEmpty(validateSig)) {
 			PopupWindow.Instance.ShowMsg(PopupWindowStyle.Main, "BUSY", "Current transaction still in process.");
 			return;
@@ -241,7 +248,7 @@ public partial class MyIAP : MonoBehaviour {
 		double price = 0;
 		PurchasableItem item =  Unibiller.GetPurchasableItemById( pid );
 		if(item != null) {
-			price = item.priceInLocalCurrency;
+			price = (double)item.priceInLocalCurrency;
 		}
 
 		IAPsku sku = SkuLookup(pid);
@@ -390,7 +397,7 @@ public partial class MyIAP : MonoBehaviour {
 			msg = string.Format ("Sorry, there was a problem with this purchase or your data connection.\n\nReason: {0}", reason);
 		}
 		// Called before the error popup is shown.
-		PanelMain.Instance.EventEnsureTime();
+		PanelMain.Instance.EventEnsureTime(5f);
 		PopupWindow.Instance.ShowMsg(PopupWindowStyle.Main, "PURCHASE ERROR", msg);
 	}
 
@@ -450,6 +457,30 @@ public partial class MyIAP : MonoBehaviour {
 	/// </summary>
 	public void OnStartupCheck() {
 		StartCoroutine(ValidatePurchaseCR());
+	}
+
+	/// <summary>
+	/// Checks the transaction saved by ValidatePurchase: a saved product with its purchase token
+	/// is verified and awarded; a product saved without a token fails validation. With nothing
+	/// saved there is nothing to do.
+	/// </summary>
+	IEnumerator ValidatePurchaseCR() {
+		// One frame passes so the purchase callback that started this has finished.
+		yield return null;
+
+		string pid = PanelMain.Instance.SettingLoadPrefsEnc<string>(SaveKeys.ValidatePID, string.Empty);
+		if(string.IsNullOrEmpty(pid)) {
+			yield break;
+		}
+
+		StartProcessing();
+		string token = PanelMain.Instance.SettingLoadPrefsEnc<string>(SaveKeys.ValidateREC, string.Empty);
+		if(string.IsNullOrEmpty(token)) {
+			OnFailedToValidate(pid, "no purchase token", string.Empty);
+			yield break;
+		}
+
+		onPurchasedVerified(pid);
 	}
 
 	void OnFailedToValidate(string pid, string reason, string text) {

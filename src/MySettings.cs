@@ -1,4 +1,3 @@
-using Bugsnag;
 using System;
 using System.Text;
 using System.Numerics;
@@ -993,14 +992,14 @@ public class MySettings
             if (GameVars.Instance.DebugMode || GameVars.Instance.DebugMenu)
             {
                 sErrorMsg = string.Format("Debug mode is skipping restore timer check.\n\n(Seconds Passed: {0} < {1})", secondsPassed, checkSeconds);
-                PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, sErrorMsg, string.Empty, string.Empty, "OK!", string.Empty);
+                PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, sErrorMsg, string.Empty, string.Empty, "OK!", string.Empty, null);
                 return true;
             }
 
             TimeSpan diff = TimeSpan.FromSeconds(checkSeconds - secondsPassed);
 
             sErrorMsg = string.Format("It's too soon since your last restore.\n\nPlease try again in:\n{0}", QuameFen.TimeSpanString(diff));
-            PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, sErrorMsg, string.Empty, string.Empty, "OK!", string.Empty);
+            PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, sErrorMsg, string.Empty, string.Empty, "OK!", string.Empty, null);
             return false;
 
         }

@@ -367,7 +367,7 @@ public class NewsTicker : MonoBehaviour
 	int _HistoryPos = 0;
 
 	public void Click_Feed () {
-		if (PanelMain.Instance._currentTapBuff != TapBuffs.None)
+		if (PanelMain.Instance._currentTapBuff != BuffTapType.none)
 			return;
 		if (lHistory.Count < 1)
 			return;

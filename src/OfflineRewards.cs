@@ -126,7 +126,7 @@ public class OfflineRewards : MonoBehaviour
 		string t1 = string.Format ("While you were away your upgraded investments earned:\n\n[00FF00]{0}[FFFFFF]\n\n[ffff00]HINT:[-] Upgrade your investments' offline level to increase timer and earn more while away.", sizeSuffix);
 		PopupWindow.Instance.Show (PopupWindowStyle.Offline, title, t1, "ExchangeCoin4", sizeSuffix, "OK!", "", 
 		                              delegate(int btnID, string result) { 
-			PanelMain.Instance.SpawnCoin (CoinSourceType.OfflineEarnings, PanelMain.SpawnMode.spawnCoinValue, 0, PopupWindow.Instance.Button2.gameObject, value:biCurrent);
+			PanelMain.Instance.SpawnCoin (CoinSourceType.OfflineEarnings, PanelMain.SpawnMode.spawnCoinValue, 0, PopupWindow.Instance.Button2.gameObject, biValue:biCurrent);
 			_state = ThisState.none;
 		});
 

@@ -425,7 +425,7 @@ public class PanelMain : MonoBehaviour
             PopupWindow.Instance.Show(PopupWindowStyle.Phone, "WELCOME NEW PLAYER", line,
                 "ExchangeCoin4", string.Empty, "OK!", string.Empty, delegate(int btnId, string btnStr)
                 {
-                    Avatar.Instance.StartCustomizer(true);
+                    Avatar.Instance.StartCustomizer(true, false);
                 });
         }
         else
@@ -548,7 +548,7 @@ public class PanelMain : MonoBehaviour
 
         if (!bSkipped)
         {
-            MyAnalytics.AttributionEvent(MyAttributionEvent.CompletedTutorial);
+            MyAnalytics.AttributionEvent(MyAttributionEvent.CompletedTutorial, null, string.Empty);
             MyAnalytics.DesignEvent(MyAttributionEvent.CompletedTutorial.ToString());
         }
 
@@ -3646,7 +3646,7 @@ public class PanelMain : MonoBehaviour
             return false;
         }
 
-        if (!Instance.HyperbitCheck(cost, true, IAPSource.OfflineUpgrade))
+        if (!Instance.HyperbitCheck(cost, true, IAPSource.Assets))
         {
             return false;
         }

@@ -107,7 +107,7 @@ public class PopupWindow : MonoBehaviour
 		if(RandomEvent.Instance.isVisible && style == PopupWindowStyle.Reward) return;
 		// While a tap buff is active the entry only waits in the queue; some later ShowNext call
 		// must display it.
-		if(PanelMain.Instance._currentTapBuff != BUFF.None) return; // Don't show while an ascension is actively happening
+		if(PanelMain.Instance._currentTapBuff != BuffTapType.none) return; // Don't show while an ascension is actively happening
 
 		ShowNext();
 	}

@@ -1292,7 +1292,7 @@ public class RandomEvent : MonoBehaviour
             return;
         }
 
-        IAPSource iap = IAPSource.none;
+        IAPSource iap = IAPSource.None;
         PanelMain.HyperbitSpendType spendType;
         if (_bPositive)
         {

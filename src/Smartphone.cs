@@ -371,7 +371,7 @@ public class SmartPhone : MonoBehaviour
 	public void OpenExternalApp(BBAppSelection openApp, int param1 = -1)
 	{
 		// No app is opened from outside while a tap buff is running.
-		if (PanelMain.Instance._currentTapBuff != TapBuffType.none) {
+		if (PanelMain.Instance._currentTapBuff != BuffTapType.none) {
 			return;
 		}
 

@@ -349,43 +349,43 @@ public class SpeechBubble : MonoBehaviour {
 		
 		foreach (GoogleFu.DB_MiscLinesRow row in DB_MiscLines.Instance.Rows)
 		{
-			if (String.IsNullOrEmpty(row.Line)) continue;		// don't waste time
+			if (String.IsNullOrEmpty(row._line)) continue;		// don't waste time
 			
-			switch (row.Type)
+			switch (row._type)
 			{
 			case "Idle" 			: 
 			{
-				charIdleLines.Add (row.Line);
+				charIdleLines.Add (row._line);
 				break;
 			}
 				
 			case "ClickChar"	:
 			{ 
-				charClickLines.Add (row.Line); 
+				charClickLines.Add (row._line); 
 				break; 
 			}
 				
 			case "CharGoodEvent"	:
 			{
-				if(row.Era==(int)EraManager.currentEra)
+				if(row._era==(int)EraManager.currentEra)
 				{
-					charGoodEventLines.Add (row.Line);
+					charGoodEventLines.Add (row._line);
 				}
 				break;
 			}
 			case "CharBadEvent"	:
 			{ 	
-				if(row.Era==(int)EraManager.currentEra)
+				if(row._era==(int)EraManager.currentEra)
 				{
-					charBadEventLines.Add (row.Line);
+					charBadEventLines.Add (row._line);
 				}
 				break;
 			}
 			case "CharTimeTravel":
 			{
-				if(row.Era==(int)EraManager.currentEra) 
+				if(row._era==(int)EraManager.currentEra) 
 				{
-					charTimeTravel.Add (row.Line);
+					charTimeTravel.Add (row._line);
 				}
 				break;
 			}

@@ -1089,7 +1089,7 @@ public class TaskSystem : MonoBehaviour {
 
         //show buttons and text
         if( _windowState == TaskWindowState.complete && _highestTaskCompleted >= 4 
-            && PanelMain.Instance._currentTapBuff == TapBuffEvent.none ) {
+            && PanelMain.Instance._currentTapBuff == BuffTapType.none ) {
 
             //optimization to not send 60fps SetActive notices
             if (_taskComplete.gameObject.activeSelf == false) {
@@ -1346,7 +1346,7 @@ public class TaskSystem : MonoBehaviour {
             _currentTaskStage = 3;
             MySettings.Save(SaveKeys.taskStageCompleted, _currentTaskStage - 1);
 
-            if (PanelMain.Instance._currentTapBuff == TapBuffEvent.none) {
+            if (PanelMain.Instance._currentTapBuff == BuffTapType.none) {
                 if (SmartPhone.Instance.isPhoneOpen) {
                     AchievementSystem.Instance.ShowTask(_LabelTask.text.Replace("\n", " "));
                 }

@@ -10,6 +10,16 @@ using System;
 /// </summary>
 public class VideoMediation : MonoBehaviour
 {
+    /// <summary>
+    /// What the done callbacks of ShowVideo and ShowAd receive.
+    /// </summary>
+    public enum VideoResult
+    {
+        noAds = -1,
+        failed = 0,
+        success = 1,
+    }
+
     public static VideoMediation Instance = null;
 
     private static URandom.ShuffleBagCollection<MyVideoProviders> shuffleVideo;

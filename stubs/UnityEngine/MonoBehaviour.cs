@@ -1,0 +1,97 @@
+// Stand-in for the game engine (UnityEngine): MonoBehaviour, coroutines, Invoke and yield instructions.
+// A plain stand-in: coroutines and invokes run on the player loop in PlayerLoop.cs over its
+// simulated clock.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		public bool useGUILayout = true;
+
+		public Coroutine StartCoroutine (IEnumerator routine)
+		{
+			if (routine == null)
+				throw new NullReferenceException ("routine is null");
+			if (!gameObject.activeInHierarchy) {
+				Debug.LogError ("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return PlayerLoop.StartRoutine (this, routine, null);
+		}
+		public Coroutine StartCoroutine (string methodName) { return StartCoroutine (methodName, null); }
+		public Coroutine StartCoroutine (string methodName, object value)
+		{
+			var routine = (IEnumerator)PlayerLoop.Call (this, methodName, value);
+			if (routine == null || !gameObject.activeInHierarchy)
+				return null;
+			return PlayerLoop.StartRoutine (this, routine, methodName);
+		}
+		[Obsolete] public Coroutine StartCoroutine_Auto (IEnumerator routine) { return StartCoroutine (routine); }
+		public void StopCoroutine (IEnumerator routine) { PlayerLoop.StopRoutines (this, c => c.routine == routine); }
+		public void StopCoroutine (Coroutine routine) { PlayerLoop.StopRoutines (this, c => c == routine); }
+		public void StopCoroutine (string methodName) { PlayerLoop.StopRoutines (this, c => c.methodName == methodName); }
+		public void StopAllCoroutines () { PlayerLoop.StopRoutines (this, c => true); }
+
+		public void Invoke (string methodName, float time) { PlayerLoop.AddInvoke (this, methodName, time, -1f); }
+		public void InvokeRepeating (string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke (this, methodName, time, repeatRate); }
+		public void CancelInvoke () { PlayerLoop.CancelInvokes (this, null); }
+		public void CancelInvoke (string methodName) { PlayerLoop.CancelInvokes (this, methodName); }
+		public bool IsInvoking () { return PlayerLoop.IsInvoking (this, null); }
+		public bool IsInvoking (string methodName) { return PlayerLoop.IsInvoking (this, methodName); }
+
+		public static void print (object message) { Debug.Log (message); }
+	}
+
+	public class YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal IEnumerator routine;
+		internal MonoBehaviour owner;
+		internal string methodName;
+		internal bool done;
+		internal object waitFor;
+		internal float resumeAt;
+		internal bool endOfFrame;
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+		public WaitForSeconds (float seconds) { this.seconds = seconds; }
+	}
+
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float until;
+		public WaitForSecondsRealtime (float time) { until = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext () { return keepWaiting; }
+		public void Reset () { }
+	}
+
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+		public WaitUntil (Func<bool> predicate) { this.predicate = predicate; }
+		public override bool keepWaiting { get { return !predicate (); } }
+	}
+
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+		public WaitWhile (Func<bool> predicate) { this.predicate = predicate; }
+		public override bool keepWaiting { get { return predicate (); } }
+	}
+}

@@ -1,0 +1,125 @@
+// Stand-in for the game engine (UnityEngine): Transform, the hierarchy of GameObjects.
+// A plain stand-in: positions are kept as numbers (a parent's position and scale apply to its
+// children; rotations are stored, not applied), nothing is drawn.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		internal readonly List<Transform> children = new List<Transform> ();
+		Transform parentT;
+		Vector3 localPos = Vector3.zero;
+		Vector3 localScl = Vector3.one;
+		Quaternion localRot = Quaternion.identity;
+
+		internal void CopyLocal (Transform src)
+		{
+			localPos = src.localPos;
+			localScl = src.localScl;
+			localRot = src.localRot;
+		}
+
+		public Transform parent { get { return parentT; } set { SetParent (value, true); } }
+		public Transform root { get { return parentT == null ? this : parentT.root; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild (int index) { return children [index]; }
+		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
+
+		public void SetParent (Transform p) { SetParent (p, true); }
+		public void SetParent (Transform p, bool worldPositionStays)
+		{
+			if (p == parentT)
+				return;
+			Vector3 world = position;
+			bool was = gameObject.activeInHierarchy;
+			if (parentT != null)
+				parentT.children.Remove (this);
+			parentT = p;
+			if (p != null)
+				p.children.Add (this);
+			PlayerLoop.Reparented (gameObject);
+			if (worldPositionStays)
+				position = world;
+			bool now = gameObject.activeInHierarchy;
+			if (was != now)
+				PlayerLoop.ActivationChanged (gameObject, now);
+		}
+		public void DetachChildren ()
+		{
+			foreach (Transform c in children.ToArray ())
+				c.SetParent (null);
+		}
+		public bool IsChildOf (Transform p)
+		{
+			for (Transform t = this; t != null; t = t.parentT)
+				if (t == p)
+					return true;
+			return false;
+		}
+
+		public int GetSiblingIndex () { return parentT == null ? 0 : parentT.children.IndexOf (this); }
+		public void SetSiblingIndex (int index)
+		{
+			if (parentT == null)
+				return;
+			parentT.children.Remove (this);
+			parentT.children.Insert (Mathf.Clamp (index, 0, parentT.children.Count), this);
+		}
+		public void SetAsFirstSibling () { SetSiblingIndex (0); }
+		public void SetAsLastSibling () { SetSiblingIndex (int.MaxValue); }
+
+		public Transform Find (string path)
+		{
+			Transform t = this;
+			foreach (string part in path.Split ('/')) {
+				Transform next = null;
+				foreach (Transform c in t.children)
+					if (c.name == part) { next = c; break; }
+				if (next == null)
+					return null;
+				t = next;
+			}
+			return t;
+		}
+		public Transform FindChild (string path) { return Find (path); }
+
+		internal string GetPath () { return parentT == null ? name : parentT.GetPath () + "/" + name; }
+
+		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
+		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
+		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler (value); } }
+		public Vector3 lossyScale { get { return parentT == null ? localScl : Vector3.Scale (parentT.lossyScale, localScl); } }
+		public Vector3 position {
+			get { return parentT == null ? localPos : parentT.position + Vector3.Scale (parentT.lossyScale, localPos); }
+			set {
+				if (parentT == null) { localPos = value; return; }
+				Vector3 s = parentT.lossyScale, d = value - parentT.position;
+				localPos = new Vector3 (s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
+			}
+		}
+		public Quaternion rotation {
+			get { return parentT == null ? localRot : parentT.rotation * localRot; }
+			set { localRot = parentT == null ? value : Quaternion.Inverse (parentT.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
+		public Vector3 forward { get { return Vector3.forward; } }
+		public Vector3 up { get { return Vector3.up; } }
+		public Vector3 right { get { return Vector3.right; } }
+
+		public void Translate (Vector3 v) { localPos += v; }
+		public void Translate (float x, float y, float z) { localPos += new Vector3 (x, y, z); }
+		public void Translate (Vector3 v, Space space) { Translate (v); }
+		public void Rotate (Vector3 euler) { localRot = localRot * Quaternion.Euler (euler); }
+		public void Rotate (float x, float y, float z) { Rotate (new Vector3 (x, y, z)); }
+		public void LookAt (Transform target) { }
+		public void LookAt (Vector3 target) { }
+		public void LookAt (Transform target, Vector3 worldUp) { }
+		public Vector3 TransformPoint (Vector3 p) { return position + Vector3.Scale (lossyScale, p); }
+		public Vector3 InverseTransformPoint (Vector3 p) { Vector3 s = lossyScale, d = p - position; return new Vector3 (d.x / s.x, d.y / s.y, d.z / s.z); }
+	}
+
+	public enum Space { World, Self }
+}
