@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace GoogleFu{
     /// <summary>
-    /// Singleton class  DB for 'NewsTicker'.  Singleton. News lines by era and room number.
+    /// Singleton class  DB for 'NewsTicker'.  Singleton. News lines by era and the room number within the era (1 is the starting room).
     /// </summary>
 	public sealed class DB_NewsTicker : IGoogleFuDB
     {
@@ -35,30 +35,30 @@ namespace GoogleFu{
 			Rows.Add(new DB_NewsTickerRow("1", "4", "Bitcoin hits a new high! (Modern)"));
 			Rows.Add(new DB_NewsTickerRow("1", "4", "Experts say: keep tapping. (Modern)"));
 			Rows.Add(new DB_NewsTickerRow("1", "4", "Weather today: perfect for mining. (Modern)"));
-			Rows.Add(new DB_NewsTickerRow("2", "5", "Bitcoin hits a new high! (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "5", "Experts say: keep tapping. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "5", "Weather today: perfect for mining. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "6", "Bitcoin hits a new high! (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "6", "Experts say: keep tapping. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "6", "Weather today: perfect for mining. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "7", "Bitcoin hits a new high! (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "7", "Experts say: keep tapping. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "7", "Weather today: perfect for mining. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "8", "Bitcoin hits a new high! (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "8", "Experts say: keep tapping. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("2", "8", "Weather today: perfect for mining. (Prehistoric)"));
-			Rows.Add(new DB_NewsTickerRow("3", "9", "Bitcoin hits a new high! (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "9", "Experts say: keep tapping. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "9", "Weather today: perfect for mining. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "10", "Bitcoin hits a new high! (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "10", "Experts say: keep tapping. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "10", "Weather today: perfect for mining. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "11", "Bitcoin hits a new high! (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "11", "Experts say: keep tapping. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "11", "Weather today: perfect for mining. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "12", "Bitcoin hits a new high! (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "12", "Experts say: keep tapping. (Futuretopia)"));
-			Rows.Add(new DB_NewsTickerRow("3", "12", "Weather today: perfect for mining. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("2", "1", "Bitcoin hits a new high! (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "1", "Experts say: keep tapping. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "1", "Weather today: perfect for mining. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "2", "Bitcoin hits a new high! (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "2", "Experts say: keep tapping. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "2", "Weather today: perfect for mining. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "3", "Bitcoin hits a new high! (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "3", "Experts say: keep tapping. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "3", "Weather today: perfect for mining. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "4", "Bitcoin hits a new high! (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "4", "Experts say: keep tapping. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("2", "4", "Weather today: perfect for mining. (Prehistoric)"));
+			Rows.Add(new DB_NewsTickerRow("3", "1", "Bitcoin hits a new high! (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "1", "Experts say: keep tapping. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "1", "Weather today: perfect for mining. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "2", "Bitcoin hits a new high! (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "2", "Experts say: keep tapping. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "2", "Weather today: perfect for mining. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "3", "Bitcoin hits a new high! (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "3", "Experts say: keep tapping. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "3", "Weather today: perfect for mining. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "4", "Bitcoin hits a new high! (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "4", "Experts say: keep tapping. (Futuretopia)"));
+			Rows.Add(new DB_NewsTickerRow("3", "4", "Weather today: perfect for mining. (Futuretopia)"));
 		}
         //Access to Rows via rowNames enum
         public IGoogleFuRow GetGenRow(string in_RowString) {

@@ -1,0 +1,169 @@
+// The host's part of loading the scene: what the engine would read from the scene file. One object
+// for each of the game's scene scripts, the phone's apps under SmartPhone.goAppsParent, the menu
+// item templates, prefabs and arrays the scripts read, and the resources the room data names.
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using BitBillions;
+using brivadex;
+using UnityEngine;
+
+namespace Play
+{
+	public static class Scene
+	{
+		/// <summary>The scene's scripts, each on its own object, in the order the scene holds them.</summary>
+		static readonly Type[] Scripts = {
+			typeof (PanelMain), typeof (GameDB), typeof (EraManager), typeof (SoundManager), typeof (PopupWindow),
+			typeof (SpeechBubble), typeof (NewsTicker), typeof (Avatar), typeof (TaskSystem), typeof (AchievementSystem),
+			typeof (RandomEvent), typeof (EmailRewards), typeof (OfflineRewards), typeof (ServerSettings), typeof (MyIAP),
+			typeof (VideoMediation), typeof (AdMoPubManager), typeof (AppNotifications), typeof (MyAnalytics), typeof (MyFlurry),
+			typeof (CoinSpawnCollider), typeof (BitcoinDisclaimer), typeof (RandomCardsIcon), typeof (FPSCounter_NGUI),
+			typeof (AndroidHelpers), typeof (MySocial), typeof (SmartPhone),
+		};
+
+		/// <summary>The engine components the scene keeps beside some of the scripts.</summary>
+		static readonly Tuple<Type, Type>[] Beside = {
+			Tuple.Create (typeof (AchievementSystem), typeof (BoxCollider)), Tuple.Create (typeof (Avatar), typeof (BoxCollider)),
+			Tuple.Create (typeof (EmailRewards), typeof (BoxCollider)), Tuple.Create (typeof (OfflineRewards), typeof (BoxCollider)),
+			Tuple.Create (typeof (RandomCardsIcon), typeof (BoxCollider)), Tuple.Create (typeof (FPSCounter_NGUI), typeof (UILabel)),
+		};
+
+		/// <summary>The phone's apps, in the order of BBAppSelection: SmartPhone finds an app by its number.</summary>
+		static readonly Type[] Apps = {
+			typeof (AppUpgrades), typeof (AppInvestments), typeof (AppCasino), typeof (AppStore), typeof (AppSupercharge),
+			typeof (AppStoreRoom), typeof (AppStoreChar), typeof (AppStorePets), typeof (AppStoreEvents), typeof (AppFreeStuff),
+			typeof (AppGetHyperbits), typeof (AppExchange), typeof (AppAchievements), typeof (AppTasks), typeof (AppTimeTravel),
+			typeof (AppReinvest), typeof (AppCloudSave), typeof (AppSocial), typeof (AppMore), typeof (AppSettings),
+			typeof (AppStats), typeof (AppHelp), typeof (AppDebug),
+		};
+
+		/// <summary>Fields that hold an object carrying one of the game's scripts: owner, field, scripts.</summary>
+		static readonly Tuple<Type, string, Type[]>[] Wired = {
+			Tuple.Create (typeof (PanelMain), "_BoxParent", new[] { typeof (ShippingBox) }),
+			Tuple.Create (typeof (RandomEvent), "Card1BG", new[] { typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation) }),
+			Tuple.Create (typeof (RandomEvent), "Card2BG", new[] { typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation) }),
+			Tuple.Create (typeof (RandomEvent), "Card3BG", new[] { typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation) }),
+			Tuple.Create (typeof (AppAchievements), "_goItemTemplate", new[] { typeof (MenuItemAchieve) }),
+			Tuple.Create (typeof (AppCloudSave), "_RestoreMenuItem", new[] { typeof (MenuItemCloudSave) }),
+			Tuple.Create (typeof (AppExchange), "goMenuItem", new[] { typeof (MenuItemStoreExchange) }),
+			Tuple.Create (typeof (AppFreeStuff), "goMenuItem", new[] { typeof (MenuItemStoreFreeStuff) }),
+			Tuple.Create (typeof (AppGetHyperbits), "goMenuItem", new[] { typeof (MenuItemStoreHyperbits) }),
+			Tuple.Create (typeof (AppInvestments), "goMenuItem", new[] { typeof (MenuItemInvestments) }),
+			Tuple.Create (typeof (AppStoreChar), "goMenuItem", new[] { typeof (MenuItemStoreChar) }),
+			Tuple.Create (typeof (AppStoreRoom), "goMenuItem", new[] { typeof (MenuItemStoreRoom) }),
+			Tuple.Create (typeof (AppStorePets), "goMenuItem", new[] { typeof (MenuItemUpgrades) }),
+			Tuple.Create (typeof (AppStoreEvents), "goMenuItem", new[] { typeof (MenuItemUpgrades) }),
+			Tuple.Create (typeof (AppUpgrades), "goMenuItem", new[] { typeof (MenuItemUpgrades) }),
+			Tuple.Create (typeof (AppSupercharge), "goMenuItem", new[] { typeof (MenuItemStoreSupercharge) }),
+		};
+
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		/// <summary>Builds the scene and sets it up: the engine then sends Awake and OnEnable.</summary>
+		public static void Load ()
+		{
+			PlayerLoop.Reset ();
+			var root = new GameObject ("UI Root", typeof (UIRoot), typeof (Camera), typeof (UICamera));
+
+			foreach (Type t in Scripts)
+				new GameObject (t.Name, Beside.Where (b => b.Item1 == t).Select (b => b.Item2).Concat (new[] { t }).ToArray ()).transform.SetParent (root.transform, false);
+
+			var phone = UnityEngine.Object.FindObjectsOfType<SmartPhone> ().Concat (Resources.FindObjectsOfTypeAll<SmartPhone> ()).First ();
+			var phoneParent = new GameObject ("Phone");
+			phoneParent.transform.SetParent (phone.transform, false);
+			var appsParent = new GameObject ("Apps");
+			appsParent.transform.SetParent (phoneParent.transform, false);
+			Set (phone, "goPhoneParent", phoneParent);
+			Set (phone, "goAppsParent", appsParent);
+			for (int i = 0; i < Apps.Length; i++)
+				new GameObject (string.Format ("App{0:D2}_{1}", i + 1, (BBAppSelection)(i + 1)), Apps [i]).transform.SetParent (appsParent.transform, false);
+
+			var travel = new GameObject ("TimeTravelSequence", typeof (TimeTravelSequence));
+			travel.transform.SetParent (root.transform, false);
+			travel.SetActive (false);
+
+			foreach (var w in Wired)
+				Wire (Find (w.Item1), w.Item2, w.Item3);
+
+			FillArrays ();
+			LoadRoomResources ();
+			PlayerLoop.LoadScene ();
+		}
+
+		static Component Find (Type t)
+		{
+			return Resources.FindObjectsOfTypeAll (t).Cast<Component> ().First ();
+		}
+
+		static void Set (Component owner, string field, object value)
+		{
+			owner.GetType ().GetField (field, Fields).SetValue (owner, value);
+		}
+
+		static void Wire (Component owner, string field, Type[] scripts)
+		{
+			FieldInfo f = owner.GetType ().GetField (field, Fields);
+			var go = new GameObject (field, scripts);
+			go.transform.SetParent (owner.transform, false);
+			object value = f.FieldType == typeof (GameObject) ? go : (object)go.GetComponent (f.FieldType);
+			f.SetValue (owner, value);
+		}
+
+		static UISprite Sprite (Transform parent, string name)
+		{
+			var go = new GameObject (name, typeof (UISprite));
+			go.transform.SetParent (parent, false);
+			return go.GetComponent<UISprite> ();
+		}
+
+		/// <summary>The scene's arrays: the character's parts and colours, the card icons, the music.</summary>
+		static void FillArrays ()
+		{
+			var avatar = (Avatar)Find (typeof (Avatar));
+			avatar.Avatars = new[] { "CharIdle", "CharTypeNormal", "CharTypeFast" }.Select (n => {
+				var group = new GameObject (n);
+				group.transform.SetParent (avatar.transform, false);
+				return new Avatar.AvatarGroup {
+					Hair = Sprite (group.transform, "Hair-Male"), Hands = Sprite (group.transform, "Hands-Male"),
+					Body = Sprite (group.transform, "Body-Male"), Shirt = Sprite (group.transform, "Shirt-Male"),
+					FacialHair = Sprite (group.transform, "FacialHair"), Hat = Sprite (group.transform, "Hat"),
+					Glasses = Sprite (group.transform, "Glasses"), HairExtra = Sprite (group.transform, "HairExtra"),
+				};
+			}).ToArray ();
+			avatar.ColorsHair = Palette (20);
+			avatar.ColorsShirt = Palette (48);
+			avatar.ColorsSkin = Palette (8);
+
+			var cards = (RandomEvent)Find (typeof (RandomEvent));
+			cards.CardNoIcons = Enumerable.Range (1, 3).Select (i => Sprite (cards.transform, "CardNoIcon" + i)).ToArray ();
+
+			var sound = (SoundManager)Find (typeof (SoundManager));
+			foreach (FieldInfo f in typeof (SoundManager).GetFields (Fields).Where (f => f.FieldType == typeof (AudioClip[])))
+				f.SetValue (sound, Enumerable.Range (1, 4).Select (i => new AudioClip { name = f.Name + i }).ToArray ());
+		}
+
+		static Color[] Palette (int count)
+		{
+			return Enumerable.Range (0, count).Select (i => Color.Lerp (Color.black, Color.white, i / (float)count)).ToArray ();
+		}
+
+		/// <summary>The room items' prefabs that the room data names, under Resources/RoomItems: blank
+		/// art, with the pet walker on pets.</summary>
+		static void LoadRoomResources ()
+		{
+			foreach (GoogleFu.DB_RoomUpgradesRow row in GoogleFu.DB_RoomUpgrades.Instance.Rows) {
+				var parent = (MyMiniJSON.JSON.jsonDecode (row._data) as Hashtable)? ["parent"] as Hashtable;
+				string prefab = parent? ["prefab"] as string;
+				if (prefab == null)
+					continue;
+				var go = new GameObject (prefab, typeof (UISprite));
+				if (parent ["petType"] != null)
+					go.AddComponent<PetWalk> ();
+				PlayerLoop.MakeAsset (go);
+				Resources.Assets ["RoomItems/" + prefab] = go;
+			}
+		}
+	}
+}
