@@ -183,15 +183,17 @@ namespace Play
 			return Convert.ChangeType (text, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>What the screen shows: the open popup, then each active label's path and text.</summary>
+		/// <summary>What the screen shows: each active label's path and text, the popup's labels only while
+		/// it is open.</summary>
 		public IEnumerable<string> Screen ()
 		{
 			PopupWindow popup = PopupWindow.Instance;
-			if (popup != null && popup.isVisible)
+			bool open = popup != null && popup.isVisible;
+			if (open)
 				yield return "[popup open]";
 			foreach (GameObject go in PlayerLoop.AllObjects ().Where (g => g.activeInHierarchy))
 				foreach (UILabel label in go.GetComponents<UILabel> ())
-					if (label.enabled && label.text.Length > 0)
+					if (label.enabled && label.text.Length > 0 && (open || popup == null || !go.transform.IsChildOf (popup.transform)))
 						yield return PathOf (go) + ": " + label.text.Replace ("\n", " | ");
 		}
 

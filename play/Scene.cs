@@ -59,6 +59,11 @@ namespace Play
 			Tuple.Create (typeof (AppSupercharge), "goMenuItem", new[] { typeof (MenuItemStoreSupercharge) }),
 		};
 
+		/// <summary>Sprites the scene keeps inside a container that starts hidden: owner, field.</summary>
+		static readonly Tuple<Type, string>[] Hidden = {
+			Tuple.Create (typeof (TaskSystem), "_sprHandPoint"),
+		};
+
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 		/// <summary>Builds the scene and sets it up: the engine then sends Awake and OnEnable.</summary>
@@ -87,6 +92,13 @@ namespace Play
 			foreach (var w in Wired)
 				Wire (Find (w.Item1), w.Item2, w.Item3);
 
+			foreach (var h in Hidden) {
+				Component owner = Find (h.Item1);
+				var container = new GameObject (h.Item2 + "Parent");
+				container.transform.SetParent (owner.transform, false);
+				container.SetActive (false);
+				Set (owner, h.Item2, Sprite (container.transform, h.Item2));
+			}
 			FillArrays ();
 			LoadRoomResources ();
 			PlayerLoop.LoadScene ();

@@ -115,6 +115,12 @@ public class UIButton : UIButtonColor
 	/// <summary>A disabled button takes no press or click.</summary>
 	public override bool isEnabled { get { return enabled && mEnabled; } set { mEnabled = value; } }
 	public void SetState (int state, bool immediate) { }
+	/// <summary>A click on an enabled button calls its handlers.</summary>
+	void OnClick ()
+	{
+		if (isEnabled)
+			EventDelegate.Execute (onClick);
+	}
 }
 
 /// <summary>A callback that a button calls when clicked.</summary>
@@ -250,7 +256,21 @@ public class UIInput : UIWidgetContainer
 	public delegate char OnValidate (string text, int charIndex, char addedChar);
 	public OnValidate onValidate;
 	public UILabel label;
-	public string value { get { return label != null ? label.text : ""; } set { if (label != null) label.text = value; } }
+	UILabel Label { get { return label != null ? label : GetComponent<UILabel> (); } }
+	/// <summary>The typed text; each character passes the validator, as the keyboard's do.</summary>
+	public string value {
+		get { return Label != null ? Label.text : ""; }
+		set {
+			var typed = new System.Text.StringBuilder ();
+			foreach (char ch in value ?? "") {
+				char c = onValidate != null ? onValidate (typed.ToString (), typed.Length, ch) : ch;
+				if (c != 0)
+					typed.Append (c);
+			}
+			if (Label != null)
+				Label.text = typed.ToString ();
+		}
+	}
 }
 
 public class UIAnchor : MonoBehaviour

@@ -230,9 +230,14 @@ namespace UnityEngine
 		public Component GetComponent (string type) { return components.FirstOrDefault (x => x.GetType ().Name == type); }
 		public T[] GetComponents<T> () { return components.OfType<T> ().ToArray (); }
 		public Component[] GetComponents (Type type) { return components.Where (type.IsInstanceOfType).ToArray (); }
-		public T GetComponentInChildren<T> () { return GetComponentsInChildren<T> (false).FirstOrDefault (); }
-		public T GetComponentInChildren<T> (bool includeInactive) { return GetComponentsInChildren<T> (includeInactive).FirstOrDefault (); }
-		public Component GetComponentInChildren (Type type) { return (Component)GetComponentsInChildren (type, false).FirstOrDefault (); }
+		public T GetComponentInChildren<T> () { return GetComponentInChildren<T> (false); }
+		public T GetComponentInChildren<T> (bool includeInactive) { return (T)(object)GetComponentInChildren (typeof (T), includeInactive); }
+		public Component GetComponentInChildren (Type type) { return GetComponentInChildren (type, false); }
+		Component GetComponentInChildren (Type type, bool includeInactive)
+		{
+			// A blank placeholder has no children to search: it answers with a blank component of its own.
+			return GetComponentsInChildren (type, includeInactive).FirstOrDefault () ?? (isPlaceholder ? GetComponent (type) : null);
+		}
 		public T[] GetComponentsInChildren<T> () { return GetComponentsInChildren<T> (false); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) { return GetComponentsInChildren (typeof (T), includeInactive).Cast<T> ().ToArray (); }
 		public Component[] GetComponentsInChildren (Type type, bool includeInactive)
