@@ -1,0 +1,32 @@
+using System.Numerics;
+using Xunit;
+
+namespace Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void FirstStartWelcomesAndTapsMineCoinsThatASecondStartLoads ()
+		{
+			string folder;
+			using (var s = new Session ()) {
+				folder = s.Folder;
+				s.Run ("wait 12");
+				Assert.Contains ("WELCOME NEW PLAYER", s.Screen);
+				s.Run ("tap PopupWindow Click_Button2", "wait 2", "tap _LabelCharName set_value Satoshi", "tap Avatar Click_Save",
+					"wait 4", "tap SpeechBubble Click_Bubble", "wait 2");
+				Assert.Contains ("Mine 50 Bitcoins", s.Screen);
+				for (int i = 0; i < 5; i++)
+					s.Run ("tap CoinSpawnCollider");
+				s.Run ("wait 3");
+				Assert.Equal (new BigInteger (5), PanelMain.Instance._currentBTC);
+				Assert.Contains ("_LabelBTC: 5.000", s.Screen);
+			}
+			using (var again = new Session (folder)) {
+				again.Run ("wait 12");
+				Assert.Equal (new BigInteger (5), PanelMain.Instance._currentBTC);
+				Assert.DoesNotContain ("WELCOME NEW PLAYER", again.Screen);
+			}
+		}
+	}
+}
