@@ -59,9 +59,22 @@ namespace Play
 			Tuple.Create (typeof (AppSupercharge), "goMenuItem", new[] { typeof (MenuItemStoreSupercharge) }),
 		};
 
-		/// <summary>Sprites the scene keeps inside a container that starts hidden: owner, field.</summary>
-		static readonly Tuple<Type, string>[] Hidden = {
-			Tuple.Create (typeof (TaskSystem), "_sprHandPoint"),
+		/// <summary>Sprites the scene keeps in a container of their own: owner, field, and whether the
+		/// container starts shown.</summary>
+		static readonly Tuple<Type, string, bool>[] Contained = {
+			Tuple.Create (typeof (TaskSystem), "_sprHandPoint", false),
+			Tuple.Create (typeof (RandomEvent), "Card1Icon", true),
+			Tuple.Create (typeof (RandomEvent), "Card2Icon", true),
+			Tuple.Create (typeof (RandomEvent), "Card3Icon", true),
+		};
+
+		/// <summary>Windows shown and hidden as a whole: owner and the field of its window; the owner's art
+		/// goes inside.</summary>
+		static readonly Tuple<Type, string>[] Windows = {
+			Tuple.Create (typeof (PopupWindow), "Panel"), Tuple.Create (typeof (SpeechBubble), "SpeechBubbleParent"),
+			Tuple.Create (typeof (TaskSystem), "_goParent"), Tuple.Create (typeof (EmailRewards), "_goParent"),
+			Tuple.Create (typeof (OfflineRewards), "_goParent"), Tuple.Create (typeof (AchievementSystem), "_goParent"),
+			Tuple.Create (typeof (RandomCardsIcon), "_goParent"), Tuple.Create (typeof (RandomEvent), "Panel"),
 		};
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -92,12 +105,21 @@ namespace Play
 			foreach (var w in Wired)
 				Wire (Find (w.Item1), w.Item2, w.Item3);
 
-			foreach (var h in Hidden) {
-				Component owner = Find (h.Item1);
-				var container = new GameObject (h.Item2 + "Parent");
-				container.transform.SetParent (owner.transform, false);
-				container.SetActive (false);
-				Set (owner, h.Item2, Sprite (container.transform, h.Item2));
+			foreach (var w in Windows) {
+				Component owner = Find (w.Item1);
+				FieldInfo f = owner.GetType ().GetField (w.Item2, Fields);
+				var window = new GameObject (w.Item2);
+				window.transform.SetParent (owner.transform, false);
+				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)window : window.AddComponent (f.FieldType));
+				PlayerLoop.PlaceUnder (owner, window.transform);
+			}
+			foreach (var c in Contained) {
+				Component owner = Find (c.Item1);
+				var window = Windows.Where (w => w.Item1 == c.Item1).Select (w => owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as UnityEngine.Object).FirstOrDefault ();
+				var container = new GameObject (c.Item2 + "Parent");
+				container.transform.SetParent (window is GameObject g ? g.transform : window is Component wc ? wc.transform : owner.transform, false);
+				container.SetActive (c.Item3);
+				Set (owner, c.Item2, Sprite (container.transform, c.Item2));
 			}
 			FillArrays ();
 			LoadRoomResources ();

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<float, Object>> destroys = new List<KeyValuePair<float, Object>> ();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo> ();
 		static readonly Dictionary<int, int> stepFrame = new Dictionary<int, int> ();
+		static readonly Dictionary<Component, Transform> placeUnder = new Dictionary<Component, Transform> ();
 
 		/// <summary>True once the scene is set up and its objects are awake.</summary>
 		public static bool IsLoaded { get; private set; }
@@ -42,6 +43,7 @@ namespace UnityEngine
 			routines.Clear ();
 			invokes.Clear ();
 			destroys.Clear ();
+			placeUnder.Clear ();
 			IsLoaded = false;
 			Time.Reset ();
 		}
@@ -60,6 +62,14 @@ namespace UnityEngine
 			assets.Add (go);
 		}
 		static readonly List<GameObject> assets = new List<GameObject> ();
+
+		/// <summary>The scene holds this script's art inside a container (a window that is shown and
+		/// hidden as a whole): its blank placeholders are made there.</summary>
+		public static void PlaceUnder (Component owner, Transform container)
+		{
+			container.gameObject.isPlaceholder = true;
+			placeUnder [owner] = container;
+		}
 
 		internal static IEnumerable<GameObject> SceneObjects (bool includeInactive)
 		{
@@ -153,7 +163,7 @@ namespace UnityEngine
 				var go = new GameObject (name, false);
 				go.isPlaceholder = true;
 				go.isAsset = false;
-				go.transform.SetParent (c.transform, false);
+				go.transform.SetParent (placeUnder.TryGetValue (c, out Transform under) ? under : c.transform, false);
 				if (c.gameObject.isAsset || !objects.Contains (c.gameObject) && assets.Any (a => Tree (a).Contains (c.gameObject))) {
 					// A part of a prefab stays part of the prefab.
 				} else
