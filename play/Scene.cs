@@ -68,6 +68,21 @@ namespace Play
 			Tuple.Create (typeof (RandomEvent), "Card3Icon", true),
 		};
 
+		/// <summary>Buttons and what a click on them calls, as the scene sets them: owner, the field
+		/// of the button, the script with the handler, the handler.</summary>
+		static readonly Tuple<Type, string, Type, string>[] Buttons = {
+			Tuple.Create (typeof (SmartPhone), "goPhoneButton", typeof (SmartPhone), "OnClick_PhoneButton"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsApp", typeof (SmartPhone), "Click_OpenApp_Investments"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesApp", typeof (SmartPhone), "Click_OpenApp_Upgrades"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsBuy", typeof (AppInvestments), "Click_FullView_Buy"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsUpgrade", typeof (AppInvestments), "Click_FullView_Upgrade"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesBitminer", typeof (AppUpgrades), "FullView_Show"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesUpgrade", typeof (AppUpgrades), "Click_Bitminer_Upgrade"),
+			Tuple.Create (typeof (PopupWindow), "Button1", typeof (PopupWindow), "Click_Button1"),
+			Tuple.Create (typeof (PopupWindow), "Button2", typeof (PopupWindow), "Click_Button2"),
+			Tuple.Create (typeof (PopupWindow), "Button3", typeof (PopupWindow), "Click_Button3"),
+		};
+
 		/// <summary>Windows shown and hidden as a whole: owner and the field of its window; the owner's art
 		/// goes inside.</summary>
 		static readonly Tuple<Type, string>[] Windows = {
@@ -120,6 +135,26 @@ namespace Play
 				container.transform.SetParent (window is GameObject g ? g.transform : window is Component wc ? wc.transform : owner.transform, false);
 				container.SetActive (c.Item3);
 				Set (owner, c.Item2, Sprite (container.transform, c.Item2));
+			}
+			foreach (var b in Buttons) {
+				Component owner = Find (b.Item1);
+				var button = new GameObject (b.Item2, typeof (UISprite), typeof (UIButton));
+				// A button sits where its handler shows it: in its app, on the phone's home screen, or in
+				// its owner's window.
+				Component handler = Find (b.Item3);
+				Transform under = handler is AppBase ? handler.transform : b.Item4.StartsWith ("Click_OpenApp") ? phoneParent.transform
+					: Windows.Where (w => w.Item1 == b.Item1).Select (w => (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as Component)?.transform
+					?? (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as GameObject)?.transform).FirstOrDefault ();
+				button.transform.SetParent (under ?? owner.transform, false);
+				button.GetComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)Find (b.Item3), b.Item4));
+				FieldInfo f = owner.GetType ().GetField (b.Item2, Fields);
+				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)button : button.GetComponent (f.FieldType));
+			}
+			// A menu item template's click goes to its item, and so does each clone's.
+			foreach (var w in Wired.Where (w => typeof (MenuItemBase).IsAssignableFrom (w.Item3 [0]))) {
+				Component owner = Find (w.Item1);
+				var template = (GameObject)owner.GetType ().GetField (w.Item2, Fields).GetValue (owner);
+				template.AddComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)template.GetComponent (w.Item3 [0]), "Clicked"));
 			}
 			FillArrays ();
 			LoadRoomResources ();
@@ -174,6 +209,12 @@ namespace Play
 			cards.CardNoIcons = Enumerable.Range (1, 3).Select (i => Sprite (cards.transform, "CardNoIcon" + i)).ToArray ();
 
 			var sound = (SoundManager)Find (typeof (SoundManager));
+			foreach (string source in new[] { "MusicMain", "MusicPhone", "SoundAmbient" }) {
+				var go = new GameObject (source, typeof (AudioSource));
+				go.transform.SetParent (sound.transform, false);
+				Set (sound, source, go.GetComponent<AudioSource> ());
+			}
+			sound.MusicPhone.clip = new AudioClip { name = "On the phone_loop" };
 			foreach (FieldInfo f in typeof (SoundManager).GetFields (Fields).Where (f => f.FieldType == typeof (AudioClip[])))
 				f.SetValue (sound, Enumerable.Range (1, 4).Select (i => new AudioClip { name = f.Name + i }).ToArray ());
 		}

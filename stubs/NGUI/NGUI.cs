@@ -115,21 +115,48 @@ public class UIButton : UIButtonColor
 	/// <summary>A disabled button takes no press or click.</summary>
 	public override bool isEnabled { get { return enabled && mEnabled; } set { mEnabled = value; } }
 	public void SetState (int state, bool immediate) { }
+	public static UIButton current;
+
 	/// <summary>A click on an enabled button calls its handlers.</summary>
 	void OnClick ()
 	{
-		if (isEnabled)
+		if (!isEnabled)
+			return;
+		UIButton previous = current;
+		current = this;
+		try {
 			EventDelegate.Execute (onClick);
+		} finally {
+			current = previous;
+		}
 	}
 }
 
-/// <summary>A callback that a button calls when clicked.</summary>
+/// <summary>A callback that a button calls when clicked: a delegate, or a script's method by name
+/// (which a clone of the button points at the clone's script).</summary>
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback ();
-	readonly Callback callback;
+	[NonSerialized] readonly Callback callback;
+	public MonoBehaviour target;
+	public string methodName;
+
 	public EventDelegate (Callback call) { callback = call; }
-	public void Execute () { callback?.Invoke (); }
+	public EventDelegate (MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
+
+	/// <summary>Calls it; a method that takes a GameObject gets the button that was clicked.</summary>
+	public void Execute ()
+	{
+		if (callback != null) {
+			callback ();
+			return;
+		}
+		if (target == null)
+			return;
+		var m = target.GetType ().GetMethods ().First (x => x.Name == methodName && x.GetParameters ().Length <= 1);
+		m.Invoke (target, m.GetParameters ().Length == 0 ? null : new object[] { UIButton.current != null ? UIButton.current.gameObject : null });
+	}
 	public static void Execute (List<EventDelegate> list) { foreach (EventDelegate d in list.ToArray ()) d.Execute (); }
 	public static void Set (List<EventDelegate> list, Callback call) { list.Clear (); list.Add (new EventDelegate (call)); }
 	public static void Add (List<EventDelegate> list, Callback call) { list.Add (new EventDelegate (call)); }

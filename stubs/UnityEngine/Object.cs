@@ -123,6 +123,13 @@ namespace UnityEngine
 					copy.SetValue (Remap (copy.GetValue (i), map), i);
 				return copy;
 			}
+			if (value != null && value.GetType ().IsClass && value.GetType ().IsSerializable && PlayerLoop.IsEngineType (value.GetType ())) {
+				// A serializable helper of the engine's (a button's click target) is copied with its references.
+				object copy = typeof (object).GetMethod ("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke (value, null);
+				foreach (FieldInfo f in value.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					f.SetValue (copy, Remap (f.GetValue (value), map));
+				return copy;
+			}
 			if (value is IList list && value.GetType ().IsGenericType && value.GetType ().GetGenericTypeDefinition () == typeof (List<>)) {
 				IList copy = (IList)Activator.CreateInstance (value.GetType ());
 				foreach (object item in list)

@@ -154,7 +154,12 @@ namespace UnityEngine
 			if (!typeof (Object).IsAssignableFrom (type))
 				return type.GetConstructor (Type.EmptyTypes) != null ? Activator.CreateInstance (type) : null;
 			if (!IsEngineType (type)) {
-				// One of the game's own scripts: the scene object of that type, if the scene has one.
+				// One of the game's own scripts: the nearest one up the hierarchy, else the scene object of
+				// that type, if the scene has one.
+				for (Transform t = c.transform; t != null; t = t.parent)
+					foreach (Component up in t.gameObject.components)
+						if (type.IsInstanceOfType (up) && up != c)
+							return up;
 				return objects.Concat (assets.SelectMany (Tree)).SelectMany (g => g.components).FirstOrDefault (type.IsInstanceOfType);
 			}
 			if (type.IsAbstract)
