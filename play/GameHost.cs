@@ -180,6 +180,9 @@ namespace Play
 				return Enum.Parse (type, text);
 			if (typeof (Component).IsAssignableFrom (type))
 				return FindActive (text)?.GetComponent (type);
+			if (type == typeof (object) && FindActive (text) != null)
+				// An item argument: the game's script on the named object (a menu item and the like).
+				return FindActive (text).GetComponents<MonoBehaviour> ().FirstOrDefault (m => m.GetType ().Assembly != typeof (MonoBehaviour).Assembly);
 			return Convert.ChangeType (text, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 

@@ -51,9 +51,16 @@ namespace Tests
 			return () => { };
 		}
 
+		readonly StringWriter log = new StringWriter ();
+		readonly TextWriter console = Console.Out;
+
+		/// <summary>What the game printed in this session.</summary>
+		public string Log { get { return log.ToString (); } }
+
 		public Session (string folder = null)
 		{
 			ResetStatics ();
+			Console.SetOut (log);
 			Folder = folder ?? Path.Combine (Path.GetTempPath (), "game-test-" + Guid.NewGuid ().ToString ("N"));
 			Host = GameHost.Start (Folder);
 		}
@@ -104,6 +111,8 @@ namespace Tests
 		public void Dispose ()
 		{
 			Host.Dispose ();
+			Console.SetOut (console);
+			File.WriteAllText (Path.Combine (Path.GetTempPath (), "last-session.txt"), Log + "\n---\n" + Screen);
 		}
 	}
 }

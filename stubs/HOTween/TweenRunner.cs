@@ -1,5 +1,6 @@
-// Shared by the tween replacements (HOTween, LeanTween): a hidden scene object whose Update
-// advances every running tween on the engine's simulated clock.
+// Shared by the tween replacements (HOTween, LeanTween) and the service stand-ins: a hidden scene
+// object whose Update advances every running tween, and delivers answers that come later, on the
+// engine's simulated clock.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -34,6 +35,19 @@ namespace StubSupport
 				if (!more)
 					running.Remove (step);
 			}
+		}
+
+		/// <summary>Runs an action after that much game time, as a device's answer arrives later.</summary>
+		public static void Later (float seconds, Action action)
+		{
+			float left = seconds;
+			Add (dt => {
+				left -= dt;
+				if (left > 0f)
+					return true;
+				action ();
+				return false;
+			});
 		}
 
 		/// <summary>An easing curve by name: the share of the way done at time share t.</summary>

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using StubSupport;
 using UnityEngine;
 
 public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
@@ -87,20 +88,21 @@ public static class Unibiller
 
 	public static void initiatePurchase (PurchasableItem item, string developerPayload)
 	{
+		// The store answers a moment later, as the store's own sheet does.
 		if (approvedReceipt != null) {
 			string receipt = approvedReceipt;
 			approvedReceipt = null;
 			purchases [item.Id] = GetPurchaseCount (item) + 1;
-			onPurchaseCompleteEvent?.Invoke (new Unibill.PurchaseEvent { PurchasedItem = item, Receipt = receipt, TransactionId = "test-" + purchases [item.Id] });
+			TweenRunner.Later (1f, () => onPurchaseCompleteEvent?.Invoke (new Unibill.PurchaseEvent { PurchasedItem = item, Receipt = receipt, TransactionId = "test-" + purchases [item.Id] }));
 			return;
 		}
 		Debug.Log ("[Billing] purchase of " + item.Id + " declined: no payment here");
-		onPurchaseFailed?.Invoke (new Unibill.PurchaseFailedEvent { PurchasedItem = item, Reason = Unibill.PurchaseFailureReason.PAYMENT_DECLINED, Message = "payment declined" });
+		TweenRunner.Later (1f, () => onPurchaseFailed?.Invoke (new Unibill.PurchaseFailedEvent { PurchasedItem = item, Reason = Unibill.PurchaseFailureReason.PAYMENT_DECLINED, Message = "payment declined" }));
 	}
 
 	/// <summary>Nothing was bought, so a restore finds nothing.</summary>
 	public static void restoreTransactions ()
 	{
-		onTransactionsRestored?.Invoke (true);
+		TweenRunner.Later (1f, () => onTransactionsRestored?.Invoke (true));
 	}
 }
