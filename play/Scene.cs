@@ -81,6 +81,10 @@ namespace Play
 			Tuple.Create (typeof (PopupWindow), "Button1", typeof (PopupWindow), "Click_Button1"),
 			Tuple.Create (typeof (PopupWindow), "Button2", typeof (PopupWindow), "Click_Button2"),
 			Tuple.Create (typeof (PopupWindow), "Button3", typeof (PopupWindow), "Click_Button3"),
+			Tuple.Create (typeof (AppSettings), "_ToggleMusic", typeof (AppSettings), "Click_MusicToggle"),
+			Tuple.Create (typeof (AppSettings), "_ToggleSound", typeof (AppSettings), "Click_SoundToggle"),
+			Tuple.Create (typeof (AppSettings), "_ToggleNotifications", typeof (AppSettings), "Click_NotificationToggle"),
+			Tuple.Create (typeof (AppSettings), "_ToggleRewards", typeof (AppSettings), "Click_TaskEmails"),
 		};
 
 		/// <summary>Windows shown and hidden as a whole: owner and the field of its window; the owner's art
@@ -138,7 +142,9 @@ namespace Play
 			}
 			foreach (var b in Buttons) {
 				Component owner = Find (b.Item1);
-				var button = new GameObject (b.Item2, typeof (UISprite), typeof (UIButton));
+				FieldInfo f = owner.GetType ().GetField (b.Item2, Fields);
+				bool toggle = f.FieldType == typeof (UIToggle);
+				var button = new GameObject (b.Item2, typeof (UISprite), toggle ? typeof (UIToggle) : typeof (UIButton));
 				// A button sits where its handler shows it: in its app, on the phone's home screen, or in
 				// its owner's window.
 				Component handler = Find (b.Item3);
@@ -146,8 +152,11 @@ namespace Play
 					: Windows.Where (w => w.Item1 == b.Item1).Select (w => (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as Component)?.transform
 					?? (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as GameObject)?.transform).FirstOrDefault ();
 				button.transform.SetParent (under ?? owner.transform, false);
-				button.GetComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)Find (b.Item3), b.Item4));
-				FieldInfo f = owner.GetType ().GetField (b.Item2, Fields);
+				var call = new EventDelegate ((MonoBehaviour)Find (b.Item3), b.Item4);
+				if (toggle)
+					button.GetComponent<UIToggle> ().onChange.Add (call);
+				else
+					button.GetComponent<UIButton> ().onClick.Add (call);
 				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)button : button.GetComponent (f.FieldType));
 			}
 			// A menu item template's click goes to its item, and so does each clone's.
