@@ -51,11 +51,15 @@ namespace Play
 					} catch (Exception) {
 						return;
 					}
-					string path = ctx.Request.Url.AbsolutePath;
-					byte[] body = Encoding.UTF8.GetBytes (path == "/time" ? DateTime.UtcNow.ToString ("o") : path == "/settings" ? settings : "");
-					ctx.Response.StatusCode = path == "/time" || path == "/settings" ? 200 : 404;
-					ctx.Response.OutputStream.Write (body, 0, body.Length);
-					ctx.Response.Close ();
+					try {
+						string path = ctx.Request.Url.AbsolutePath;
+						byte[] body = Encoding.UTF8.GetBytes (path == "/time" ? DateTime.UtcNow.ToString ("o") : path == "/settings" ? settings : "");
+						ctx.Response.StatusCode = path == "/time" || path == "/settings" ? 200 : 404;
+						ctx.Response.OutputStream.Write (body, 0, body.Length);
+						ctx.Response.Close ();
+					} catch (Exception) {
+						// The game went away before its answer: nothing to do.
+					}
 				}
 			}) { IsBackground = true }.Start ();
 		}

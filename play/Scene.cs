@@ -42,9 +42,6 @@ namespace Play
 		/// <summary>Fields that hold an object carrying one of the game's scripts: owner, field, scripts.</summary>
 		static readonly Tuple<Type, string, Type[]>[] Wired = {
 			Tuple.Create (typeof (PanelMain), "_BoxParent", new[] { typeof (ShippingBox) }),
-			Tuple.Create (typeof (RandomEvent), "Card1BG", new[] { typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation) }),
-			Tuple.Create (typeof (RandomEvent), "Card2BG", new[] { typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation) }),
-			Tuple.Create (typeof (RandomEvent), "Card3BG", new[] { typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation) }),
 			Tuple.Create (typeof (AppAchievements), "_goItemTemplate", new[] { typeof (MenuItemAchieve) }),
 			Tuple.Create (typeof (AppCloudSave), "_RestoreMenuItem", new[] { typeof (MenuItemCloudSave) }),
 			Tuple.Create (typeof (AppExchange), "goMenuItem", new[] { typeof (MenuItemStoreExchange) }),
@@ -63,9 +60,6 @@ namespace Play
 		/// container starts shown.</summary>
 		static readonly Tuple<Type, string, bool>[] Contained = {
 			Tuple.Create (typeof (TaskSystem), "_sprHandPoint", false),
-			Tuple.Create (typeof (RandomEvent), "Card1Icon", true),
-			Tuple.Create (typeof (RandomEvent), "Card2Icon", true),
-			Tuple.Create (typeof (RandomEvent), "Card3Icon", true),
 		};
 
 		/// <summary>Buttons and what a click on them calls, as the scene sets them: owner, the field
@@ -165,6 +159,7 @@ namespace Play
 				var template = (GameObject)owner.GetType ().GetField (w.Item2, Fields).GetValue (owner);
 				template.AddComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)template.GetComponent (w.Item3 [0]), "Clicked"));
 			}
+			BuildCards ((RandomEvent)Find (typeof (RandomEvent)));
 			FillArrays ();
 			LoadRoomResources ();
 			PlayerLoop.LoadScene ();
@@ -187,6 +182,25 @@ namespace Play
 			go.transform.SetParent (owner.transform, false);
 			object value = f.FieldType == typeof (GameObject) ? go : (object)go.GetComponent (f.FieldType);
 			f.SetValue (owner, value);
+		}
+
+		/// <summary>The card event's three cards: each card holds its icon and, a level down, its button.</summary>
+		static void BuildCards (RandomEvent cards)
+		{
+			var cardsParent = new GameObject ("CardsParent");
+			cardsParent.transform.SetParent (cards.Panel.transform, false);
+			Set (cards, "CardsParent", cardsParent);
+			for (int i = 1; i <= 3; i++) {
+				var card = new GameObject ("Card" + i);
+				card.transform.SetParent (cardsParent.transform, false);
+				Set (cards, "Card" + i + "Icon", Sprite (card.transform, "Card" + i + "Icon"));
+				var face = new GameObject ("Face" + i);
+				face.transform.SetParent (card.transform, false);
+				var bg = new GameObject ("Card" + i + "BG", typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation));
+				bg.transform.SetParent (face.transform, false);
+				bg.GetComponent<UIButton> ().onClick.Add (new EventDelegate (cards, "Click_Card"));
+				Set (cards, "Card" + i + "BG", bg.GetComponent<UISprite> ());
+			}
 		}
 
 		static UISprite Sprite (Transform parent, string name)

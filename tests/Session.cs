@@ -60,6 +60,8 @@ namespace Tests
 		public Session (string folder = null)
 		{
 			ResetStatics ();
+			// The same draws each run, so that what the game picks at random repeats.
+			UnityEngine.Random.InitState (7);
 			Console.SetOut (log);
 			Folder = folder ?? Path.Combine (Path.GetTempPath (), "game-test-" + Guid.NewGuid ().ToString ("N"));
 			Host = GameHost.Start (Folder);
@@ -96,6 +98,14 @@ namespace Tests
 		public void OpenApp (string name)
 		{
 			Run ("tap SmartPhone OnClick_PhoneButton", "wait 1", "tap SmartPhone Click_OpenApp_" + name, "wait 1");
+		}
+
+		/// <summary>Plays on a second at a time until the condition holds; false if it never did.</summary>
+		public bool WaitFor (Func<bool> condition, int maxSeconds)
+		{
+			for (int i = 0; i < maxSeconds && !condition (); i++)
+				Run ("wait 1");
+			return condition ();
 		}
 
 		public string Run (params string[] commands)

@@ -72,7 +72,15 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds (20) };
+		static readonly HttpClient client = NewClient ();
+
+		static HttpClient NewClient ()
+		{
+			var c = new HttpClient { Timeout = TimeSpan.FromSeconds (20) };
+			// Each request has a connection of its own, as a phone's short requests do.
+			c.DefaultRequestHeaders.ConnectionClose = true;
+			return c;
+		}
 		readonly Task task;
 		byte[] data = new byte[0];
 		string failure;
@@ -104,7 +112,9 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return task.IsCompleted; } }
+		/// <summary>Done once the answer is in: the frame waits for it, so a request takes the same game
+		/// time however fast the machine answers.</summary>
+		public bool isDone { get { task.Wait (); return true; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { task.Wait (); return failure; } }
 		public byte[] bytes { get { task.Wait (); return data; } }

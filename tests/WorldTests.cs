@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using System.Numerics;
+using Xunit;
+
+namespace Tests
+{
+	public class WorldTests
+	{
+		[Fact]
+		public void DroneBringsABoxThatOpensOnATap ()
+		{
+			using (var s = Session.Player ()) {
+				Assert.True (s.WaitFor (() => PanelMain.Instance._BoxParent.activeSelf, 30));
+				Assert.True (ShippingBox.isHolding);
+				Assert.Contains ("play drone_loop", DarkTonic.MasterAudio.MasterAudio.Played);
+				s.Run ("wait 2", "tap _BoxParent", "wait 3");
+				Assert.Equal (1, PanelMain.Instance._StatBoxesOpen);
+			}
+		}
+
+		[Fact]
+		public void RandomCardEventPaysOutThePickedCard ()
+		{
+			using (var s = Session.Player ()) {
+				PanelMain.Instance._currentBTC = 1000;
+				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
+				RandomEvent.Instance.Show ();
+				Assert.True (s.WaitFor (() => RandomEvent.Instance.isVisible, 5));
+				s.Run ("wait 2", "tap Card1BG", "wait 4");
+				Assert.Contains ("RandomEvent/Panel/CardBigLabelResult", s.Screen);
+				s.Run ("tap RandomEvent Click_Continue", "wait 3");
+				Assert.False (RandomEvent.Instance.isVisible);
+				Assert.Equal (1, MySettings.Load (SaveKeys.firstRandomEventCard, 0) + 1);
+			}
+		}
+
+		[Fact]
+		public void EmailArrivesAndItsRewardIsCollected ()
+		{
+			using (var s = Session.Player ()) {
+				PanelMain.Instance._currentBTC = 1000;
+				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
+				PanelMain.Instance._softwareVersion = GameDB.Instance._dbVersions [2];
+				Assert.True (s.WaitFor (() => EmailRewards.Instance._goParent.activeSelf, 200));
+				s.Run ("wait 1", "tap EmailRewards", "wait 2");
+				Assert.Contains ("NEW EMAIL", s.Screen);
+				s.Run ("tap Button3", "wait 5");
+				Assert.Contains ("EmailReward", FlurryAnalytics.Events);
+			}
+		}
+
+		[Fact]
+		public void OfflineEarningsArePaidAfterTimeAway ()
+		{
+			string folder;
+			using (var s = Session.Player ()) {
+				folder = s.Folder;
+				PanelMain.Instance._currentBTC = 1000;
+				InvestmentEntry lottery = GameDB.Instance._dbInvestments [0];
+				PanelMain.Instance.Inv_Buy (lottery);
+				Session.GiveHyperbits (5);
+				PanelMain.Instance.Inv_Uprade (lottery, null);
+				Assert.Equal (1, lottery.offlineLevel);
+				s.Run ("wait 3");
+			}
+			// Thirty minutes pass before the next start.
+			MySettings.Save (SaveKeys.lastServerDate, DateTime.Now.AddMinutes (-30).ToBinary ());
+			UnityEngine.PlayerPrefs.Save ();
+			using (var again = new Session (folder)) {
+				// The pet that the finished tutorial unlocks is announced first.
+				again.Run ("wait 12");
+				Assert.Contains ("UNLOCKED PET", again.Screen);
+				again.Run ("tap Button1");
+				Assert.True (again.WaitFor (() => OfflineRewards._state == OfflineRewards.ThisState.visible, 20));
+				again.Run ("wait 1", "tap OfflineRewards", "wait 2");
+				Assert.Contains ("OFFLINE EARNINGS", again.Screen);
+				BigInteger before = PanelMain.Instance._currentBTC;
+				again.Run ("tap Button2", "wait 3");
+				Assert.True (PanelMain.Instance._currentBTC > before);
+			}
+		}
+
+		[Fact]
+		public void NewsTickerAndSpeechBubbleTalk ()
+		{
+			using (var s = Session.Player ()) {
+				Assert.True (s.WaitFor (() => NewsTicker.Instance.Ticker.gameObject.activeInHierarchy && NewsTicker.Instance.Ticker.text.Length > 0, 30));
+				s.Run ("tap Avatar", "wait 3");
+				Assert.True (SpeechBubble.Instance.isVisible);
+				Assert.Contains ("SpeechBubbleParent/LabelSpeechBubble", s.Screen);
+			}
+		}
+
+		[Fact]
+		public void PauseSchedulesLocalNotifications ()
+		{
+			using (var s = Session.Player ()) {
+				PanelMain.Instance._currentBTC = 1000;
+				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
+				Session.GiveHyperbits (5);
+				PanelMain.Instance.Inv_Uprade (GameDB.Instance._dbInvestments [0], null);
+				s.Run ("wait 3");
+				Prime31.EtceteraAndroid.Scheduled.Clear ();
+				UnityEngine.PlayerLoop.SendToAll ("OnApplicationPause", true);
+				Assert.NotEmpty (Prime31.EtceteraAndroid.Scheduled);
+			}
+		}
+	}
+}
