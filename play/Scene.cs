@@ -111,6 +111,11 @@ namespace Play
 			for (int i = 0; i < Apps.Length; i++)
 				new GameObject (string.Format ("App{0:D2}_{1}", i + 1, (BBAppSelection)(i + 1)), Apps [i]).transform.SetParent (appsParent.transform, false);
 
+			// The room's items are shown in the room, whatever app is open.
+			var room = new GameObject ("Room");
+			room.transform.SetParent (root.transform, false);
+			Set (Find (typeof (AppUpgrades)), "RoomItemsParent", room);
+
 			var travel = new GameObject ("TimeTravelSequence", typeof (TimeTravelSequence));
 			travel.transform.SetParent (root.transform, false);
 			travel.SetActive (false);

@@ -1354,7 +1354,7 @@ public class RandomEvent : MonoBehaviour
         // opening.
         rePersist = (RandomEventType)MySettings.Load(SaveKeys.randomEventPicked, (int)RandomEventType.none);
 
-        ShowReal();
+        RandomCardsIcon.Instance.SpawnIcon();
     }
 
     public void ShowReal()

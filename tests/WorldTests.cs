@@ -25,7 +25,11 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				PanelMain.Instance._currentBTC = 1000;
 				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
+				// A card event is offered as an icon; a tap on it deals the cards.
 				RandomEvent.Instance.Show ();
+				s.Run ("wait 2");
+				Assert.True (RandomCardsIcon.Instance._goParent.activeSelf);
+				s.Run ("tap RandomCardsIcon");
 				Assert.True (s.WaitFor (() => RandomEvent.Instance.isVisible, 5));
 				s.Run ("wait 2", "tap Card1BG", "wait 4");
 				Assert.Contains ("RandomEvent/Panel/CardBigLabelResult", s.Screen);
