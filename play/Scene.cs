@@ -56,8 +56,8 @@ namespace Play
 			Tuple.Create (typeof (AppSupercharge), "goMenuItem", new[] { typeof (MenuItemStoreSupercharge) }),
 		};
 
-		/// <summary>Sprites the scene keeps in a container of their own: owner, field, and whether the
-		/// container starts shown.</summary>
+		/// <summary>Sprites the scene keeps in a container of their own, outside the owner's window:
+		/// owner, field, and whether the container starts shown.</summary>
 		static readonly Tuple<Type, string, bool>[] Contained = {
 			Tuple.Create (typeof (TaskSystem), "_sprHandPoint", false),
 		};
@@ -133,9 +133,8 @@ namespace Play
 			}
 			foreach (var c in Contained) {
 				Component owner = Find (c.Item1);
-				var window = Windows.Where (w => w.Item1 == c.Item1).Select (w => owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as UnityEngine.Object).FirstOrDefault ();
 				var container = new GameObject (c.Item2 + "Parent");
-				container.transform.SetParent (window is GameObject g ? g.transform : window is Component wc ? wc.transform : owner.transform, false);
+				container.transform.SetParent (owner.transform, false);
 				container.SetActive (c.Item3);
 				Set (owner, c.Item2, Sprite (container.transform, c.Item2));
 			}

@@ -28,5 +28,26 @@ namespace Tests
 				Assert.DoesNotContain ("WELCOME NEW PLAYER", again.Screen);
 			}
 		}
+
+		[Fact]
+		public void TutorialTaskIsCompletedAndRewardedThenPointsAtThePhone ()
+		{
+			using (var s = Session.NewPlayer ()) {
+				s.Run ("tap TaskSystem Click_Window", "wait 1", "tap TaskSystem Click_Window", "wait 1");
+				for (int i = 0; i < 50; i++)
+					s.Run ("tap CoinSpawnCollider");
+				s.Run ("wait 3");
+				Assert.Contains ("COMPLETED!!", s.Screen);
+				long hb = PanelMain.Instance._currentHyperbit;
+				s.Run ("tap TaskSystem Click_Window", "wait 1", "tap TaskSystem Click_Window", "wait 3");
+				Assert.Equal (hb + 1, PanelMain.Instance._currentHyperbit);
+				Assert.Contains ("1 Lottery Tickets Left", s.Screen);
+				if (TaskSystem.Instance._goParent.activeSelf)
+					s.Run ("tap TaskSystem Click_Window", "wait 2");
+				Assert.True (s.WaitFor (() => TaskSystem.Instance._sprHandPoint.gameObject.activeInHierarchy, 5));
+				s.Run ("tap goPhoneButton", "wait 2");
+				Assert.True (SmartPhone.Instance.isPhoneOpen);
+			}
+		}
 	}
 }

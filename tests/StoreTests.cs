@@ -45,6 +45,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FreeStuffRewardsAVisitToItsLink ()
+		{
+			using (var s = Session.Player ()) {
+				Session.GiveHyperbits (0);
+				s.OpenApp ("StoreFreeStuff");
+				s.Run ("tap \"FreeStuff_Item 005\" Clicked", "wait 1", "tap Button3", "wait 6");
+				Assert.Contains ("http://x.co/BBLearnBit", UnityEngine.Application.OpenedURLs);
+				Assert.Contains ("CONGRATULATIONS", s.Screen);
+				s.Run ("tap Button2", "wait 3");
+				Assert.Equal (1, PanelMain.Instance._currentHyperbit);
+				Assert.Equal (1, MySettings.Load (SaveKeys.freeStuffLearnBitcoin, 0));
+			}
+		}
+
+		[Fact]
 		public void ExchangeTurnsHyperbitsIntoCoins ()
 		{
 			using (var s = Session.Player ()) {

@@ -51,6 +51,8 @@ namespace Tests
 				Assert.Contains ("NEW EMAIL", s.Screen);
 				s.Run ("tap Button3", "wait 5");
 				Assert.Contains ("EmailReward", FlurryAnalytics.Events);
+				// This email asks for a banner ad, which the ad network shows.
+				Assert.True (MoPub.BannerShown);
 			}
 		}
 
