@@ -44,6 +44,14 @@ public class MenuItemStoreSupercharge : MenuItemBase
         return false;
     }
 
+    /// <summary>
+    /// The Auto-Miner version of an AutoClicker item, 1 to 5.
+    /// </summary>
+    int AutoClickerLevel()
+    {
+        return type - StoreSuperchargeItem.AutoClicker1 + 1;
+    }
+
     public void SetItem(StoreSuperchargeItem _type)
     {
         type = _type;
@@ -82,33 +90,16 @@ public class MenuItemStoreSupercharge : MenuItemBase
                 Icon.spriteName = "IconSC_InvestBuff";
                 break;
             case StoreSuperchargeItem.AutoClicker1:
-                Name.text = "Auto-Miner 1.0";
-                LabelDesc.text = string.Format("Hold finger to auto-tap ({0}/sec)", GameVars.IAP_AutoTapSpeed1);
-                sku = IAPsku.Sku_AutoMiner1;
-                Icon.spriteName = "IconSC_AutoMiner";
-                break;
             case StoreSuperchargeItem.AutoClicker2:
-                Name.text = "Auto-Miner 2.0";
-                LabelDesc.text = string.Format("Hold finger to auto-tap ({0}/sec)", GameVars.IAP_AutoTapSpeed2);
-                sku = IAPsku.Sku_AutoMiner2;
-                Icon.spriteName = "IconSC_AutoMiner";
-                break;
             case StoreSuperchargeItem.AutoClicker3:
-                Name.text = "Auto-Miner 3.0";
-                LabelDesc.text = string.Format("Hold finger to auto-tap ({0}/sec)", GameVars.IAP_AutoTapSpeed3);
-                sku = IAPsku.Sku_AutoMiner3;
-                Icon.spriteName = "IconSC_AutoMiner";
-                break;
             case StoreSuperchargeItem.AutoClicker4:
-                Name.text = "Auto-Miner 4.0";
-                LabelDesc.text = string.Format("Hold finger to auto-tap ({0}/sec)", GameVars.IAP_AutoTapSpeed4);
-                sku = IAPsku.Sku_AutoMiner4;
-                Icon.spriteName = "IconSC_AutoMiner";
-                break;
             case StoreSuperchargeItem.AutoClicker5:
-                Name.text = "Auto-Miner 5.0";
-                LabelDesc.text = string.Format("Hold finger to auto-tap ({0}/sec)", GameVars.IAP_AutoTapSpeed5);
-                sku = IAPsku.Sku_AutoMiner5;
+                int level = AutoClickerLevel();
+                float[] speeds = { GameVars.IAP_AutoTapSpeed1, GameVars.IAP_AutoTapSpeed2, GameVars.IAP_AutoTapSpeed3, GameVars.IAP_AutoTapSpeed4, GameVars.IAP_AutoTapSpeed5 };
+                IAPsku[] skus = { IAPsku.Sku_AutoMiner1, IAPsku.Sku_AutoMiner2, IAPsku.Sku_AutoMiner3, IAPsku.Sku_AutoMiner4, IAPsku.Sku_AutoMiner5 };
+                Name.text = string.Format("Auto-Miner {0}.0", level);
+                LabelDesc.text = string.Format("Hold finger to auto-tap ({0}/sec)", speeds[level - 1]);
+                sku = skus[level - 1];
                 Icon.spriteName = "IconSC_AutoMiner";
                 break;
             case StoreSuperchargeItem.CoinDoubler:
@@ -146,11 +137,13 @@ public class MenuItemStoreSupercharge : MenuItemBase
         isOwned = false;
         switch (type)
         {
-            case StoreSuperchargeItem.AutoClicker1: isOwned = pMain._IAPAutoMinerLevel >= 1; break;
-            case StoreSuperchargeItem.AutoClicker2: isOwned = pMain._IAPAutoMinerLevel >= 2; break;
-            case StoreSuperchargeItem.AutoClicker3: isOwned = pMain._IAPAutoMinerLevel >= 3; break;
-            case StoreSuperchargeItem.AutoClicker4: isOwned = pMain._IAPAutoMinerLevel >= 4; break;
-            case StoreSuperchargeItem.AutoClicker5: isOwned = pMain._IAPAutoMinerLevel >= 5; break;
+            case StoreSuperchargeItem.AutoClicker1:
+            case StoreSuperchargeItem.AutoClicker2:
+            case StoreSuperchargeItem.AutoClicker3:
+            case StoreSuperchargeItem.AutoClicker4:
+            case StoreSuperchargeItem.AutoClicker5:
+                isOwned = pMain._IAPAutoMinerLevel >= AutoClickerLevel();
+                break;
             case StoreSuperchargeItem.CoinDoubler: isOwned = pMain._IAPCoinDoubler; break;
             case StoreSuperchargeItem.HbDoubler: isOwned = pMain._IAPHbDoubler; break;
             case StoreSuperchargeItem.OfflinePerm:
