@@ -258,14 +258,14 @@ public class UIToggle : UIWidgetContainer
 	public int group;
 	public bool startsActive;
 	bool mValue;
-	bool started;
+	bool hasValue;
 	public List<EventDelegate> onChange = new List<EventDelegate> ();
 
 	/// <summary>Setting the value calls the toggle's change handlers, as a tap on it does.</summary>
 	public bool value {
-		get { return started ? mValue : startsActive; }
+		get { return hasValue ? mValue : startsActive; }
 		set {
-			started = true;
+			hasValue = true;
 			if (mValue == value)
 				return;
 			mValue = value;

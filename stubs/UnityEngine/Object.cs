@@ -123,7 +123,7 @@ namespace UnityEngine
 					copy.SetValue (Remap (copy.GetValue (i), map), i);
 				return copy;
 			}
-			if (value != null && value.GetType ().IsClass && value.GetType ().IsSerializable && PlayerLoop.IsEngineType (value.GetType ())) {
+			if (value != null && value.GetType ().IsClass && PlayerLoop.IsSerializable (value.GetType ()) && PlayerLoop.IsEngineType (value.GetType ())) {
 				// A serializable helper of the engine's (a button's click target) is copied with its references.
 				object copy = typeof (object).GetMethod ("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke (value, null);
 				foreach (FieldInfo f in value.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

@@ -110,7 +110,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized (FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized)
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0)
 				return false;
 			if (!f.IsPublic && f.GetCustomAttribute<SerializeField> () == null)
 				return false;
@@ -126,8 +126,13 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof (string) || typeof (Object).IsAssignableFrom (t))
 				return true;
 			if (t.IsValueType)
-				return t.Namespace == "UnityEngine" || t.IsSerializable;
-			return t.IsSerializable && !t.IsAbstract && !t.IsGenericType && !typeof (Delegate).IsAssignableFrom (t) && t.Assembly != typeof (object).Assembly;
+				return t.Namespace == "UnityEngine" || IsSerializable (t);
+			return IsSerializable (t) && !t.IsAbstract && !t.IsGenericType && !typeof (Delegate).IsAssignableFrom (t) && t.Assembly != typeof (object).Assembly;
+		}
+
+		internal static bool IsSerializable (Type t)
+		{
+			return (t.Attributes & TypeAttributes.Serializable) != 0;
 		}
 
 		static void FillFields (Component c)
