@@ -54,5 +54,25 @@ namespace Tests
 				Assert.True (tier2.isUnlocked);
 			}
 		}
+
+		[Fact]
+		public void StartingRoomIsBuiltWithItsAnimationsRunning ()
+		{
+			using (var s = Session.Player ()) {
+				var sky = UnityEngine.Object.FindObjectOfType<brivadex.CustomBGScroller> ();
+				var lamp = UnityEngine.Object.FindObjectOfType<brivadex.CustomFrameAnimation> ();
+				var screen = UnityEngine.Object.FindObjectOfType<brivadex.CustomSpriteAnimation> ();
+				Assert.Equal ("Start1_Room_Sky", sky.name);
+				float x = sky.transform.localPosition.x;
+				var frames = new System.Collections.Generic.HashSet<string> ();
+				for (int i = 0; i < 30; i++) {
+					s.Run ("wait 0.1");
+					frames.Add (lamp.GetComponent<UISprite> ().spriteName);
+				}
+				Assert.NotEqual (x, sky.transform.localPosition.x);
+				Assert.Equal (new[] { "Start1_Lamp_Off", "Start1_Lamp_On" }, frames.OrderBy (f => f));
+				Assert.StartsWith ("Start1_Computer_Screen", screen.GetComponent<UISprite> ().spriteName);
+			}
+		}
 	}
 }
