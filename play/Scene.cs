@@ -68,10 +68,10 @@ namespace Play
 			Tuple.Create (typeof (SmartPhone), "goPhoneButton", typeof (SmartPhone), "OnClick_PhoneButton"),
 			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsApp", typeof (SmartPhone), "Click_OpenApp_Investments"),
 			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesApp", typeof (SmartPhone), "Click_OpenApp_Upgrades"),
-			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsBuy", typeof (AppInvestments), "Click_FullView_Buy"),
-			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsUpgrade", typeof (AppInvestments), "Click_FullView_Upgrade"),
+			Tuple.Create (typeof (AppInvestments), "goFVButtonBuy", typeof (AppInvestments), "Click_FullView_Buy"),
+			Tuple.Create (typeof (AppInvestments), "goFVButtonUpgrade", typeof (AppInvestments), "Click_FullView_Upgrade"),
 			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesBitminer", typeof (AppUpgrades), "FullView_Show"),
-			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesUpgrade", typeof (AppUpgrades), "Click_Bitminer_Upgrade"),
+			Tuple.Create (typeof (AppUpgrades), "goFVButtonUpgrade", typeof (AppUpgrades), "Click_Bitminer_Upgrade"),
 			Tuple.Create (typeof (PopupWindow), "Button1", typeof (PopupWindow), "Click_Button1"),
 			Tuple.Create (typeof (PopupWindow), "Button2", typeof (PopupWindow), "Click_Button2"),
 			Tuple.Create (typeof (PopupWindow), "Button3", typeof (PopupWindow), "Click_Button3"),
@@ -79,6 +79,15 @@ namespace Play
 			Tuple.Create (typeof (AppSettings), "_ToggleSound", typeof (AppSettings), "Click_SoundToggle"),
 			Tuple.Create (typeof (AppSettings), "_ToggleNotifications", typeof (AppSettings), "Click_NotificationToggle"),
 			Tuple.Create (typeof (AppSettings), "_ToggleRewards", typeof (AppSettings), "Click_TaskEmails"),
+		};
+
+		/// <summary>Fields that hold a button another field already holds: owner and field, then the
+		/// owner and field of the button.</summary>
+		static readonly Tuple<Type, string, Type, string>[] SameButton = {
+			Tuple.Create (typeof (AppInvestments), "buttonBuy", typeof (AppInvestments), "goFVButtonBuy"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsBuy", typeof (AppInvestments), "goFVButtonBuy"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsUpgrade", typeof (AppInvestments), "goFVButtonUpgrade"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesUpgrade", typeof (AppUpgrades), "goFVButtonUpgrade"),
 		};
 
 		/// <summary>Windows shown and hidden as a whole: owner and the field of its window; the owner's art
@@ -155,6 +164,13 @@ namespace Play
 					button.GetComponent<UIToggle> ().onChange.Add (call);
 				else
 					button.GetComponent<UIButton> ().onClick.Add (call);
+				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)button : button.GetComponent (f.FieldType));
+			}
+			foreach (var same in SameButton) {
+				Component from = Find (same.Item3);
+				var button = (GameObject)from.GetType ().GetField (same.Item4, Fields).GetValue (from);
+				Component owner = Find (same.Item1);
+				FieldInfo f = owner.GetType ().GetField (same.Item2, Fields);
 				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)button : button.GetComponent (f.FieldType));
 			}
 			// A menu item template's click goes to its item, and so does each clone's.

@@ -23,18 +23,13 @@ namespace Quamefen
 		/// numbers are written in full with thousands separators.</summary>
 		public static string SizeSuffix (decimal value, string format = "{0:0.##}")
 		{
-			return SizeSuffixBig (new BigInteger (Math.Truncate (value)), format, value);
+			return Math.Abs (value) < 1000 ? string.Format (format, value) : SizeSuffixBig (new BigInteger (Math.Truncate (value)), format);
 		}
 
 		public static string SizeSuffixBig (this BigInteger value, string format = "{0:0.##}")
 		{
-			return SizeSuffixBig (value, format, (decimal)value);
-		}
-
-		static string SizeSuffixBig (BigInteger value, string format, decimal small)
-		{
 			if (BigInteger.Abs (value) < 1000000)
-				return BigInteger.Abs (value) < 1000 ? string.Format (format, small) : string.Format ("{0:#,0}", value);
+				return BigInteger.Abs (value) < 1000 ? string.Format (format, (decimal)value) : string.Format ("{0:#,0}", value);
 			return Suffixed (value, format, Names, " ");
 		}
 

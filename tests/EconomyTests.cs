@@ -13,14 +13,14 @@ namespace Tests
 				PanelMain.Instance._currentBTC = 1000;
 				Session.GiveHyperbits (10);
 				s.OpenApp ("Investments");
-				s.Run ("tap \"Inv_Item 000\"", "wait 1", "tap _tutorialInvestmentsBuy", "wait 2");
+				s.Run ("tap \"Inv_Item 000\"", "wait 1", "tap goFVButtonBuy", "wait 2");
 				InvestmentEntry lottery = GameDB.Instance._dbInvestments [0];
 				Assert.Equal (1, lottery.qty);
 				Assert.True (lottery.price > lottery.basePrice);
 				BigInteger before = PanelMain.Instance._currentBTC;
 				s.Run ("wait 10");
 				Assert.InRange (PanelMain.Instance._currentBTC - before, 36, 44);
-				s.Run ("tap _tutorialInvestmentsUpgrade", "wait 2");
+				s.Run ("tap App02_Investments/goFVButtonUpgrade", "wait 2");
 				Assert.Equal (1, lottery.offlineLevel);
 				Assert.Equal (9, PanelMain.Instance._currentHyperbit);
 			}
@@ -32,7 +32,7 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				PanelMain.Instance._currentBTC = 10;
 				s.OpenApp ("Investments");
-				s.Run ("tap \"Inv_Item 000\"", "wait 1", "tap _tutorialInvestmentsBuy", "wait 1");
+				s.Run ("tap \"Inv_Item 000\"", "wait 1", "tap goFVButtonBuy", "wait 1");
 				Assert.Equal (0, GameDB.Instance._dbInvestments [0].qty);
 				Assert.Equal (new BigInteger (10), PanelMain.Instance._currentBTC);
 			}
@@ -45,10 +45,10 @@ namespace Tests
 				PanelMain.Instance._currentBTC = 100000;
 				s.OpenApp ("Upgrades");
 				float before = PanelMain.Instance._softwareVersion.Version;
-				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap _tutorialUpgradesUpgrade", "wait 2");
+				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap App01_Upgrades/goFVButtonUpgrade", "wait 2");
 				Assert.True (PanelMain.Instance._softwareVersion.Version > before);
 				for (int i = 0; i < 2; i++)
-					s.Run ("tap _tutorialUpgradesUpgrade", "wait 1", "tap Button1", "wait 1");
+					s.Run ("tap App01_Upgrades/goFVButtonUpgrade", "wait 1", "tap Button1", "wait 1");
 				Assert.Equal (2f, PanelMain.Instance._softwareVersion.Version);
 				UpgradeEntry tier2 = GameDB.Instance._dbUpgrade.First (u => u.level == 2 && u.row._era == 1);
 				Assert.True (tier2.isUnlocked);
