@@ -50,8 +50,9 @@ namespace InitScripts
 		public static float InvestmentMultiplierHigh = 1.25f;
 		public static float InvestmentMultiplierLow = 1.07f;
 		public static float InvestmentMultiplierStep = 0.01f;
-		public static int OfflineLevelMax = 25;
-		public static int OfflineLevelMaxAfter25 = 50;
+		// Offline levels go to 10, and to 20 once BitMiner v.25.0 is reached.
+		public static int OfflineLevelMax = 10;
+		public static int OfflineLevelMaxAfter25 = 20;
 		public static int CurrentOfflineLevelMax = OfflineLevelMax;
 		public static int OfflineCostAddAfter25 = 1;
 		public static int OfflineMinimumSecondsShow = 60;
