@@ -100,8 +100,6 @@ namespace UnityEngine
 			Debug.Log ("[OpenURL] " + url);
 		}
 		public static void Quit () { QuitRequested = true; }
-		public static void LoadLevel (int level) { }
-		public static void CaptureScreenshot (string file) { }
 	}
 
 	public static class Screen
@@ -110,11 +108,7 @@ namespace UnityEngine
 		public static int height = 1334;
 		public static float dpi = 326f;
 		public static bool fullScreen = true;
-		public static int sleepTimeout;
-		public static ScreenOrientation orientation = ScreenOrientation.Portrait;
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
@@ -173,9 +167,6 @@ namespace UnityEngine
 		public static Camera main { get { return Object.FindObjectOfType<Camera> (); } }
 		public float orthographicSize = 1f;
 		public Ray ScreenPointToRay (Vector3 p) { return new Ray (p, Vector3.forward); }
-		public Vector3 WorldToScreenPoint (Vector3 p) { return p; }
-		public Vector3 ScreenToWorldPoint (Vector3 p) { return p; }
-		public Vector3 WorldToViewportPoint (Vector3 p) { return p; }
 	}
 
 	public class Texture : Object
@@ -200,8 +191,6 @@ namespace UnityEngine
 		public void Play () { isPlaying = true; }
 		public void Stop () { isPlaying = false; time = 0f; }
 		public void Pause () { isPlaying = false; }
-		public void UnPause () { isPlaying = true; }
-		public void PlayOneShot (AudioClip c) { }
 	}
 
 	public class ParticleSystem : Component
@@ -219,12 +208,6 @@ namespace UnityEngine
 		public void Stop () { isPlaying = false; }
 		public void Clear () { }
 		public void Emit (int count) { Emitted += count; }
-	}
-
-	public class Renderer : Component
-	{
-		public bool enabled = true;
-		public int sortingOrder;
 	}
 
 	public class Collider : Component

@@ -60,12 +60,6 @@ namespace UnityEngine
 		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01 (t); return a + (b - a) * t; }
 		public static Vector3 LerpUnclamped (Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-		public static Vector3 MoveTowards (Vector3 current, Vector3 target, float maxDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
-		}
 		public override bool Equals (object o) { return o is Vector3 v && this == v; }
 		public override int GetHashCode () { return x.GetHashCode () ^ y.GetHashCode () << 2 ^ z.GetHashCode () >> 2; }
 		public override string ToString () { return string.Format ("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
@@ -188,9 +182,6 @@ namespace UnityEngine
 		public static float Cos (float f) { return (float)Math.Cos (f); }
 		public static float Sign (float f) { return f >= 0f ? 1f : -1f; }
 		public static float Lerp (float a, float b, float t) { return a + (b - a) * Clamp01 (t); }
-		public static float MoveTowards (float current, float target, float maxDelta) { return Math.Abs (target - current) <= maxDelta ? target : current + Math.Sign (target - current) * maxDelta; }
-		public static bool Approximately (float a, float b) { return Math.Abs (b - a) < Math.Max (1e-6f * Math.Max (Math.Abs (a), Math.Abs (b)), 1.1e-44f); }
-		public static float PingPong (float t, float length) { t = t % (2 * length); return length - Math.Abs (t - length); }
 		public static float Repeat (float t, float length) { return t - (float)Math.Floor (t / length) * length; }
 	}
 
@@ -204,6 +195,5 @@ namespace UnityEngine
 		public static float value { get { return (float)rng.NextDouble (); } }
 		public static float Range (float min, float max) { return min + (float)rng.NextDouble () * (max - min); }
 		public static int Range (int min, int max) { return max <= min ? min : rng.Next (min, max); }
-		public static Vector2 insideUnitCircle { get { double a = rng.NextDouble () * 2 * Math.PI, r = Math.Sqrt (rng.NextDouble ()); return new Vector2 ((float)(Math.Cos (a) * r), (float)(Math.Sin (a) * r)); } }
 	}
 }

@@ -55,6 +55,7 @@ namespace UnityEngine
 		internal object waitFor;
 		internal float resumeAt;
 		internal bool endOfFrame;
+		internal int stepFrame;
 	}
 
 	public sealed class WaitForSeconds : YieldInstruction
@@ -63,35 +64,5 @@ namespace UnityEngine
 		public WaitForSeconds (float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime (float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext () { return keepWaiting; }
-		public void Reset () { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil (Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate (); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile (Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate (); } }
-	}
 }

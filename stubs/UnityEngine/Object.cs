@@ -17,7 +17,6 @@ namespace UnityEngine
 		readonly int instanceId = nextId++;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public HideFlags hideFlags;
 		public int GetInstanceID () { return instanceId; }
 
 		static bool IsNull (Object o) { return ReferenceEquals (o, null) || o.destroyed; }
@@ -148,9 +147,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public sealed class GameObject : Object
 	{
@@ -187,8 +184,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive (value); } }
-		public bool isStatic;
 
 		public void SetActive (bool value)
 		{
@@ -200,7 +195,6 @@ namespace UnityEngine
 			if (was != now)
 				PlayerLoop.ActivationChanged (this, now);
 		}
-		[Obsolete] public void SetActiveRecursively (bool value) { SetActive (value); }
 		public bool CompareTag (string t) { return tag == t; }
 
 		internal Component AddComponentRaw (Type type)
@@ -261,15 +255,6 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children.ToArray ())
 				Collect (child.gameObject, type, includeInactive, found);
 		}
-		public T GetComponentInParent<T> ()
-		{
-			for (Transform t = transform; t != null; t = t.parent) {
-				T c = t.gameObject.components.OfType<T> ().FirstOrDefault ();
-				if (c != null)
-					return c;
-			}
-			return default (T);
-		}
 
 		public void SendMessage (string methodName) { SendMessage (methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage (string methodName, object value) { SendMessage (methodName, value, SendMessageOptions.RequireReceiver); }
@@ -279,14 +264,9 @@ namespace UnityEngine
 			bool received = false;
 			foreach (Component c in components.ToArray ())
 				if (c is MonoBehaviour mb)
-					received |= PlayerLoop.SendTo (mb, methodName, value, true);
+					received |= PlayerLoop.SendTo (mb, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError ("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage (string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour> ())
-				PlayerLoop.SendTo (mb, methodName, value, true);
 		}
 
 		public static GameObject Find (string name)
@@ -300,10 +280,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag (string tag) { return PlayerLoop.SceneObjects (false).FirstOrDefault (g => g.tag == tag); }
-		public static GameObject FindGameObjectWithTag (string tag) { return FindWithTag (tag); }
-		public static GameObject[] FindGameObjectsWithTag (string tag) { return PlayerLoop.SceneObjects (false).Where (g => g.tag == tag).ToArray (); }
-		public static GameObject CreatePrimitive (PrimitiveType type) { return new GameObject (type.ToString ()); }
 	}
 
 	public class Component : Object
@@ -322,12 +298,10 @@ namespace UnityEngine
 		public T GetComponentInChildren<T> (bool includeInactive) { return owner.GetComponentInChildren<T> (includeInactive); }
 		public T[] GetComponentsInChildren<T> () { return owner.GetComponentsInChildren<T> (); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) { return owner.GetComponentsInChildren<T> (includeInactive); }
-		public T GetComponentInParent<T> () { return owner.GetComponentInParent<T> (); }
 		public bool CompareTag (string t) { return owner.CompareTag (t); }
 		public void SendMessage (string methodName) { owner.SendMessage (methodName); }
 		public void SendMessage (string methodName, object value) { owner.SendMessage (methodName, value); }
 		public void SendMessage (string methodName, object value, SendMessageOptions options) { owner.SendMessage (methodName, value, options); }
-		public void BroadcastMessage (string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage (methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -342,21 +316,7 @@ namespace UnityEngine
 				PlayerLoop.EnabledChanged (this, value);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && owner != null && owner.activeInHierarchy; } }
 	}
 
 	[AttributeUsage (AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute (string header) { } }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute (string tooltip) { } }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute () { } public SpaceAttribute (float h) { } }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute (float min, float max) { } }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute () { } public TextAreaAttribute (int a, int b) { } }
-	[AttributeUsage (AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute () { } public MultilineAttribute (int l) { } }
-	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent (Type t) { } }
-	[AttributeUsage (AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage (AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage (AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu (string m) { } }
-	[AttributeUsage (AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu (string m) { } }
-	[AttributeUsage (AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

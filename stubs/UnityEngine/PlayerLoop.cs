@@ -20,7 +20,6 @@ namespace UnityEngine
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry> ();
 		static readonly List<KeyValuePair<float, Object>> destroys = new List<KeyValuePair<float, Object>> ();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo> ();
-		static readonly Dictionary<int, int> stepFrame = new Dictionary<int, int> ();
 		static readonly Dictionary<Component, Transform> placeUnder = new Dictionary<Component, Transform> ();
 
 		/// <summary>True once the scene is set up and its objects are awake.</summary>
@@ -258,8 +257,6 @@ namespace UnityEngine
 				Sleep (b);
 		}
 
-		internal static void Reparented (GameObject go) { }
-
 		internal static void Instantiated (GameObject clone)
 		{
 			foreach (GameObject g in Tree (clone))
@@ -353,7 +350,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool SendTo (MonoBehaviour mb, string name, object value, bool anyParams)
+		internal static bool SendTo (MonoBehaviour mb, string name, object value)
 		{
 			if (Find (mb.GetType (), name) == null)
 				return false;
@@ -369,7 +366,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in monos.ToArray ())
 				if (!mb.destroyed && mb.gameObject.activeInHierarchy)
-					SendTo (mb, name, value, true);
+					SendTo (mb, name, value);
 		}
 
 		// ---- the frame ----
@@ -458,12 +455,11 @@ namespace UnityEngine
 			}
 			switch (c.waitFor) {
 			case Coroutine other: return other.done;
-			case CustomYieldInstruction cy: return !cy.keepWaiting;
 			case WWW www: return www.isDone;
 			}
 			if (c.resumeAt >= 0)
 				return Time.time >= c.resumeAt - 0.0001f;
-			return stepFrame.TryGetValue (c.GetHashCode (), out int f) ? Time.frameCount > f : true;
+			return Time.frameCount > c.stepFrame;
 		}
 
 		static void Step (Coroutine c)
@@ -481,10 +477,9 @@ namespace UnityEngine
 			if (!more) {
 				c.done = true;
 				routines.Remove (c);
-				stepFrame.Remove (c.GetHashCode ());
 				return;
 			}
-			stepFrame [c.GetHashCode ()] = Time.frameCount;
+			c.stepFrame = Time.frameCount;
 			switch (c.routine.Current) {
 			case WaitForSeconds w:
 				c.resumeAt = Time.time + w.seconds;
@@ -497,9 +492,6 @@ namespace UnityEngine
 				break;
 			case WWW www:
 				c.waitFor = www;
-				break;
-			case CustomYieldInstruction cy:
-				c.waitFor = cy;
 				break;
 			case IEnumerator nested:
 				c.waitFor = StartRoutine (c.owner, nested, null);

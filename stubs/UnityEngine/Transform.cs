@@ -22,7 +22,6 @@ namespace UnityEngine
 		}
 
 		public Transform parent { get { return parentT; } set { SetParent (value, true); } }
-		public Transform root { get { return parentT == null ? this : parentT.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild (int index) { return children [index]; }
 		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
@@ -39,17 +38,11 @@ namespace UnityEngine
 			parentT = p;
 			if (p != null)
 				p.children.Add (this);
-			PlayerLoop.Reparented (gameObject);
 			if (worldPositionStays)
 				position = world;
 			bool now = gameObject.activeInHierarchy;
 			if (was != now)
 				PlayerLoop.ActivationChanged (gameObject, now);
-		}
-		public void DetachChildren ()
-		{
-			foreach (Transform c in children.ToArray ())
-				c.SetParent (null);
 		}
 		public bool IsChildOf (Transform p)
 		{
@@ -58,17 +51,6 @@ namespace UnityEngine
 					return true;
 			return false;
 		}
-
-		public int GetSiblingIndex () { return parentT == null ? 0 : parentT.children.IndexOf (this); }
-		public void SetSiblingIndex (int index)
-		{
-			if (parentT == null)
-				return;
-			parentT.children.Remove (this);
-			parentT.children.Insert (Mathf.Clamp (index, 0, parentT.children.Count), this);
-		}
-		public void SetAsFirstSibling () { SetSiblingIndex (0); }
-		public void SetAsLastSibling () { SetSiblingIndex (int.MaxValue); }
 
 		public Transform Find (string path)
 		{
@@ -105,20 +87,13 @@ namespace UnityEngine
 			set { localRot = parentT == null ? value : Quaternion.Inverse (parentT.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
-		public Vector3 forward { get { return Vector3.forward; } }
-		public Vector3 up { get { return Vector3.up; } }
-		public Vector3 right { get { return Vector3.right; } }
 
 		public void Translate (Vector3 v) { localPos += v; }
 		public void Translate (float x, float y, float z) { localPos += new Vector3 (x, y, z); }
 		public void Translate (Vector3 v, Space space) { Translate (v); }
-		public void Rotate (Vector3 euler) { localRot = localRot * Quaternion.Euler (euler); }
-		public void Rotate (float x, float y, float z) { Rotate (new Vector3 (x, y, z)); }
 		public void LookAt (Transform target) { }
 		public void LookAt (Vector3 target) { }
 		public void LookAt (Transform target, Vector3 worldUp) { }
-		public Vector3 TransformPoint (Vector3 p) { return position + Vector3.Scale (lossyScale, p); }
-		public Vector3 InverseTransformPoint (Vector3 p) { Vector3 s = lossyScale, d = p - position; return new Vector3 (d.x / s.x, d.y / s.y, d.z / s.z); }
 	}
 
 	public enum Space { World, Self }
