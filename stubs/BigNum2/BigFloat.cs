@@ -28,7 +28,6 @@ namespace BigNum2
 
 		public BigFloat (BigInteger v) : this ((BigDecimal)v) { }
 		public BigFloat (double v) : this (BigDecimal.Parse (v.ToString ("R", System.Globalization.CultureInfo.InvariantCulture))) { }
-		public BigFloat (string s) : this (BigDecimal.Parse (s)) { }
 
 		static BigDecimal Limit (BigDecimal v)
 		{
@@ -47,7 +46,6 @@ namespace BigNum2
 			return value.Exponent >= 0 ? value.Mantissa * BigInteger.Pow (10, value.Exponent) : BigInteger.Divide (value.Mantissa, BigInteger.Pow (10, -value.Exponent));
 		}
 
-		public static BigFloat Parse (string s) { return new BigFloat (s); }
 		public static implicit operator BigFloat (BigInteger v) { return new BigFloat (v); }
 		public static implicit operator BigFloat (double v) { return new BigFloat (v); }
 		public static implicit operator BigFloat (int v) { return new BigFloat ((BigInteger)v); }

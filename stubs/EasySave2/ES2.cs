@@ -11,7 +11,7 @@ using UnityEngine;
 
 public class ES2Settings
 {
-	public enum SaveLocation { File, PlayerPrefs, Memory, Resources }
+	public enum SaveLocation { File, PlayerPrefs }
 	public SaveLocation saveLocation = SaveLocation.File;
 	public bool encrypt;
 	public string encryptionPassword = "";
@@ -127,7 +127,6 @@ public class ES2Reader : IDisposable
 	public static ES2Reader Create (string file, ES2Settings settings) { return new ES2Reader (file, settings); }
 	public static ES2Reader Create (string file) { return new ES2Reader (file, new ES2Settings ()); }
 	public string[] GetTags () { return tags.Keys.ToArray (); }
-	public bool TagExists (string tag) { return tags.ContainsKey (tag); }
 	public T Read<T> (string tag) { return JsonConvert.DeserializeObject<T> (tags [tag]); }
 	public T[] ReadArray<T> (string tag) { return JsonConvert.DeserializeObject<T[]> (tags [tag]); }
 	public void Dispose () { }

@@ -26,8 +26,6 @@ namespace Holoville.HOTween
 
 	public enum EaseType { Linear, EaseInSine, EaseOutSine, EaseInOutSine, EaseInQuad, EaseOutQuad, EaseInOutQuad, EaseInCubic, EaseOutCubic, EaseInOutCubic, EaseInQuart, EaseOutQuart, EaseInOutQuart, EaseInQuint, EaseOutQuint, EaseInOutQuint, EaseInExpo, EaseOutExpo, EaseInOutExpo, EaseInCirc, EaseOutCirc, EaseInOutCirc, EaseInElastic, EaseOutElastic, EaseInOutElastic, EaseInBack, EaseOutBack, EaseInOutBack, EaseInBounce, EaseOutBounce, EaseInOutBounce }
 	public enum LoopType { Restart, Yoyo, Incremental }
-	public enum UpdateType { Update, LateUpdate, FixedUpdate, TimeScaleIndependentUpdate }
-	public enum WarningLevel { None, Important, Verbose }
 
 	public class TweenParms
 	{
@@ -44,15 +42,12 @@ namespace Holoville.HOTween
 		public TweenParms Prop (string propName, object endVal, bool isRelative) { props.Add (Tuple.Create (propName, endVal, isRelative)); return this; }
 		public TweenParms Ease (EaseType easeType) { ease = easeType; return this; }
 		public TweenParms Delay (float seconds) { delay = seconds; return this; }
-		public TweenParms Loops (int count) { loops = count; return this; }
 		public TweenParms Loops (int count, LoopType type) { loops = count; loopType = type; return this; }
 		public TweenParms Id (string tweenId) { id = tweenId; return this; }
 		public TweenParms OnComplete (TweenCallback callback) { onComplete = callback; return this; }
 		public TweenParms OnStart (TweenCallback callback) { onStart = callback; return this; }
 		public TweenParms OnUpdate (TweenCallback callback) { onUpdate = callback; return this; }
 		public TweenParms OnUpdate (TweenCallbackWParms callback) { onUpdateWParms = callback; return this; }
-		public TweenParms UpdateType (UpdateType type) { return this; }
-		public TweenParms AutoKill (bool kill) { return this; }
 	}
 
 	public class Tweener
@@ -60,19 +55,14 @@ namespace Holoville.HOTween
 		internal object target;
 		internal string id;
 		internal bool killed;
-		public bool isComplete { get; internal set; }
-		public void Kill () { killed = true; }
 	}
 
 	public static class HOTween
 	{
 		static readonly List<Tweener> tweens = new List<Tweener> ();
 
-		public static void Init () { }
 		public static void Init (bool permanentInstance, bool renameInstanceToCountTweens, bool allowOverwriteManager) { }
-		public static void EnableOverwriteManager () { }
 		public static void EnableOverwriteManager (bool logWarnings) { }
-		public static WarningLevel warningLevel = WarningLevel.Important;
 
 		public static Tweener To (object target, float duration, TweenParms p)
 		{
@@ -128,7 +118,6 @@ namespace Holoville.HOTween
 					elapsed = 0f;
 					return true;
 				}
-				tw.isComplete = true;
 				tweens.Remove (tw);
 				p.onComplete?.Invoke ();
 				return false;
@@ -148,14 +137,5 @@ namespace Holoville.HOTween
 			}
 			return n;
 		}
-		public static int Kill ()
-		{
-			int n = tweens.Count;
-			foreach (Tweener tw in tweens.ToArray ())
-				tw.killed = true;
-			tweens.Clear ();
-			return n;
-		}
-		public static bool IsTweening (object target) { return tweens.Exists (t => Equals (t.target, target)); }
 	}
 }

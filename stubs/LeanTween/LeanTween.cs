@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using StubSupport;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutSine, easeInSine, easeInOutSine, easeOutQuad, easeInQuad }
+public enum LeanTweenType { linear, easeOutSine }
 
 public class LTDescr
 {
@@ -16,7 +16,6 @@ public class LTDescr
 	internal GameObject target;
 	public LTDescr setEase (LeanTweenType easeType) { ease = easeType; return this; }
 	public LTDescr setOnComplete (Action callback) { onComplete = callback; return this; }
-	public LTDescr setDelay (float delay) { return this; }
 }
 
 public static class LeanTween
@@ -24,7 +23,6 @@ public static class LeanTween
 	static readonly List<LTDescr> running = new List<LTDescr> ();
 
 	public static void init () { }
-	public static void init (int maxSimultaneousTweens) { }
 
 	static LTDescr Run (GameObject go, float time, Action<float> apply)
 	{
@@ -84,14 +82,5 @@ public static class LeanTween
 				d.onComplete?.Invoke ();
 		}
 		running.Clear ();
-	}
-	public static void cancelAll () { cancelAll (false); }
-	public static void cancel (GameObject go)
-	{
-		foreach (LTDescr d in running.ToArray ())
-			if (d.target == go) {
-				d.cancelled = true;
-				running.Remove (d);
-			}
 	}
 }

@@ -1,9 +1,8 @@
-// Replacement for the MiniJSON readers and writers (MyMiniJSON, Facebook.MiniJSON): objects as
-// Hashtable (or Dictionary), arrays as ArrayList (or List), numbers as double. The parsing and
-// writing hand on to Newtonsoft.Json.
+// Replacement for the MiniJSON reader and writer (MyMiniJSON; Facebook.MiniJSON is imported and not
+// used): objects as Hashtable, arrays as ArrayList, numbers as double. The parsing and writing hand
+// on to Newtonsoft.Json.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -17,7 +16,7 @@ namespace MyMiniJSON
 			if (json == null)
 				return null;
 			try {
-				return Convert (JToken.Parse (json), true);
+				return Convert (JToken.Parse (json));
 			} catch (JsonException) {
 				return null;
 			}
@@ -28,31 +27,19 @@ namespace MyMiniJSON
 			return JsonConvert.SerializeObject (json);
 		}
 
-		internal static object Convert (JToken t, bool hashtables)
+		static object Convert (JToken t)
 		{
 			switch (t.Type) {
 			case JTokenType.Object:
-				if (hashtables) {
-					var ht = new Hashtable ();
-					foreach (var p in (JObject)t)
-						ht [p.Key] = Convert (p.Value, true);
-					return ht;
-				}
-				var d = new Dictionary<string, object> ();
+				var ht = new Hashtable ();
 				foreach (var p in (JObject)t)
-					d [p.Key] = Convert (p.Value, false);
-				return d;
+					ht [p.Key] = Convert (p.Value);
+				return ht;
 			case JTokenType.Array:
-				if (hashtables) {
-					var al = new ArrayList ();
-					foreach (JToken x in (JArray)t)
-						al.Add (Convert (x, true));
-					return al;
-				}
-				var l = new List<object> ();
+				var al = new ArrayList ();
 				foreach (JToken x in (JArray)t)
-					l.Add (Convert (x, false));
-				return l;
+					al.Add (Convert (x));
+				return al;
 			case JTokenType.Integer:
 			case JTokenType.Float:
 				return t.Value<double> ();
@@ -70,16 +57,6 @@ namespace MyMiniJSON
 
 namespace Facebook.MiniJSON
 {
-	public static class Json
-	{
-		public static object Deserialize (string json)
-		{
-			try {
-				return json == null ? null : MyMiniJSON.JSON.Convert (JToken.Parse (json), false);
-			} catch (JsonException) {
-				return null;
-			}
-		}
-		public static string Serialize (object obj) { return JsonConvert.SerializeObject (obj); }
-	}
+	/// <summary>The namespace two scripts import and use nothing from.</summary>
+	internal static class Namespace { }
 }

@@ -24,7 +24,6 @@ namespace PathologicalGames
 				return pool;
 			}
 		}
-		public bool ContainsKey (string poolName) { return pools.ContainsKey (poolName); }
 	}
 
 	public class SpawnPool : MonoBehaviour
@@ -34,10 +33,9 @@ namespace PathologicalGames
 		readonly Dictionary<Transform, List<Transform>> idle = new Dictionary<Transform, List<Transform>> ();
 		readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform> ();
 
-		public List<Transform> Spawned { get { return spawned; } }
-
-		public Transform Spawn (Transform prefab)
+		public Transform Spawn (GameObject prefabObject)
 		{
+			Transform prefab = prefabObject.transform;
 			Transform inst;
 			if (idle.TryGetValue (prefab, out List<Transform> free) && free.Count > 0) {
 				inst = free [free.Count - 1];
@@ -50,7 +48,6 @@ namespace PathologicalGames
 			inst.gameObject.SetActive (true);
 			return inst;
 		}
-		public Transform Spawn (GameObject prefab) { return Spawn (prefab.transform); }
 
 		public void Despawn (Transform inst)
 		{
@@ -68,7 +65,5 @@ namespace PathologicalGames
 			foreach (Transform t in spawned.ToArray ())
 				Despawn (t);
 		}
-
-		public bool IsSpawned (Transform inst) { return spawned.Contains (inst); }
 	}
 }

@@ -17,7 +17,6 @@ public class PurchasableItem
 	public string Id { get; internal set; }
 	public PurchaseType PurchaseType { get; internal set; }
 	public string localizedTitle { get; internal set; }
-	public string localizedDescription { get; internal set; }
 	public string localizedPriceString { get; internal set; }
 	public decimal priceInLocalCurrency { get; internal set; }
 	public string isoCurrencySymbol { get; internal set; }
@@ -68,7 +67,6 @@ public static class Unibiller
 					Id = col ("_applegoogleproductid"),
 					PurchaseType = col ("_consumable") == "X" ? PurchaseType.Consumable : PurchaseType.NonConsumable,
 					localizedTitle = col ("_name"),
-					localizedDescription = col ("_description"),
 					localizedPriceString = price,
 					priceInLocalCurrency = decimal.TryParse (price.TrimStart ('$'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal p) ? p : 0m,
 					isoCurrencySymbol = "USD",
@@ -78,7 +76,6 @@ public static class Unibiller
 		onBillerReady?.Invoke (items.Count > 0 ? UnibillState.SUCCESS : UnibillState.CRITICAL_ERROR);
 	}
 
-	public static PurchasableItem[] AllPurchasableItems { get { return items.ToArray (); } }
 	public static PurchasableItem GetPurchasableItemById (string id) { return items.FirstOrDefault (i => i.Id == id); }
 	public static int GetPurchaseCount (PurchasableItem item) { return purchases.TryGetValue (item.Id, out int n) ? n : 0; }
 	public static void clearTransactions () { purchases.Clear (); }

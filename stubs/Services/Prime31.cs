@@ -91,7 +91,6 @@ namespace Prime31
 	/// <summary>Events of the game services, raised when their calls finish.</summary>
 	public static class GPGManager
 	{
-		public static event Action<string> authenticationSucceededEvent;
 		public static event Action saveSnapshotSucceededEvent;
 		public static event Action<string> saveSnapshotFailedEvent;
 		public static event Action<GPGSnapshot> loadSnapshotSucceededEvent;
@@ -99,7 +98,6 @@ namespace Prime31
 		public static event Action<GPGSnapshotMetadata> snapshotListUserSelectedSnapshotEvent;
 		public static event Action<List<GPGScore>> loadScoresSucceededEvent;
 
-		internal static void Authenticated (string id) { authenticationSucceededEvent?.Invoke (id); }
 		internal static void Saved (string error) { if (error == null) saveSnapshotSucceededEvent?.Invoke (); else saveSnapshotFailedEvent?.Invoke (error); }
 		internal static void Loaded (GPGSnapshot s, string error) { if (s != null) loadSnapshotSucceededEvent?.Invoke (s); else loadSnapshotFailedEvent?.Invoke (error); }
 		internal static void Selected (GPGSnapshotMetadata m) { snapshotListUserSelectedSnapshotEvent?.Invoke (m); }
@@ -122,7 +120,6 @@ namespace Prime31
 		public static void authenticate ()
 		{
 			signedIn = true;
-			GPGManager.Authenticated (LocalPlayerId);
 		}
 		public static void signOut () { signedIn = false; }
 

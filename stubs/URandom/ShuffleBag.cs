@@ -27,7 +27,5 @@ namespace URandom
 			left.RemoveAt (i);
 			return item;
 		}
-
-		public int Count { get { return all.Count; } }
 	}
 }
