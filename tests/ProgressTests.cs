@@ -54,6 +54,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void EveryEraBuildsItsInvestmentsVersionsAndRoom ()
+		{
+			using (var s = Session.Player ()) {
+				foreach (GameEra era in new[] { GameEra.Prehistoric, GameEra.Futuretopia, GameEra.Modern }) {
+					int errors = UnityEngine.Debug.ErrorCount;
+					EraManager.Instance.ChangeEra (era);
+					s.Run ("wait 2");
+					Assert.Equal (errors, UnityEngine.Debug.ErrorCount);
+					Assert.Equal (25, GameDB.Instance._dbInvestments.Count);
+					Assert.Equal (25 * 3 - 2, GameDB.Instance._dbVersions.Count);
+					Assert.All (GameDB.Instance._dbInvestments, ie => Assert.Equal ((int)era, ie.row._era));
+					Assert.NotNull (GameDB.Instance._dbUpgrade.FirstOrDefault (u => u.slot == UpgradeSlot.Room && u.isActive && u.row._era == (int)era));
+				}
+			}
+		}
+
+		[Fact]
 		public void AchievementUnlocksAndShowsInTheApp ()
 		{
 			using (var s = Session.Player ()) {
