@@ -122,7 +122,6 @@ namespace Tests
 		{
 			Host.Dispose ();
 			Console.SetOut (console);
-			File.WriteAllText (Path.Combine (Path.GetTempPath (), "last-session.txt"), Log + "\n---\n" + Screen);
 		}
 	}
 }
