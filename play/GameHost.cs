@@ -79,7 +79,10 @@ namespace Play
 				string error = Tap (words [1], words.Count > 2 ? words [2] : null, words.Skip (3).ToArray ());
 				if (error != null)
 					output.WriteLine (error);
+				// The finger lifts in the frame after the touch, as the game's input checks see it.
+				Input.Touches.Add (new Touch { phase = TouchPhase.Ended });
 				PlayerLoop.Frame ();
+				Input.Touches.Clear ();
 				return true;
 			case "wait":
 				float seconds;

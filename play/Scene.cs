@@ -147,6 +147,12 @@ namespace Play
 				container.SetActive (c.Item3);
 				Set (owner, c.Item2, Sprite (container.transform, c.Item2));
 			}
+			// An app's full view is a panel of its own, shown only while an item is viewed in full.
+			foreach (Type t in new[] { typeof (AppInvestments), typeof (AppUpgrades) }) {
+				var panel = new GameObject ("FullView", typeof (UIPanel));
+				panel.transform.SetParent (Find (t).transform, false);
+				Set (Find (t), "FullView", panel.GetComponent<UIPanel> ());
+			}
 			foreach (var b in Buttons) {
 				Component owner = Find (b.Item1);
 				FieldInfo f = owner.GetType ().GetField (b.Item2, Fields);
@@ -155,7 +161,8 @@ namespace Play
 				// A button sits where its handler shows it: in its app, on the phone's home screen, or in
 				// its owner's window.
 				Component handler = Find (b.Item3);
-				Transform under = handler is AppBase ? handler.transform : b.Item4.StartsWith ("Click_OpenApp") ? phoneParent.transform
+				Transform under = b.Item2.StartsWith ("goFV") ? ((UIPanel)owner.GetType ().GetField ("FullView").GetValue (owner)).transform
+					: handler is AppBase ? handler.transform : b.Item4.StartsWith ("Click_OpenApp") ? phoneParent.transform
 					: Windows.Where (w => w.Item1 == b.Item1).Select (w => (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as Component)?.transform
 					?? (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as GameObject)?.transform).FirstOrDefault ();
 				button.transform.SetParent (under ?? owner.transform, false);
@@ -180,6 +187,7 @@ namespace Play
 				template.AddComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)template.GetComponent (w.Item3 [0]), "Clicked"));
 			}
 			BuildCards ((RandomEvent)Find (typeof (RandomEvent)));
+			BuildDebugButtons ((AppDebug)Find (typeof (AppDebug)));
 			FillArrays ();
 			LoadRoomResources ();
 			PlayerLoop.LoadScene ();
@@ -220,6 +228,19 @@ namespace Play
 				bg.transform.SetParent (face.transform, false);
 				bg.GetComponent<UIButton> ().onClick.Add (new EventDelegate (cards, "Click_Card"));
 				Set (cards, "Card" + i + "BG", bg.GetComponent<UISprite> ());
+			}
+		}
+
+		/// <summary>The debug menu's grid: a button for each of its handlers, in their order.</summary>
+		static void BuildDebugButtons (AppDebug debug)
+		{
+			var grid = new GameObject ("ButtonGrid", typeof (UIGrid));
+			grid.transform.SetParent (debug.transform, false);
+			Set (debug, "_ButtonGrid", grid.GetComponent<UIGrid> ());
+			foreach (MethodInfo m in typeof (AppDebug).GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where (m => m.Name.StartsWith ("Click_"))) {
+				var button = new GameObject (m.Name, typeof (UISprite), typeof (UIButton));
+				button.transform.SetParent (grid.transform, false);
+				button.GetComponent<UIButton> ().onClick.Add (new EventDelegate (debug, m.Name));
 			}
 		}
 

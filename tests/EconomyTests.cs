@@ -20,7 +20,7 @@ namespace Tests
 				BigInteger before = PanelMain.Instance._currentBTC;
 				s.Run ("wait 10");
 				Assert.InRange (PanelMain.Instance._currentBTC - before, 36, 44);
-				s.Run ("tap App02_Investments/goFVButtonUpgrade", "wait 2");
+				s.Run ("tap App02_Investments/FullView/goFVButtonUpgrade", "wait 2");
 				Assert.Equal (1, lottery.offlineLevel);
 				Assert.Equal (9, PanelMain.Instance._currentHyperbit);
 			}
@@ -45,10 +45,10 @@ namespace Tests
 				PanelMain.Instance._currentBTC = 100000;
 				s.OpenApp ("Upgrades");
 				float before = PanelMain.Instance._softwareVersion.Version;
-				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap App01_Upgrades/goFVButtonUpgrade", "wait 2");
+				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap App01_Upgrades/FullView/goFVButtonUpgrade", "wait 2");
 				Assert.True (PanelMain.Instance._softwareVersion.Version > before);
 				for (int i = 0; i < 2; i++)
-					s.Run ("tap App01_Upgrades/goFVButtonUpgrade", "wait 1", "tap Button1", "wait 1");
+					s.Run ("tap App01_Upgrades/FullView/goFVButtonUpgrade", "wait 1", "tap Button1", "wait 1");
 				Assert.Equal (2f, PanelMain.Instance._softwareVersion.Version);
 				UpgradeEntry tier2 = GameDB.Instance._dbUpgrade.First (u => u.level == 2 && u.row._era == 1);
 				Assert.True (tier2.isUnlocked);

@@ -127,7 +127,8 @@ namespace Tests
 		{
 			using (var s = Session.Player ()) {
 				s.OpenApp ("MoreDebug");
-				s.Run ("tap App23_MoreDebug Click_NextDay", "wait 2");
+				Assert.Equal ("no active object: Click_Jump246\n", s.Run ("tap Click_Jump246"));
+				s.Run ("tap Click_NextDay", "wait 2");
 				Assert.Contains ("Next Day!", s.Screen);
 			}
 		}

@@ -24,6 +24,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PhoneClosesAfterAMinuteWithoutTouches ()
+		{
+			using (var s = Session.Player ()) {
+				s.OpenApp ("MoreStats");
+				for (int i = 0; i < 3; i++)
+					s.Run ("wait 40", "tap SmartPhone OnUpdateBatteryLevel");
+				Assert.True (SmartPhone.Instance.isPhoneOpen);
+				s.Run ("wait 62");
+				Assert.False (SmartPhone.Instance.isPhoneOpen);
+			}
+		}
+
+		[Fact]
 		public void SpecialDeliveryBringsBoxesOneAfterAnother ()
 		{
 			using (var s = Session.Player ()) {

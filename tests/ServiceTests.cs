@@ -83,7 +83,7 @@ namespace Tests
 				s.Run ("tap CoinSpawnCollider", "wait 2");
 				PanelMain.Instance._currentBTC = 1000;
 				s.OpenApp ("Upgrades");
-				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap App01_Upgrades/goFVButtonUpgrade", "wait 2");
+				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap App01_Upgrades/FullView/goFVButtonUpgrade", "wait 2");
 				Assert.Contains ("SoftwareBuy", FlurryAnalytics.Events);
 				s.Run ("tap SmartPhone Click_Home", "wait 1", "tap SmartPhone Click_OpenApp_Social", "wait 1");
 				Assert.Contains ("UI:Social", GameAnalyticsSDK.GameAnalytics.Events);

@@ -135,8 +135,10 @@ namespace UnityEngine
 	{
 		public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode> ();
 		public static readonly HashSet<KeyCode> KeysUp = new HashSet<KeyCode> ();
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static int touchCount { get { return 0; } }
+		/// <summary>The fingers on the screen this frame; a host sets them around the frame after a touch.</summary>
+		public static readonly List<Touch> Touches = new List<Touch> ();
+		public static Touch[] touches { get { return Touches.ToArray (); } }
+		public static int touchCount { get { return Touches.Count; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static bool multiTouchEnabled = true;
 		public static bool GetMouseButton (int button) { return false; }
