@@ -59,7 +59,7 @@ namespace Tests
 				PanelMain.Instance._currentBTC = 1000;
 				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
 				RandomEvent.Instance.Show ();
-				s.Run ("wait 2", "tap RandomCardsIcon", "wait 3", "tap Card2BG", "wait 4", "tap RandomEvent Click_WatchVideo", "wait 1", "tap Button3", "wait 4");
+				s.Run ("wait 2", "tap RandomCardsIcon", "wait 3", "tap Card2BG", "wait 4", "tap Button1", "wait 1", "tap Button3", "wait 4");
 				Assert.Equal (1, Heyzap.HZIncentivizedAd.Watched);
 			}
 		}

@@ -33,7 +33,7 @@ namespace Tests
 				Assert.True (s.WaitFor (() => RandomEvent.Instance.isVisible, 5));
 				s.Run ("wait 2", "tap Card1BG", "wait 4");
 				Assert.Contains ("RandomEvent/Panel/CardBigLabelResult", s.Screen);
-				s.Run ("tap RandomEvent Click_Continue", "wait 3");
+				s.Run ("tap Button3", "wait 3");
 				Assert.False (RandomEvent.Instance.isVisible);
 				Assert.Equal (1, MySettings.Load (SaveKeys.firstRandomEventCard, 0) + 1);
 			}
