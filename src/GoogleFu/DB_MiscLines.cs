@@ -23,7 +23,7 @@ namespace GoogleFu{
 
 		//Constructor
 		private DB_MiscLines() {
-			Rows.Add(new DB_MiscLinesRow("Intro", "0", "Hi! I'm going to be a Bitcoin Billionaire. Tap me to mine some bitcoins!", ""));
+			Rows.Add(new DB_MiscLinesRow("Intro", "0", "Hi! I'm going to be a billionaire. Tap me to mine some bitcoins!", ""));
 			Rows.Add(new DB_MiscLinesRow("Idle", "0", "Mining is hard work.", ""));
 			Rows.Add(new DB_MiscLinesRow("Idle", "0", "I wonder what bitcoins taste like.", ""));
 			Rows.Add(new DB_MiscLinesRow("Idle", "0", "One more upgrade and I'm rich!", ""));
