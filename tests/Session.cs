@@ -72,7 +72,7 @@ namespace Tests
 		public static Session NewPlayer ()
 		{
 			var s = new Session ();
-			s.Run ("wait 12", "tap PopupWindow Click_Button2", "wait 2", "tap _LabelCharName set_value Satoshi",
+			s.Run ("wait 12", "tap Button2", "wait 2", "tap _LabelCharName set_value Satoshi",
 				"tap Avatar Click_Save", "wait 4", "tap SpeechBubble Click_Bubble", "wait 2");
 			return s;
 		}
