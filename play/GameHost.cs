@@ -140,7 +140,7 @@ namespace Play
 			return go.transform.parent == null ? go.name : PathOf (go.transform.parent.gameObject) + "/" + go.name;
 		}
 
-		/// <summary>A touch on an object, as the scene's buttons deliver it: a named public handler of its
+		/// <summary>A touch on an object, as the scene's buttons deliver it: a named click handler of its
 		/// scripts, or OnPress(true), OnPress(false) and OnClick. Returns an error, or null.</summary>
 		public string Tap (string objectName, string method = null, params string[] args)
 		{
@@ -163,6 +163,8 @@ namespace Play
 						.FirstOrDefault (x => x.Name == method && x.GetParameters ().Length >= args.Length);
 					if (m == null)
 						continue;
+					if (!Touchable (mb, method))
+						return "not a touch: " + method + " on " + objectName;
 					object[] values = m.GetParameters ().Select ((p, i) => Argument (p.ParameterType, i < args.Length ? args [i] : null, go)).ToArray ();
 					try {
 						m.Invoke (mb, values);
@@ -175,6 +177,17 @@ namespace Play
 			} finally {
 				UICamera.currentTouchID = -1;
 			}
+		}
+
+		/// <summary>Only what a finger can do: a click handler, or typing into an input. Debug handlers
+		/// answer only while the game's debug menu is on, as their buttons show only then.</summary>
+		static bool Touchable (MonoBehaviour mb, string method)
+		{
+			if (method == "set_value")
+				return mb is UIInput;
+			if (!method.StartsWith ("Click") && !method.StartsWith ("OnClick"))
+				return false;
+			return InitScripts.GameVars.Instance.DebugMenu || !(mb is AppDebug || method.Contains ("Debug"));
 		}
 
 		static object Argument (Type type, string text, GameObject sender)

@@ -126,6 +126,8 @@ namespace Tests
 		public void DebugMenuMovesToTheNextDay ()
 		{
 			using (var s = Session.Player ()) {
+				Assert.Equal ("not a touch: Click_OpenApp_MoreDebug on SmartPhone\n", s.Run ("tap SmartPhone Click_OpenApp_MoreDebug"));
+				InitScripts.GameVars.Instance.DebugMenu = true;
 				s.OpenApp ("MoreDebug");
 				Assert.Equal ("no active object: Click_Jump246\n", s.Run ("tap Click_Jump246"));
 				s.Run ("tap Click_NextDay", "wait 2");

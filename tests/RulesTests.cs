@@ -29,7 +29,7 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				s.OpenApp ("MoreStats");
 				for (int i = 0; i < 3; i++)
-					s.Run ("wait 40", "tap SmartPhone OnUpdateBatteryLevel");
+					s.Run ("wait 40", "tap CoinSpawnCollider");
 				Assert.True (SmartPhone.Instance.isPhoneOpen);
 				s.Run ("wait 62");
 				Assert.False (SmartPhone.Instance.isPhoneOpen);
