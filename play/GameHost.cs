@@ -129,22 +129,11 @@ namespace Play
 			return words;
 		}
 
-		/// <summary>The active object of that name, or whose path ends with it.</summary>
-		public static GameObject FindActive (string name)
-		{
-			return PlayerLoop.AllObjects ().FirstOrDefault (g => g.activeInHierarchy && (g.name == name || PathOf (g).EndsWith ("/" + name)));
-		}
-
-		static string PathOf (GameObject go)
-		{
-			return go.transform.parent == null ? go.name : PathOf (go.transform.parent.gameObject) + "/" + go.name;
-		}
-
 		/// <summary>A touch on an object, as the scene's buttons deliver it: a named click handler of its
 		/// scripts, or OnPress(true), OnPress(false) and OnClick. Returns an error, or null.</summary>
 		public string Tap (string objectName, string method = null, params string[] args)
 		{
-			GameObject go = FindActive (objectName);
+			GameObject go = GameObject.Find (objectName);
 			if (go == null)
 				return "no active object: " + objectName;
 			UIButton button = go.GetComponent<UIButton> ();
@@ -193,16 +182,17 @@ namespace Play
 		static object Argument (Type type, string text, GameObject sender)
 		{
 			if (text == null)
-				return type == typeof (GameObject) ? sender : type == typeof (object) ? sender : type.IsValueType ? Activator.CreateInstance (type) : null;
-			if (type == typeof (GameObject))
-				return FindActive (text);
+				return type == typeof (GameObject) || type == typeof (object) ? sender : type.IsValueType ? Activator.CreateInstance (type) : null;
 			if (type.IsEnum)
 				return Enum.Parse (type, text);
+			GameObject named = GameObject.Find (text);
+			if (type == typeof (GameObject))
+				return named;
 			if (typeof (Component).IsAssignableFrom (type))
-				return FindActive (text)?.GetComponent (type);
-			if (type == typeof (object) && FindActive (text) != null)
+				return named?.GetComponent (type);
+			if (type == typeof (object) && named != null)
 				// An item argument: the game's script on the named object (a menu item and the like).
-				return FindActive (text).GetComponents<MonoBehaviour> ().FirstOrDefault (m => m.GetType ().Assembly != typeof (MonoBehaviour).Assembly);
+				return named.GetComponents<MonoBehaviour> ().FirstOrDefault (m => m.GetType ().Assembly != typeof (MonoBehaviour).Assembly);
 			return Convert.ChangeType (text, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
@@ -217,7 +207,7 @@ namespace Play
 			foreach (GameObject go in PlayerLoop.AllObjects ().Where (g => g.activeInHierarchy))
 				foreach (UILabel label in go.GetComponents<UILabel> ())
 					if (label.enabled && label.text.Length > 0 && (open || popup == null || !go.transform.IsChildOf (popup.transform)))
-						yield return PathOf (go) + ": " + label.text.Replace ("\n", " | ");
+						yield return go.transform.GetPath () + ": " + label.text.Replace ("\n", " | ");
 		}
 
 		/// <summary>Ends the session as the device does: the game is paused, then quit, and the engine

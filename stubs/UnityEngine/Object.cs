@@ -269,16 +269,11 @@ namespace UnityEngine
 				Debug.LogError ("SendMessage " + methodName + " has no receiver!");
 		}
 
+		/// <summary>The first active object of that name, or whose path ends with it ("Parent/Child").</summary>
 		public static GameObject Find (string name)
 		{
-			foreach (GameObject go in PlayerLoop.SceneObjects (false)) {
-				if (name.Contains ("/")) {
-					if (go.transform.GetPath ().EndsWith (name.TrimStart ('/')))
-						return go;
-				} else if (go.name == name)
-					return go;
-			}
-			return null;
+			string end = "/" + name.TrimStart ('/');
+			return PlayerLoop.SceneObjects (false).FirstOrDefault (go => ("/" + go.transform.GetPath ()).EndsWith (end));
 		}
 	}
 

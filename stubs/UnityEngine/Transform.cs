@@ -67,7 +67,8 @@ namespace UnityEngine
 		}
 		public Transform FindChild (string path) { return Find (path); }
 
-		internal string GetPath () { return parentT == null ? name : parentT.GetPath () + "/" + name; }
+		/// <summary>The names from the scene's root down to this one, joined by '/'.</summary>
+		public string GetPath () { return parentT == null ? name : parentT.GetPath () + "/" + name; }
 
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
