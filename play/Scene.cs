@@ -111,82 +111,62 @@ namespace Play
 			var root = new GameObject ("UI Root", typeof (UIRoot), typeof (Camera), typeof (UICamera));
 
 			foreach (Type t in Scripts)
-				new GameObject (t.Name, Beside.Where (b => b.Item1 == t).Select (b => b.Item2).Concat (new[] { t }).ToArray ()).transform.SetParent (root.transform, false);
+				Child (root.transform, t.Name, Beside.Where (b => b.Item1 == t).Select (b => b.Item2).Concat (new[] { t }).ToArray ());
 
 			var phone = UnityEngine.Object.FindObjectsOfType<SmartPhone> ().Concat (Resources.FindObjectsOfTypeAll<SmartPhone> ()).First ();
-			var phoneParent = new GameObject ("Phone");
-			phoneParent.transform.SetParent (phone.transform, false);
-			var appsParent = new GameObject ("Apps");
-			appsParent.transform.SetParent (phoneParent.transform, false);
+			var phoneParent = Child (phone.transform, "Phone");
+			var appsParent = Child (phoneParent.transform, "Apps");
 			Set (phone, "goPhoneParent", phoneParent);
 			Set (phone, "goAppsParent", appsParent);
 			for (int i = 0; i < Apps.Length; i++)
-				new GameObject (string.Format ("App{0:D2}_{1}", i + 1, (BBAppSelection)(i + 1)), Apps [i]).transform.SetParent (appsParent.transform, false);
+				Child (appsParent.transform, string.Format ("App{0:D2}_{1}", i + 1, (BBAppSelection)(i + 1)), Apps [i]);
 
 			// The room's items are shown in the room, whatever app is open.
-			var room = new GameObject ("Room");
-			room.transform.SetParent (root.transform, false);
-			Set (Find (typeof (AppUpgrades)), "RoomItemsParent", room);
+			Set (Find (typeof (AppUpgrades)), "RoomItemsParent", Child (root.transform, "Room"));
 
-			var travel = new GameObject ("TimeTravelSequence", typeof (TimeTravelSequence));
-			travel.transform.SetParent (root.transform, false);
-			travel.SetActive (false);
+			Child (root.transform, "TimeTravelSequence", typeof (TimeTravelSequence)).SetActive (false);
 
 			foreach (var w in Wired)
-				Wire (Find (w.Item1), w.Item2, w.Item3);
+				SetPart (Find (w.Item1), w.Item2, Child (Find (w.Item1).transform, w.Item2, w.Item3));
 
 			foreach (var w in Windows) {
 				Component owner = Find (w.Item1);
-				FieldInfo f = owner.GetType ().GetField (w.Item2, Fields);
-				var window = new GameObject (w.Item2);
-				window.transform.SetParent (owner.transform, false);
-				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)window : window.AddComponent (f.FieldType));
+				Type type = owner.GetType ().GetField (w.Item2, Fields).FieldType;
+				GameObject window = Child (owner.transform, w.Item2, type == typeof (GameObject) ? Type.EmptyTypes : new[] { type });
+				SetPart (owner, w.Item2, window);
 				PlayerLoop.PlaceUnder (owner, window.transform);
 			}
 			foreach (var c in Contained) {
 				Component owner = Find (c.Item1);
-				var container = new GameObject (c.Item2 + "Parent");
-				container.transform.SetParent (owner.transform, false);
+				GameObject container = Child (owner.transform, c.Item2 + "Parent");
 				container.SetActive (c.Item3);
 				Set (owner, c.Item2, Sprite (container.transform, c.Item2));
 			}
 			// An app's full view is a panel of its own, shown only while an item is viewed in full.
-			foreach (Type t in new[] { typeof (AppInvestments), typeof (AppUpgrades) }) {
-				var panel = new GameObject ("FullView", typeof (UIPanel));
-				panel.transform.SetParent (Find (t).transform, false);
-				Set (Find (t), "FullView", panel.GetComponent<UIPanel> ());
-			}
+			foreach (Type t in new[] { typeof (AppInvestments), typeof (AppUpgrades) })
+				SetPart (Find (t), "FullView", Child (Find (t).transform, "FullView", typeof (UIPanel)));
 			foreach (var b in Buttons) {
 				Component owner = Find (b.Item1);
-				FieldInfo f = owner.GetType ().GetField (b.Item2, Fields);
-				bool toggle = f.FieldType == typeof (UIToggle);
-				var button = new GameObject (b.Item2, typeof (UISprite), toggle ? typeof (UIToggle) : typeof (UIButton));
+				bool toggle = owner.GetType ().GetField (b.Item2, Fields).FieldType == typeof (UIToggle);
 				// A button sits where its handler shows it: in its app, on the phone's home screen, or in
 				// its owner's window.
 				Component handler = Find (b.Item3);
-				Transform under = b.Item2.StartsWith ("goFV") ? ((UIPanel)owner.GetType ().GetField ("FullView").GetValue (owner)).transform
-					: handler is AppBase ? handler.transform : b.Item4.StartsWith ("Click_OpenApp") ? phoneParent.transform
-					: Windows.Where (w => w.Item1 == b.Item1).Select (w => (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as Component)?.transform
-					?? (owner.GetType ().GetField (w.Item2, Fields).GetValue (owner) as GameObject)?.transform).FirstOrDefault ();
-				button.transform.SetParent (under ?? owner.transform, false);
-				var call = new EventDelegate ((MonoBehaviour)Find (b.Item3), b.Item4);
+				GameObject under = b.Item2.StartsWith ("goFV") ? Part (owner, "FullView")
+					: handler is AppBase ? handler.gameObject : b.Item4.StartsWith ("Click_OpenApp") ? phoneParent
+					: Windows.Where (w => w.Item1 == b.Item1).Select (w => Part (owner, w.Item2)).FirstOrDefault () ?? owner.gameObject;
+				GameObject button = Child (under.transform, b.Item2, typeof (UISprite), toggle ? typeof (UIToggle) : typeof (UIButton));
+				var call = new EventDelegate ((MonoBehaviour)handler, b.Item4);
 				if (toggle)
 					button.GetComponent<UIToggle> ().onChange.Add (call);
 				else
 					button.GetComponent<UIButton> ().onClick.Add (call);
-				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)button : button.GetComponent (f.FieldType));
+				SetPart (owner, b.Item2, button);
 			}
-			foreach (var same in SameButton) {
-				Component from = Find (same.Item3);
-				var button = (GameObject)from.GetType ().GetField (same.Item4, Fields).GetValue (from);
-				Component owner = Find (same.Item1);
-				FieldInfo f = owner.GetType ().GetField (same.Item2, Fields);
-				f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)button : button.GetComponent (f.FieldType));
-			}
+			foreach (var same in SameButton)
+				SetPart (Find (same.Item1), same.Item2, Part (Find (same.Item3), same.Item4));
 			// A menu item template's click goes to its item, and so does each clone's.
 			foreach (var w in Wired.Where (w => typeof (MenuItemBase).IsAssignableFrom (w.Item3 [0]))) {
-				Component owner = Find (w.Item1);
-				var template = (GameObject)owner.GetType ().GetField (w.Item2, Fields).GetValue (owner);
+				GameObject template = Part (Find (w.Item1), w.Item2);
 				template.AddComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)template.GetComponent (w.Item3 [0]), "Clicked"));
 			}
 			BuildCards ((RandomEvent)Find (typeof (RandomEvent)));
@@ -206,52 +186,55 @@ namespace Play
 			owner.GetType ().GetField (field, Fields).SetValue (owner, value);
 		}
 
-		static void Wire (Component owner, string field, Type[] scripts)
+		/// <summary>A new object under a parent, with those components.</summary>
+		static GameObject Child (Transform parent, string name, params Type[] components)
+		{
+			var go = new GameObject (name, components);
+			go.transform.SetParent (parent, false);
+			return go;
+		}
+
+		/// <summary>The object an owner's field holds, itself or through its component.</summary>
+		static GameObject Part (Component owner, string field)
+		{
+			object value = owner.GetType ().GetField (field, Fields).GetValue (owner);
+			return value as GameObject ?? (value as Component)?.gameObject;
+		}
+
+		/// <summary>Sets an owner's field to an object, or to its component of the field's type.</summary>
+		static void SetPart (Component owner, string field, GameObject go)
 		{
 			FieldInfo f = owner.GetType ().GetField (field, Fields);
-			var go = new GameObject (field, scripts);
-			go.transform.SetParent (owner.transform, false);
-			object value = f.FieldType == typeof (GameObject) ? go : (object)go.GetComponent (f.FieldType);
-			f.SetValue (owner, value);
+			f.SetValue (owner, f.FieldType == typeof (GameObject) ? (object)go : go.GetComponent (f.FieldType));
 		}
 
 		/// <summary>The card event's three cards: each card holds its icon and, a level down, its button.</summary>
 		static void BuildCards (RandomEvent cards)
 		{
-			var cardsParent = new GameObject ("CardsParent");
-			cardsParent.transform.SetParent (cards.Panel.transform, false);
+			GameObject cardsParent = Child (cards.Panel.transform, "CardsParent");
 			Set (cards, "CardsParent", cardsParent);
 			for (int i = 1; i <= 3; i++) {
-				var card = new GameObject ("Card" + i);
-				card.transform.SetParent (cardsParent.transform, false);
+				GameObject card = Child (cardsParent.transform, "Card" + i);
 				Set (cards, "Card" + i + "Icon", Sprite (card.transform, "Card" + i + "Icon"));
-				var face = new GameObject ("Face" + i);
-				face.transform.SetParent (card.transform, false);
-				var bg = new GameObject ("Card" + i + "BG", typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation));
-				bg.transform.SetParent (face.transform, false);
+				GameObject face = Child (card.transform, "Face" + i);
+				GameObject bg = Child (face.transform, "Card" + i + "BG", typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation));
 				bg.GetComponent<UIButton> ().onClick.Add (new EventDelegate (cards, "Click_Card"));
-				Set (cards, "Card" + i + "BG", bg.GetComponent<UISprite> ());
+				SetPart (cards, "Card" + i + "BG", bg);
 			}
 		}
 
 		/// <summary>The debug menu's grid: a button for each of its handlers, in their order.</summary>
 		static void BuildDebugButtons (AppDebug debug)
 		{
-			var grid = new GameObject ("ButtonGrid", typeof (UIGrid));
-			grid.transform.SetParent (debug.transform, false);
-			Set (debug, "_ButtonGrid", grid.GetComponent<UIGrid> ());
-			foreach (MethodInfo m in typeof (AppDebug).GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where (m => m.Name.StartsWith ("Click_"))) {
-				var button = new GameObject (m.Name, typeof (UISprite), typeof (UIButton));
-				button.transform.SetParent (grid.transform, false);
-				button.GetComponent<UIButton> ().onClick.Add (new EventDelegate (debug, m.Name));
-			}
+			GameObject grid = Child (debug.transform, "ButtonGrid", typeof (UIGrid));
+			SetPart (debug, "_ButtonGrid", grid);
+			foreach (MethodInfo m in typeof (AppDebug).GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where (m => m.Name.StartsWith ("Click_")))
+				Child (grid.transform, m.Name, typeof (UISprite), typeof (UIButton)).GetComponent<UIButton> ().onClick.Add (new EventDelegate (debug, m.Name));
 		}
 
 		static UISprite Sprite (Transform parent, string name)
 		{
-			var go = new GameObject (name, typeof (UISprite));
-			go.transform.SetParent (parent, false);
-			return go.GetComponent<UISprite> ();
+			return Child (parent, name, typeof (UISprite)).GetComponent<UISprite> ();
 		}
 
 		/// <summary>The scene's arrays: the character's parts and colours, the card icons, the music.</summary>
@@ -259,8 +242,7 @@ namespace Play
 		{
 			var avatar = (Avatar)Find (typeof (Avatar));
 			avatar.Avatars = new[] { "CharIdle", "CharTypeNormal", "CharTypeFast" }.Select (n => {
-				var group = new GameObject (n);
-				group.transform.SetParent (avatar.transform, false);
+				GameObject group = Child (avatar.transform, n);
 				return new Avatar.AvatarGroup {
 					Hair = Sprite (group.transform, "Hair-Male"), Hands = Sprite (group.transform, "Hands-Male"),
 					Body = Sprite (group.transform, "Body-Male"), Shirt = Sprite (group.transform, "Shirt-Male"),
@@ -277,9 +259,7 @@ namespace Play
 
 			var sound = (SoundManager)Find (typeof (SoundManager));
 			foreach (string source in new[] { "MusicMain", "MusicPhone", "SoundAmbient" }) {
-				var go = new GameObject (source, typeof (AudioSource));
-				go.transform.SetParent (sound.transform, false);
-				Set (sound, source, go.GetComponent<AudioSource> ());
+				SetPart (sound, source, Child (sound.transform, source, typeof (AudioSource)));
 			}
 			sound.MusicPhone.clip = new AudioClip { name = "On the phone_loop" };
 			foreach (FieldInfo f in typeof (SoundManager).GetFields (Fields).Where (f => f.FieldType == typeof (AudioClip[])))
