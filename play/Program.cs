@@ -9,7 +9,7 @@ namespace Play
 	{
 		public static int Main (string[] args)
 		{
-			string saveFolder = args.Length > 0 ? args [0] : System.IO.Path.Combine (System.IO.Path.GetTempPath (), "game-save");
+			string saveFolder = args.Length > 0 ? args [0] : UnityEngine.Application.persistentDataPath;
 			using (var host = GameHost.Start (saveFolder)) {
 				string line;
 				while ((line = Console.ReadLine ()) != null) {

@@ -35,7 +35,7 @@ namespace Holoville.HOTween
 		internal int loops = 1;
 		internal LoopType loopType = LoopType.Restart;
 		internal string id;
-		internal TweenCallback onComplete, onStart, onUpdate;
+		internal TweenCallback onComplete, onStart;
 		internal TweenCallbackWParms onUpdateWParms;
 
 		public TweenParms Prop (string propName, object endVal) { return Prop (propName, endVal, false); }
@@ -46,7 +46,6 @@ namespace Holoville.HOTween
 		public TweenParms Id (string tweenId) { id = tweenId; return this; }
 		public TweenParms OnComplete (TweenCallback callback) { onComplete = callback; return this; }
 		public TweenParms OnStart (TweenCallback callback) { onStart = callback; return this; }
-		public TweenParms OnUpdate (TweenCallback callback) { onUpdate = callback; return this; }
 		public TweenParms OnUpdate (TweenCallbackWParms callback) { onUpdateWParms = callback; return this; }
 	}
 
@@ -109,7 +108,6 @@ namespace Holoville.HOTween
 				float f = TweenRunner.Ease (p.ease.ToString (), backwards ? 1f - share : share);
 				for (int i = 0; i < members.Count; i++)
 					members [i].Item2 (TweenRunner.Lerp (from [i], to [i], f));
-				p.onUpdate?.Invoke ();
 				p.onUpdateWParms?.Invoke (new TweenEvent ());
 				if (share < 1f)
 					return true;

@@ -13,7 +13,6 @@ public class LTDescr
 	internal LeanTweenType ease = LeanTweenType.linear;
 	internal Action onComplete;
 	internal bool cancelled;
-	internal GameObject target;
 	public LTDescr setEase (LeanTweenType easeType) { ease = easeType; return this; }
 	public LTDescr setOnComplete (Action callback) { onComplete = callback; return this; }
 }
@@ -26,7 +25,7 @@ public static class LeanTween
 
 	static LTDescr Run (GameObject go, float time, Action<float> apply)
 	{
-		var d = new LTDescr { target = go };
+		var d = new LTDescr ();
 		running.Add (d);
 		float elapsed = 0f;
 		TweenRunner.Add (dt => {

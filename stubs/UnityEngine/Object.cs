@@ -40,22 +40,6 @@ namespace UnityEngine
 
 		public static T Instantiate<T> (T original) where T : Object { return (T)Clone (original, null); }
 		public static T Instantiate<T> (T original, Transform parent) where T : Object { return (T)Clone (original, parent); }
-		public static T Instantiate<T> (T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone (original, parent); }
-		public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			T o = (T)Clone (original, null);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			T o = (T)Clone (original, parent);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static Object Instantiate (Object original) { return Clone (original, null); }
 
 		// Clones a GameObject (or a component's GameObject) with its children and components, as the engine
 		// does: serialized fields are copied, and references into the cloned hierarchy point at the copies.

@@ -171,11 +171,9 @@ namespace UnityEngine
 			if (type == typeof (GameObject) || typeof (Component).IsAssignableFrom (type)) {
 				var go = new GameObject (name, false);
 				go.isPlaceholder = true;
-				go.isAsset = false;
 				go.transform.SetParent (placeUnder.TryGetValue (c, out Transform under) ? under : c.transform, false);
-				if (c.gameObject.isAsset || !objects.Contains (c.gameObject) && assets.Any (a => Tree (a).Contains (c.gameObject))) {
-					// A part of a prefab stays part of the prefab.
-				} else
+				// A part of a prefab stays part of the prefab, outside the scene.
+				if (objects.Contains (c.gameObject))
 					Register (go);
 				if (type == typeof (GameObject))
 					return go;
