@@ -12,7 +12,6 @@ public class UIRect : MonoBehaviour
 	protected float rectAlpha = 1f;
 	public virtual float alpha { get { return rectAlpha; } set { rectAlpha = value; } }
 	public void ResetAndUpdateAnchors () { }
-	public void UpdateAnchors () { }
 }
 
 public class UIWidget : UIRect

@@ -15,9 +15,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)real; } }
-		public static float unscaledTime { get { return (float)real; } }
-		public static float timeSinceLevelLoad { get { return (float)now; } }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static int frameCount { get; private set; }
 
@@ -39,13 +36,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
-
 	public static class Debug
 	{
 		/// <summary>How many errors and exceptions were logged since the start: a host or test reads it.</summary>
 		public static int ErrorCount { get; private set; }
-		public static bool isDebugBuild { get { return false; } }
 
 		static void Write (string level, object message)
 		{
@@ -53,16 +47,12 @@ namespace UnityEngine
 		}
 		public static void Log (object message) { Write ("", message); }
 		public static void Log (object message, Object context) { Write ("", message); }
-		public static void LogFormat (string format, params object[] args) { Write ("", string.Format (format, args)); }
 		public static void LogWarning (object message) { Write ("Warning: ", message); }
 		public static void LogWarning (object message, Object context) { Write ("Warning: ", message); }
-		public static void LogWarningFormat (string format, params object[] args) { Write ("Warning: ", string.Format (format, args)); }
 		public static void LogError (object message) { ErrorCount++; Write ("Error: ", message); }
 		public static void LogError (object message, Object context) { LogError (message); }
-		public static void LogErrorFormat (string format, params object[] args) { LogError (string.Format (format, args)); }
 		public static void LogException (Exception e) { ErrorCount++; Write ("Exception: ", e); }
 		public static void LogException (Exception e, Object context) { LogException (e); }
-		public static void Break () { }
 		public static void DrawLine (Vector3 a, Vector3 b) { }
 		public static void DrawLine (Vector3 a, Vector3 b, Color c) { }
 	}
@@ -76,18 +66,13 @@ namespace UnityEngine
 	{
 		/// <summary>The save folder; a host sets it before the scene is set up.</summary>
 		public static string persistentDataPath = System.IO.Path.Combine (System.IO.Path.GetTempPath (), "game-save");
-		public static string dataPath { get { return persistentDataPath; } }
-		public static string temporaryCachePath { get { return System.IO.Path.GetTempPath (); } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isWebPlayer { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static int targetFrameRate = 60;
-		public static bool runInBackground;
 		public static string version = "1.0";
 		public static string bundleIdentifier = "com.game.idle";
-		public static string identifier { get { return bundleIdentifier; } }
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		/// <summary>Every address the game asked the device to open, in order.</summary>
@@ -107,7 +92,6 @@ namespace UnityEngine
 		public static int width = 750;
 		public static int height = 1334;
 		public static float dpi = 326f;
-		public static bool fullScreen = true;
 	}
 
 	public static class SystemInfo
@@ -117,14 +101,11 @@ namespace UnityEngine
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
 		public static string operatingSystem { get { return "Android OS 8.0 (stand-in)"; } }
-		public static int systemMemorySize { get { return 2048; } }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
-		public Vector2 position;
 		public TouchPhase phase;
 	}
 
@@ -138,14 +119,11 @@ namespace UnityEngine
 		/// <summary>The fingers on the screen this frame; a host sets them around the frame after a touch.</summary>
 		public static readonly List<Touch> Touches = new List<Touch> ();
 		public static Touch[] touches { get { return Touches.ToArray (); } }
-		public static int touchCount { get { return Touches.Count; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool multiTouchEnabled = true;
 		public static bool GetMouseButton (int button) { return false; }
 		public static bool GetMouseButtonDown (int button) { return false; }
 		public static bool GetMouseButtonUp (int button) { return false; }
 		public static float GetAxis (string axis) { return 0f; }
-		public static bool GetKey (KeyCode key) { return false; }
 		public static bool GetKeyDown (KeyCode key) { return KeysDown.Contains (key); }
 		public static bool GetKeyUp (KeyCode key) { return KeysUp.Contains (key); }
 	}
@@ -161,13 +139,11 @@ namespace UnityEngine
 		{
 			return PlayerLoop.AllObjects ().SelectMany (g => g.ObjectsOf (type)).ToArray ();
 		}
-		public static void UnloadUnusedAssets () { }
 	}
 
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return Object.FindObjectOfType<Camera> (); } }
-		public float orthographicSize = 1f;
 		public Ray ScreenPointToRay (Vector3 p) { return new Ray (p, Vector3.forward); }
 	}
 

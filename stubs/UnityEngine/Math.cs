@@ -120,8 +120,6 @@ namespace UnityEngine
 		public static Color gray { get { return new Color (0.5f, 0.5f, 0.5f); } }
 		public static Color grey { get { return gray; } }
 		public static Color clear { get { return new Color (0, 0, 0, 0); } }
-		public static Color cyan { get { return new Color (0, 1, 1); } }
-		public static Color magenta { get { return new Color (1, 0, 1); } }
 		public static Color operator * (Color c, float d) { return new Color (c.r * d, c.g * d, c.b * d, c.a * d); }
 		public static Color operator * (Color a, Color b) { return new Color (a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
 		public static Color operator + (Color a, Color b) { return new Color (a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
@@ -154,12 +152,10 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Infinity = float.PositiveInfinity;
 		public const float Epsilon = float.Epsilon;
 		public static float Abs (float f) { return Math.Abs (f); }
 		public static int Abs (int f) { return Math.Abs (f); }
 		public static float Ceil (float f) { return (float)Math.Ceiling (f); }
-		public static int CeilToInt (float f) { return (int)Math.Ceiling (f); }
 		public static float Floor (float f) { return (float)Math.Floor (f); }
 		public static int FloorToInt (float f) { return (int)Math.Floor (f); }
 		public static float Round (float f) { return (float)Math.Round (f, MidpointRounding.ToEven); }

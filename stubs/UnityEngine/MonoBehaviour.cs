@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine (IEnumerator routine)
 		{
@@ -28,14 +27,12 @@ namespace UnityEngine
 				return null;
 			return PlayerLoop.StartRoutine (this, routine, methodName);
 		}
-		[Obsolete] public Coroutine StartCoroutine_Auto (IEnumerator routine) { return StartCoroutine (routine); }
 		public void StopCoroutine (IEnumerator routine) { PlayerLoop.StopRoutines (this, c => c.routine == routine); }
 		public void StopCoroutine (Coroutine routine) { PlayerLoop.StopRoutines (this, c => c == routine); }
 		public void StopCoroutine (string methodName) { PlayerLoop.StopRoutines (this, c => c.methodName == methodName); }
 		public void StopAllCoroutines () { PlayerLoop.StopRoutines (this, c => true); }
 
 		public void Invoke (string methodName, float time) { PlayerLoop.AddInvoke (this, methodName, time, -1f); }
-		public void InvokeRepeating (string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke (this, methodName, time, repeatRate); }
 		public void CancelInvoke () { PlayerLoop.CancelInvokes (this, null); }
 		public void CancelInvoke (string methodName) { PlayerLoop.CancelInvokes (this, methodName); }
 		public bool IsInvoking () { return PlayerLoop.IsInvoking (this, null); }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		readonly int instanceId = nextId++;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID () { return instanceId; }
 
 		static bool IsNull (Object o) { return ReferenceEquals (o, null) || o.destroyed; }
 		public static bool operator == (Object a, Object b)
@@ -35,8 +34,6 @@ namespace UnityEngine
 
 		public static void Destroy (Object obj) { Destroy (obj, 0f); }
 		public static void Destroy (Object obj, float t) { if (!IsNull (obj)) PlayerLoop.DestroyLater (obj, t); }
-		public static void DestroyImmediate (Object obj) { if (!IsNull (obj)) PlayerLoop.DestroyNow (obj); }
-		public static void DontDestroyOnLoad (Object target) { }
 
 		public static T Instantiate<T> (T original) where T : Object { return (T)Clone (original, null); }
 		public static T Instantiate<T> (T original, Transform parent) where T : Object { return (T)Clone (original, parent); }

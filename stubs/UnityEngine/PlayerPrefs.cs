@@ -47,7 +47,6 @@ namespace UnityEngine
 		public static string GetString (string key, string defaultValue) { return Prefs.TryGetValue (key, out object v) && v is string s ? s : defaultValue; }
 		public static bool HasKey (string key) { return Prefs.ContainsKey (key); }
 		public static void DeleteKey (string key) { Prefs.Remove (key); }
-		public static void DeleteAll () { Prefs.Clear (); }
 
 		public static void Save ()
 		{
@@ -67,7 +66,6 @@ namespace UnityEngine
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>> ();
 		public void AddField (string fieldName, string value) { fields.Add (new KeyValuePair<string, string> (fieldName, value ?? "")); }
 		public void AddField (string fieldName, int value) { AddField (fieldName, value.ToString ()); }
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> (); } }
 	}
 
 	public class WWW : IDisposable
@@ -119,7 +117,6 @@ namespace UnityEngine
 		public string error { get { task.Wait (); return failure; } }
 		public byte[] bytes { get { task.Wait (); return data; } }
 		public string text { get { task.Wait (); return Encoding.UTF8.GetString (data); } }
-		public static string EscapeURL (string s) { return Uri.EscapeDataString (s); }
 		public void Dispose () { }
 	}
 }

@@ -22,8 +22,6 @@ namespace UnityEngine
 		}
 
 		public Transform parent { get { return parentT; } set { SetParent (value, true); } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild (int index) { return children [index]; }
 		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
 
 		public void SetParent (Transform p) { SetParent (p, true); }
@@ -65,7 +63,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild (string path) { return Find (path); }
 
 		/// <summary>The names from the scene's root down to this one, joined by '/'.</summary>
 		public string GetPath () { return parentT == null ? name : parentT.GetPath () + "/" + name; }
