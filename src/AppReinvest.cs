@@ -11,7 +11,6 @@ public class AppReinvest : AppBase
 
 	public UILabel LabelInfo;
 	public UILabel LabelButton;
-	public GameObject goButtonReinvest;
 
 	/// <summary>
 	/// Shown over the app when a reinvest unlocks an item.
