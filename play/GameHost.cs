@@ -142,6 +142,10 @@ namespace Play
 			UICamera.currentTouchID = 0;
 			try {
 				if (method == null) {
+					// A touch reaches an object only while its collider, where it has one, is on.
+					Collider collider = go.GetComponent<Collider> ();
+					if (collider != null && !collider.enabled)
+						return "nothing there takes a touch: " + objectName;
 					go.SendMessage ("OnPress", true, SendMessageOptions.DontRequireReceiver);
 					go.SendMessage ("OnPress", false, SendMessageOptions.DontRequireReceiver);
 					go.SendMessage ("OnClick", SendMessageOptions.DontRequireReceiver);

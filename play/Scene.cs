@@ -72,9 +72,16 @@ namespace Play
 			Tuple.Create (typeof (AppInvestments), "goFVButtonUpgrade", typeof (AppInvestments), "Click_FullView_Upgrade"),
 			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesBitminer", typeof (AppUpgrades), "FullView_Show"),
 			Tuple.Create (typeof (AppUpgrades), "goFVButtonUpgrade", typeof (AppUpgrades), "Click_Bitminer_Upgrade"),
+			Tuple.Create (typeof (AppUpgrades), "goUpgradeButton", typeof (AppUpgrades), "Click_Bitminer_Upgrade"),
+			Tuple.Create (typeof (TaskSystem), "_taskComplete", typeof (SmartPhone), "OnClick_TasksLabel"),
+			Tuple.Create (typeof (PanelMain), "_LabelTaskStatus", typeof (SmartPhone), "OnClick_TasksLabel"),
+			Tuple.Create (typeof (AppTasks), "_SkipButton", typeof (AppTasks), "Click_Skip"),
 			Tuple.Create (typeof (PopupWindow), "Button1", typeof (PopupWindow), "Click_Button1"),
 			Tuple.Create (typeof (PopupWindow), "Button2", typeof (PopupWindow), "Click_Button2"),
 			Tuple.Create (typeof (PopupWindow), "Button3", typeof (PopupWindow), "Click_Button3"),
+			Tuple.Create (typeof (PopupWindow), "ButtonX", typeof (PopupWindow), "Click_ButtonX"),
+			Tuple.Create (typeof (PopupWindow), "ButtonPrev", typeof (PopupWindow), "Click_Button1"),
+			Tuple.Create (typeof (PopupWindow), "ButtonNext", typeof (PopupWindow), "Click_Button3"),
 			Tuple.Create (typeof (RandomEvent), "Button1", typeof (RandomEvent), "Click_WatchVideo"),
 			Tuple.Create (typeof (RandomEvent), "Button2", typeof (RandomEvent), "Click_BuySkip"),
 			Tuple.Create (typeof (RandomEvent), "Button3", typeof (RandomEvent), "Click_Continue"),
@@ -84,13 +91,34 @@ namespace Play
 			Tuple.Create (typeof (AppSettings), "_ToggleRewards", typeof (AppSettings), "Click_TaskEmails"),
 		};
 
-		/// <summary>Fields that hold a button another field already holds: owner and field, then the
-		/// owner and field of the button.</summary>
-		static readonly Tuple<Type, string, Type, string>[] SameButton = {
+		/// <summary>Fields that hold a part another field already holds: owner and field, then the
+		/// owner and field of the part.</summary>
+		static readonly Tuple<Type, string, Type, string>[] SamePart = {
 			Tuple.Create (typeof (AppInvestments), "buttonBuy", typeof (AppInvestments), "goFVButtonBuy"),
 			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsBuy", typeof (AppInvestments), "goFVButtonBuy"),
 			Tuple.Create (typeof (TaskSystem), "_tutorialInvestmentsUpgrade", typeof (AppInvestments), "goFVButtonUpgrade"),
-			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesUpgrade", typeof (AppUpgrades), "goFVButtonUpgrade"),
+			Tuple.Create (typeof (TaskSystem), "_tutorialUpgradesUpgrade", typeof (AppUpgrades), "goUpgradeButton"),
+			Tuple.Create (typeof (AppDebug), "_PanelFPS", typeof (PanelMain), "_PanelFPS"),
+		};
+
+		/// <summary>Parts that sit inside another part, which the game shows and hides with them: the
+		/// owner and field of the part they sit in, then the owner and fields of the parts.</summary>
+		static readonly Tuple<Type, string, Type, string[]>[] Inside = {
+			Tuple.Create (typeof (PopupWindow), "Button1", typeof (PopupWindow), new[] { "LabelButton1" }),
+			Tuple.Create (typeof (PopupWindow), "Button2", typeof (PopupWindow), new[] { "LabelButton2" }),
+			Tuple.Create (typeof (PopupWindow), "Button3", typeof (PopupWindow), new[] { "LabelButton3" }),
+			Tuple.Create (typeof (PopupWindow), "ButtonX", typeof (PopupWindow), new[] { "LabelButtonX" }),
+			Tuple.Create (typeof (PopupWindow), "ButtonPrev", typeof (PopupWindow), new[] { "LabelButtonPrev" }),
+			Tuple.Create (typeof (PopupWindow), "ButtonNext", typeof (PopupWindow), new[] { "LabelButtonNext" }),
+			Tuple.Create (typeof (PopupWindow), "_EmailRewards", typeof (EmailRewards),
+				new[] { "_LabelFrom", "_LabelBody", "_LabelTask", "_LabelReward", "_LabelAction", "_sprCoin", "_sprHb" }),
+			Tuple.Create (typeof (RandomEvent), "ButtonParent", typeof (RandomEvent), new[] { "Button1", "Button2", "Button3" }),
+			Tuple.Create (typeof (RandomEvent), "Button1", typeof (RandomEvent), new[] { "LabelButton1" }),
+			Tuple.Create (typeof (RandomEvent), "Button2", typeof (RandomEvent), new[] { "LabelButton2", "LabelHbCost" }),
+			Tuple.Create (typeof (RandomEvent), "Button3", typeof (RandomEvent), new[] { "LabelButton3" }),
+			Tuple.Create (typeof (RandomEvent), "CardBigParent", typeof (RandomEvent),
+				new[] { "CardBigLabelDesc", "CardBigLabelResult", "CardBigIcon", "CardBigIconNo" }),
+			Tuple.Create (typeof (AppTasks), "_SkipButtonParent", typeof (AppTasks), new[] { "_SkipButton" }),
 		};
 
 		/// <summary>Windows shown and hidden as a whole: owner and the field of its window; the owner's art
@@ -145,30 +173,40 @@ namespace Play
 			// An app's full view is a panel of its own, shown only while an item is viewed in full.
 			foreach (Type t in new[] { typeof (AppInvestments), typeof (AppUpgrades) })
 				SetPart (Find (t), "FullView", Child (Find (t).transform, "FullView", typeof (UIPanel)));
+			var main = (PanelMain)Find (typeof (PanelMain));
 			foreach (var b in Buttons) {
 				Component owner = Find (b.Item1);
-				bool toggle = owner.GetType ().GetField (b.Item2, Fields).FieldType == typeof (UIToggle);
-				// A button sits where its handler shows it: in its app, on the phone's home screen, or in
-				// its owner's window.
+				Type type = owner.GetType ().GetField (b.Item2, Fields).FieldType;
+				// A button sits where its handler shows it: in its app, on the phone's home screen, on the
+				// main screen (the phone's other buttons), or in its owner's window.
 				Component handler = Find (b.Item3);
 				GameObject under = b.Item2.StartsWith ("goFV") ? Part (owner, "FullView")
-					: handler is AppBase ? handler.gameObject : b.Item4.StartsWith ("Click_OpenApp") ? phoneParent
-					: Windows.Where (w => w.Item1 == b.Item1).Select (w => Part (owner, w.Item2)).FirstOrDefault () ?? owner.gameObject;
-				GameObject button = Child (under.transform, b.Item2, typeof (UISprite), toggle ? typeof (UIToggle) : typeof (UIButton));
+					: handler is AppBase ? handler.gameObject
+					: handler is SmartPhone ? (b.Item4.StartsWith ("Click_OpenApp") ? phoneParent : main.gameObject)
+					: Window (owner) ?? owner.gameObject;
+				GameObject button = Child (under.transform, b.Item2, type == typeof (UILabel) ? type : typeof (UISprite));
 				var call = new EventDelegate ((MonoBehaviour)handler, b.Item4);
-				if (toggle)
-					button.GetComponent<UIToggle> ().onChange.Add (call);
+				if (type == typeof (UIToggle))
+					button.AddComponent<UIToggle> ().onChange.Add (call);
 				else
-					button.GetComponent<UIButton> ().onClick.Add (call);
+					button.AddComponent<UIButton> ().onClick.Add (call);
 				SetPart (owner, b.Item2, button);
 			}
-			foreach (var same in SameButton)
-				SetPart (Find (same.Item1), same.Item2, Part (Find (same.Item3), same.Item4));
+			foreach (var same in SamePart)
+				SetPart (Find (same.Item1), same.Item2, Holder (Find (same.Item3), same.Item4));
+			foreach (var inside in Inside)
+				foreach (string field in inside.Item4)
+					Holder (Find (inside.Item3), field).transform.SetParent (Holder (Find (inside.Item1), inside.Item2).transform, false);
 			// A menu item template's click goes to its item, and so does each clone's.
 			foreach (var w in Wired.Where (w => typeof (MenuItemBase).IsAssignableFrom (w.Item3 [0]))) {
 				GameObject template = Part (Find (w.Item1), w.Item2);
 				template.AddComponent<UIButton> ().onClick.Add (new EventDelegate ((MonoBehaviour)template.GetComponent (w.Item3 [0]), "Clicked"));
 			}
+			// The FPS counter sits in the panel that the main screen hides and the debug menu toggles.
+			Find (typeof (FPSCounter_NGUI)).transform.SetParent (main._PanelFPS.transform, false);
+			// The app's version, as the built scene holds it.
+			main._bundleVersion = main._appVersionString = "1.1";
+			main._bundleCode = 11;
 			BuildCards ((RandomEvent)Find (typeof (RandomEvent)));
 			BuildDebugButtons ((AppDebug)Find (typeof (AppDebug)));
 			FillArrays ();
@@ -179,6 +217,25 @@ namespace Play
 		static Component Find (Type t)
 		{
 			return Resources.FindObjectsOfTypeAll (t).Cast<Component> ().First ();
+		}
+
+		/// <summary>The window an owner's art sits in, if it has one.</summary>
+		static GameObject Window (Component owner)
+		{
+			return Windows.Where (w => w.Item1 == owner.GetType ()).Select (w => Part (owner, w.Item2)).FirstOrDefault ();
+		}
+
+		/// <summary>The part an owner's field holds; a new one in the owner's window, or in the owner,
+		/// when the scene has none yet.</summary>
+		static GameObject Holder (Component owner, string field)
+		{
+			GameObject go = Part (owner, field);
+			if (go == null) {
+				Type type = owner.GetType ().GetField (field, Fields).FieldType;
+				go = Child ((Window (owner) ?? owner.gameObject).transform, field, type == typeof (GameObject) ? Type.EmptyTypes : new[] { type });
+				SetPart (owner, field, go);
+			}
+			return go;
 		}
 
 		static void Set (Component owner, string field, object value)
@@ -217,10 +274,12 @@ namespace Play
 				GameObject card = Child (cardsParent.transform, "Card" + i);
 				Set (cards, "Card" + i + "Icon", Sprite (card.transform, "Card" + i + "Icon"));
 				GameObject face = Child (card.transform, "Face" + i);
-				GameObject bg = Child (face.transform, "Card" + i + "BG", typeof (UISprite), typeof (UIButton), typeof (CustomFrameAnimation));
-				bg.GetComponent<UIButton> ().onClick.Add (new EventDelegate (cards, "Click_Card"));
-				SetPart (cards, "Card" + i + "BG", bg);
+				SetPart (cards, "Card" + i + "BG", Button (face.transform, "Card" + i + "BG", cards, "Click_Card", typeof (CustomFrameAnimation)));
 			}
+			// Before a pick: reveal the cards for hyperbits (its cost on it), or don't play.
+			GameObject startGroup = Holder (cards, "ButtonStartGroup");
+			Holder (cards, "LabelRevealCost").transform.SetParent (Button (startGroup.transform, "ButtonReveal", cards, "Click_Reveal").transform, false);
+			Button (startGroup.transform, "ButtonDontPlay", cards, "Click_DontPlay");
 		}
 
 		/// <summary>The debug menu's grid: a button for each of its handlers, in their order.</summary>
@@ -229,7 +288,20 @@ namespace Play
 			GameObject grid = Child (debug.transform, "ButtonGrid", typeof (UIGrid));
 			SetPart (debug, "_ButtonGrid", grid);
 			foreach (MethodInfo m in typeof (AppDebug).GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where (m => m.Name.StartsWith ("Click_")))
-				Child (grid.transform, m.Name, typeof (UISprite), typeof (UIButton)).GetComponent<UIButton> ().onClick.Add (new EventDelegate (debug, m.Name));
+				Button (grid.transform, m.Name, debug, m.Name);
+			// Its text inputs, the unlock code's and the reset bonus's: a change calls the handler with the input's label.
+			foreach (string handler in new[] { "Input_CodeOnChange", "Input_BonusOnChange" }) {
+				GameObject input = Child (debug.transform, handler.Replace ("OnChange", ""), typeof (UILabel), typeof (UIInput));
+				input.GetComponent<UIInput> ().onChange.Add (new EventDelegate (debug, handler) { parameter = input.GetComponent<UILabel> () });
+			}
+		}
+
+		/// <summary>A button under a parent, whose click calls a script's handler.</summary>
+		static GameObject Button (Transform parent, string name, MonoBehaviour handler, string method, params Type[] more)
+		{
+			GameObject button = Child (parent, name, new[] { typeof (UISprite), typeof (UIButton) }.Concat (more).ToArray ());
+			button.GetComponent<UIButton> ().onClick.Add (new EventDelegate (handler, method));
+			return button;
 		}
 
 		static UISprite Sprite (Transform parent, string name)

@@ -10,10 +10,14 @@ namespace Tests
 		public void SkippedTaskIsReplacedByANewOne ()
 		{
 			using (var s = Session.Player ()) {
+				// The main screen's task label opens the app; its skip button shows after a first reinvest.
+				s.Run ("tap _LabelTaskStatus", "wait 2");
+				Assert.True (AppTasks.Instance.gameObject.activeInHierarchy);
+				Assert.Equal ("no active object: _SkipButton\n", s.Run ("tap _SkipButton"));
 				PanelMain.Instance._StatReinvests = 1;
-				string before = TaskSystem.Instance._LabelTask.text;
+				s.Run ("tap SmartPhone Click_Home", "wait 2");
 				s.OpenApp ("Tasks");
-				s.Run ("tap App14_Tasks Click_Skip", "wait 1", "tap Button3", "wait 3");
+				s.Run ("tap _SkipButton", "wait 1", "tap Button3", "wait 3");
 				Assert.Equal (1, MySettings.Load (SaveKeys.taskSkipCount, 0));
 			}
 		}
@@ -123,7 +127,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DebugMenuMovesToTheNextDay ()
+		public void DebugMenuMovesToTheNextDayAndItsCodeShowsTheFpsCounter ()
 		{
 			using (var s = Session.Player ()) {
 				Assert.Equal ("not a touch: Click_OpenApp_MoreDebug on SmartPhone\n", s.Run ("tap SmartPhone Click_OpenApp_MoreDebug"));
@@ -132,6 +136,11 @@ namespace Tests
 				Assert.Equal ("no active object: Click_Jump246\n", s.Run ("tap Click_Jump246"));
 				s.Run ("tap Click_NextDay", "wait 2");
 				Assert.Contains ("Next Day!", s.Screen);
+				// The unlock code typed into its input shows every debug button; one shows the FPS counter.
+				Assert.DoesNotContain ("FPSCounter_NGUI", s.Screen);
+				s.Run ("tap Input_Code set_value 903583", "wait 1", "tap Click_ToggleFPS", "wait 1");
+				Assert.True (AppDebug.isFullUnlocked);
+				Assert.Contains ("FPSCounter_NGUI: 60.0", s.Screen);
 			}
 		}
 	}

@@ -68,8 +68,11 @@ namespace Tests
 		public void RatingPromptLeadsToTheStoreReviewPage ()
 		{
 			using (var s = Session.Player ()) {
-				AppRater.StartRatingCheck (true);
-				s.Run ("wait 1");
+				// Past the tutorial two tasks are done, and the third, "Unbox 1 Hyperbits", is done now.
+				TaskSystem._highestTaskCompleted = 6;
+				PanelMain.Instance._StatUnboxedHbAllTime += 1;
+				s.Run ("wait 2", "tap _taskComplete", "wait 2", "tap _SkipButton", "wait 3");
+				Assert.Equal (7, TaskSystem._highestTaskCompleted);
 				Assert.Contains ("LOVE IT!", s.Screen);
 				s.Run ("tap Button3", "wait 2", "tap Button3", "wait 2");
 				Assert.Contains (UnityEngine.Application.OpenedURLs, u => u.StartsWith ("market://details"));
@@ -113,7 +116,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PetWalksInTheRoomAndTheFpsCounterCounts ()
+		public void PetWalksInTheRoom ()
 		{
 			using (var s = Session.Player ()) {
 				Session.GiveHyperbits (100);
@@ -127,7 +130,6 @@ namespace Tests
 				float x = walker.transform.localPosition.x;
 				s.Run ("wait 2");
 				Assert.NotEqual (x, walker.transform.localPosition.x);
-				Assert.Contains ("FPSCounter_NGUI: 60.0", s.Screen);
 			}
 		}
 	}

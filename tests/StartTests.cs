@@ -1,3 +1,4 @@
+using System;
 using System.Numerics;
 using Xunit;
 
@@ -30,23 +31,35 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TutorialTaskIsCompletedAndRewardedThenPointsAtThePhone ()
+		public void TutorialIsPlayedThroughByTheButtonsTheHandPointsAt ()
 		{
 			using (var s = Session.NewPlayer ()) {
+				// The task window is tapped through its reward texts and the next task until it closes.
+				Action collect = () => Assert.True (s.WaitFor (() => !TaskSystem.Instance._goParent.activeSelf
+					|| s.Run ("tap TaskSystem Click_Window", "wait 2") == null, 8));
 				s.Run ("tap TaskSystem Click_Window", "wait 1", "tap TaskSystem Click_Window", "wait 1");
 				for (int i = 0; i < 50; i++)
 					s.Run ("tap CoinSpawnCollider");
 				s.Run ("wait 3");
 				Assert.Contains ("COMPLETED!!", s.Screen);
 				long hb = PanelMain.Instance._currentHyperbit;
-				s.Run ("tap TaskSystem Click_Window", "wait 1", "tap TaskSystem Click_Window", "wait 3");
+				collect ();
 				Assert.Equal (hb + 1, PanelMain.Instance._currentHyperbit);
 				Assert.Contains ("1 Lottery Tickets Left", s.Screen);
-				if (TaskSystem.Instance._goParent.activeSelf)
-					s.Run ("tap TaskSystem Click_Window", "wait 2");
-				Assert.True (s.WaitFor (() => TaskSystem.Instance._sprHandPoint.gameObject.activeInHierarchy, 5));
-				s.Run ("tap goPhoneButton", "wait 2");
-				Assert.True (SmartPhone.Instance.isPhoneOpen);
+				Assert.Equal ("button is disabled: _tutorialUpgradesApp\n", s.Run ("tap goPhoneButton", "wait 2", "tap _tutorialUpgradesApp"));
+				s.Run ("tap _tutorialInvestmentsApp", "wait 2", "tap \"Inv_Item 000\"", "wait 2", "tap goFVButtonBuy", "wait 3");
+				collect ();
+				s.Run ("tap goFVButtonUpgrade", "wait 3");
+				collect ();
+				s.Run ("wait 60");
+				collect ();
+				Assert.Contains ("Upgrade BitMiner to v.1.3", s.Screen);
+				s.Run ("tap _tutorialUpgradesApp", "wait 2", "tap goUpgradeButton", "wait 3");
+				collect ();
+				Assert.Equal (4, TaskSystem._highestTaskCompleted);
+				// The buttons answer again: the popup's GO! opens the Upgrades list.
+				Assert.Equal ("", s.Run ("tap Button3", "wait 2"));
+				Assert.False (PopupWindow.Instance.isVisible);
 			}
 		}
 	}

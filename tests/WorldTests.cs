@@ -25,14 +25,16 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				PanelMain.Instance._currentBTC = 1000;
 				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
-				// A card event is offered as an icon; a tap on it deals the cards.
+				// A card event is offered as an icon; a tap on it deals the cards, and none is dealt before.
+				Assert.Equal ("nothing there takes a touch: RandomCardsIcon\n", s.Run ("tap RandomCardsIcon"));
 				RandomEvent.Instance.Show ();
 				s.Run ("wait 2");
 				Assert.True (RandomCardsIcon.Instance._goParent.activeSelf);
 				s.Run ("tap RandomCardsIcon");
 				Assert.True (s.WaitFor (() => RandomEvent.Instance.isVisible, 5));
+				Assert.Equal ("no active object: Button3\n", s.Run ("tap Button3"));
 				s.Run ("wait 2", "tap Card1BG", "wait 4");
-				Assert.Contains ("RandomEvent/Panel/CardBigLabelResult", s.Screen);
+				Assert.Contains ("RandomEvent/Panel/CardBigParent/CardBigLabelResult", s.Screen);
 				s.Run ("tap Button3", "wait 3");
 				Assert.False (RandomEvent.Instance.isVisible);
 				Assert.Equal (1, MySettings.Load (SaveKeys.firstRandomEventCard, 0) + 1);
@@ -45,10 +47,12 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				PanelMain.Instance._currentBTC = 1000;
 				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
+				Assert.Equal ("nothing there takes a touch: EmailRewards\n", s.Run ("tap EmailRewards"));
 				PanelMain.Instance._softwareVersion = GameDB.Instance._dbVersions [2];
 				Assert.True (s.WaitFor (() => EmailRewards.Instance._goParent.activeSelf, 200));
 				s.Run ("wait 1", "tap EmailRewards", "wait 2");
 				Assert.Contains ("NEW EMAIL", s.Screen);
+				Assert.Contains ("PopupWindow/Panel/_EmailRewards/_LabelFrom: From:", s.Screen);
 				s.Run ("tap Button3", "wait 5");
 				Assert.Contains ("EmailReward", FlurryAnalytics.Events);
 				// This email asks for a banner ad, which the ad network shows.
@@ -92,6 +96,13 @@ namespace Tests
 		{
 			using (var s = Session.Player ()) {
 				Assert.True (s.WaitFor (() => NewsTicker.Instance.Ticker.gameObject.activeInHierarchy && NewsTicker.Instance.Ticker.text.Length > 0, 30));
+				// The news feed pages back with its buttons and closes with its X.
+				s.Run ("wait 20", "tap NewsTicker Click_Feed", "wait 1");
+				string latest = PopupWindow.Instance.LabelContent.text;
+				s.Run ("tap ButtonPrev", "wait 1");
+				Assert.NotEqual (latest, PopupWindow.Instance.LabelContent.text);
+				s.Run ("tap ButtonX", "wait 1");
+				Assert.False (PopupWindow.Instance.isVisible);
 				s.Run ("tap Avatar", "wait 3");
 				Assert.True (SpeechBubble.Instance.isVisible);
 				Assert.Contains ("SpeechBubbleParent/LabelSpeechBubble", s.Screen);

@@ -105,6 +105,8 @@ public class EventDelegate
 {
 	public MonoBehaviour target;
 	public string methodName;
+	/// <summary>What a method with a parameter gets, as the scene sets it; else the clicked button.</summary>
+	public object parameter;
 
 	public EventDelegate (MonoBehaviour target, string methodName)
 	{
@@ -112,13 +114,13 @@ public class EventDelegate
 		this.methodName = methodName;
 	}
 
-	/// <summary>Calls it; a method that takes a GameObject gets the button that was clicked.</summary>
+	/// <summary>Calls it; a method that takes a parameter gets the one set, or the button that was clicked.</summary>
 	public void Execute ()
 	{
 		if (target == null)
 			return;
 		var m = target.GetType ().GetMethods ().First (x => x.Name == methodName && x.GetParameters ().Length <= 1);
-		m.Invoke (target, m.GetParameters ().Length == 0 ? null : new object[] { UIButton.current != null ? UIButton.current.gameObject : null });
+		m.Invoke (target, m.GetParameters ().Length == 0 ? null : new object[] { parameter ?? (UIButton.current != null ? UIButton.current.gameObject : null) });
 	}
 
 	public static void Execute (List<EventDelegate> list)
@@ -198,9 +200,11 @@ public class UIInput : MonoBehaviour
 	public delegate char OnValidate (string text, int charIndex, char addedChar);
 	public OnValidate onValidate;
 	public UILabel label;
+	public List<EventDelegate> onChange = new List<EventDelegate> ();
 	UILabel Label { get { return label != null ? label : GetComponent<UILabel> (); } }
 
-	/// <summary>The typed text; each character passes the validator, as the keyboard's do.</summary>
+	/// <summary>The typed text; each character passes the validator, as the keyboard's do, and the change
+	/// handlers are called.</summary>
 	public string value {
 		get { return Label != null ? Label.text : ""; }
 		set {
@@ -212,6 +216,7 @@ public class UIInput : MonoBehaviour
 			}
 			if (Label != null)
 				Label.text = typed.ToString ();
+			EventDelegate.Execute (onChange);
 		}
 	}
 }
