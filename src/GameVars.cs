@@ -47,7 +47,7 @@ namespace InitScripts
 		public static float IdleSleepModeMax = 120f;
 
 		public static int MaxInvestmentQty = 100;
-		public static float InvestmentMultiplierHigh = 1.25f;
+		public static float InvestmentMultiplierHigh = 1.15f;
 		public static float InvestmentMultiplierLow = 1.07f;
 		public static float InvestmentMultiplierStep = 0.01f;
 		// Offline levels go to 10, and to 20 once BitMiner v.25.0 is reached.

@@ -46,11 +46,32 @@ public class MenuItemUpgrades : MenuItemBase
         UpdateItem();
     }
 
+    /// <summary>
+    /// A locked unlock item sold for hyperbits.
+    /// </summary>
+    bool HasHbPrice
+    {
+        get { return isUnlockItem && !ue.isUnlocked && ue.row != null && ue.row._hbcost > 0; }
+    }
+
+    /// <summary>
+    /// A locked item without a price stays out of the room: the tap only plays the error sound.
+    /// </summary>
+    public override void Clicked()
+    {
+        if (!ue.isUnlocked && !HasHbPrice)
+        {
+            SoundManager.PlaySound(SoundName.UIError);
+            return;
+        }
+        base.Clicked();
+    }
+
     public void UpdateItem()
     {
         if (ue == null) return;
 
-        bool bHbPrice = isUnlockItem && !ue.isUnlocked && ue.row != null && ue.row._hbcost > 0;
+        bool bHbPrice = HasHbPrice;
         goButtonHb.SetActive(bHbPrice);
         if (bHbPrice)
         {

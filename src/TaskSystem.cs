@@ -828,7 +828,7 @@ public class TaskSystem : MonoBehaviour {
                 _ieGoal = GameDB.Instance._dbInvestments[iItem - 1];
             }
             _goalTotal = MySettings.Load(SaveKeys.taskGenGoalTotal, -1);
-            _goalTotalBig = MySettings.Load(SaveKeys.taskGenGoalTotalBig, -1);
+            _goalTotalBig = MySettings.Load(SaveKeys.taskGenGoalTotalBig, -1L);
             _goalVersion = MySettings.Load(SaveKeys.taskGenGoalVersion, -1.0f);
             _goalRewardTier = MySettings.Load(SaveKeys.taskGenGoalReward, -1);
             _goalRewardType = (RewardType)MySettings.Load(SaveKeys.taskGenGoalRewardType, 0);

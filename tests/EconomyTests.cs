@@ -44,14 +44,20 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				PanelMain.Instance._currentBTC = 100000;
 				s.OpenApp ("Upgrades");
+				// A locked room item stays out of the room until the BitMiner version unlocks it.
+				UpgradeEntry tier2 = GameDB.Instance._dbUpgrade.First (u => u.level == 2 && u.row._era == 1);
+				string row = "\"" + tier2.menuItems.First ().name + "\"";
+				s.Run ("tap " + row, "wait 2");
+				Assert.False (tier2.isActive);
 				float before = PanelMain.Instance._softwareVersion.Version;
 				s.Run ("tap _tutorialUpgradesBitminer", "wait 1", "tap App01_Upgrades/FullView/goFVButtonUpgrade", "wait 2");
 				Assert.True (PanelMain.Instance._softwareVersion.Version > before);
 				for (int i = 0; i < 2; i++)
 					s.Run ("tap App01_Upgrades/FullView/goFVButtonUpgrade", "wait 1", "tap Button1", "wait 1");
 				Assert.Equal (2f, PanelMain.Instance._softwareVersion.Version);
-				UpgradeEntry tier2 = GameDB.Instance._dbUpgrade.First (u => u.level == 2 && u.row._era == 1);
 				Assert.True (tier2.isUnlocked);
+				s.Run ("tap " + row, "wait 2");
+				Assert.True (tier2.isActive);
 			}
 		}
 

@@ -83,6 +83,10 @@ namespace Tests
 				s.OpenApp ("Achievements");
 				s.Run ("tap \"" + taps.name + "\" Clicked", "wait 1");
 				Assert.Contains ("Tapper", s.Screen);
+				// The next tier's count is in its text, and the bonus is a percent of the coins.
+				Assert.Contains ("Next Tier: Mine with 1000 taps", s.Screen);
+				Assert.Contains ("+2% Current (+5% @ Tier 2)", s.Screen);
+				Assert.Equal (2d, AchievementSystem._currentBonusTotal, 3);
 			}
 		}
 	}

@@ -60,6 +60,9 @@ namespace Tests
 			using (var s = Session.Player ()) {
 				InvestmentEntry lottery = GameDB.Instance._dbInvestments [0];
 				PanelMain.Instance._currentBTC = BigInteger.Pow (10, 30);
+				// The second ticket costs 1.15 times the first, 50.
+				Assert.True (PanelMain.Instance.Inv_Buy (lottery));
+				Assert.Equal (new BigInteger (57), lottery.price);
 				BigInteger last = lottery.price;
 				for (int i = 0; i < 3; i++) {
 					Assert.True (PanelMain.Instance.Inv_Buy (lottery));

@@ -105,9 +105,11 @@ namespace Tests
 				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
 				PanelMain.Instance.Software_Buy (GameDB.Instance._dbVersions [1]);
 				s.Run ("wait 2");
+				Assert.Equal ("Unbox 1 Hyperbits", TaskSystem.Instance._LabelTask.text);
 			}
 			using (var again = new Session (folder)) {
 				again.Run ("wait 12");
+				Assert.Equal ("Unbox 1 Hyperbits", TaskSystem.Instance._LabelTask.text);
 				Assert.Equal (2, GameDB.Instance._dbInvestments [0].qty);
 				Assert.Equal (1.3f, PanelMain.Instance._softwareVersion.Version, 3);
 				Assert.True (PanelMain.Instance._currentBTC > 90000);
