@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Numerics;
 using Xunit;
@@ -91,15 +92,37 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SecondCloudRestoreTheSameDayIsRefused ()
+		public void SecondCloudRestoreTheSameDayIsRefusedAfterARestartThatKeepsTheSignIn ()
+		{
+			string folder;
+			using (var s = Session.Player ()) {
+				folder = s.Folder;
+				s.OpenApp ("CloudSave");
+				s.Run ("tap App17_CloudSave Click_SaveCloud", "wait 1", "tap Button3", "wait 2",
+					"tap App17_CloudSave Click_SaveCloud", "wait 1", "tap Button3", "wait 2",
+					"tap App17_CloudSave Click_LoadCloud", "wait 1", "tap Button3", "wait 3");
+				Assert.Contains ("Game Restored!", s.Screen);
+			}
+			using (var again = new Session (folder)) {
+				again.Run ("wait 12");
+				Assert.True (Prime31.PlayGameServices.isSignedIn ());
+				PopupWindow.Instance.CloseAll ();
+				PanelMain.Instance._currentBTC = 5;
+				again.OpenApp ("CloudSave");
+				again.Run ("tap App17_CloudSave Click_LoadCloud", "wait 1", "tap Button3", "wait 3");
+				Assert.Contains ("It's too soon since your last restore.", again.Screen);
+				Assert.Equal (new BigInteger (5), PanelMain.Instance._currentBTC);
+			}
+		}
+
+		[Fact]
+		public void QuitStampsTheServerTimeOfTheQuitNotOfTheStart ()
 		{
 			using (var s = Session.Player ()) {
-				MySettings.CloudRestoreTimerReset ();
-				MySettings.Save (SaveKeys.cloudLastRestoreUptime, 1L);
-				Assert.False (MySettings.CloudRestoreTimerCheck ());
-				s.Run ("wait 1");
-				Assert.Contains ("It's too soon since your last restore.", s.Screen);
+				System.Threading.Thread.Sleep (2000);
 			}
+			DateTime saved = DateTime.FromBinary (MySettings.Load (SaveKeys.lastServerDate, 0L));
+			Assert.InRange ((DateTime.UtcNow - saved.ToUniversalTime ()).TotalSeconds, -1, 1);
 		}
 
 		[Fact]

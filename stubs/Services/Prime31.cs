@@ -107,7 +107,6 @@ namespace Prime31
 	public static class PlayGameServices
 	{
 		public const string LocalPlayerId = "local-player";
-		static bool signedIn;
 
 		static string Folder (string kind)
 		{
@@ -116,16 +115,19 @@ namespace Prime31
 			return dir;
 		}
 
-		public static bool isSignedIn () { return signedIn; }
+		/// <summary>The signed-in account, kept in the save folder as a device keeps it, until sign-out.</summary>
+		static string SignIn { get { return Path.Combine (Folder ("account"), "signed-in"); } }
+
+		public static bool isSignedIn () { return File.Exists (SignIn); }
 		public static void authenticate ()
 		{
-			signedIn = true;
+			File.WriteAllText (SignIn, LocalPlayerId);
 		}
-		public static void signOut () { signedIn = false; }
+		public static void signOut () { File.Delete (SignIn); }
 
 		public static void saveSnapshot (string snapshotName, bool createIfMissing, byte[] data, string description, GPGSnapshotConflictPolicy policy)
 		{
-			if (!signedIn) {
+			if (!isSignedIn ()) {
 				GPGManager.Saved ("not signed in");
 				return;
 			}
@@ -137,8 +139,8 @@ namespace Prime31
 		public static void loadSnapshot (string snapshotName)
 		{
 			string file = Path.Combine (Folder ("snapshots"), snapshotName);
-			if (!signedIn || !File.Exists (file)) {
-				GPGManager.Loaded (null, signedIn ? "snapshot not found" : "not signed in");
+			if (!isSignedIn () || !File.Exists (file)) {
+				GPGManager.Loaded (null, isSignedIn () ? "snapshot not found" : "not signed in");
 				return;
 			}
 			GPGManager.Loaded (new GPGSnapshot { metadata = Metadata (file), data = File.ReadAllBytes (file) }, null);
@@ -160,7 +162,7 @@ namespace Prime31
 		/// <summary>Shows the list of snapshots: the player's pick is the newest one.</summary>
 		public static void showSnapshotList (int maxSavedGamesToShow, string title, bool allowAddButton, bool allowDelete)
 		{
-			GPGSnapshotMetadata newest = signedIn ? Snapshots ().FirstOrDefault () : null;
+			GPGSnapshotMetadata newest = isSignedIn () ? Snapshots ().FirstOrDefault () : null;
 			if (newest != null)
 				GPGManager.Selected (newest);
 		}

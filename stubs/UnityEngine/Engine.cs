@@ -216,11 +216,20 @@ namespace UnityEngine
 	}
 
 	/// <summary>The platform's Java classes: there is no Java here, so a call answers with the default.</summary>
+	/// <summary>The bridge to the device's Java classes: the device clock answers
+	/// (android.os.SystemClock.elapsedRealtime, this machine's time since boot in milliseconds),
+	/// every other call answers nothing.</summary>
 	public class AndroidJavaClass : IDisposable
 	{
-		public AndroidJavaClass (string className) { }
+		readonly string className;
+		public AndroidJavaClass (string className) { this.className = className; }
 		public void CallStatic (string method, params object[] args) { }
-		public T CallStatic<T> (string method, params object[] args) { return default (T); }
+		public T CallStatic<T> (string method, params object[] args)
+		{
+			if (className == "android.os.SystemClock" && method == "elapsedRealtime")
+				return (T)(object)Environment.TickCount64;
+			return default (T);
+		}
 		public T GetStatic<T> (string field) { return default (T); }
 		public void Dispose () { }
 	}
