@@ -70,9 +70,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CloudSaveIsRestoredOverLaterProgress ()
+		public void CloudSaveIsRestoredOverLaterProgressOnceADayAndTheSignInIsKept ()
 		{
+			string folder;
 			using (var s = Session.Player ()) {
+				folder = s.Folder;
 				PanelMain.Instance._currentBTC = 777;
 				PanelMain.Instance.SettingsBalanceSave ();
 				s.OpenApp ("CloudSave");
@@ -85,6 +87,17 @@ namespace Tests
 				s.Run ("tap App17_CloudSave Click_LoadCloud", "wait 1", "tap Button3", "wait 3");
 				Assert.Contains ("Game Restored!", s.Screen);
 				Assert.Equal (new BigInteger (777), PanelMain.Instance._currentBTC);
+			}
+			// After a restart the player is still signed in, and a second restore the same day is refused.
+			using (var again = new Session (folder)) {
+				again.Run ("wait 12");
+				Assert.True (Prime31.PlayGameServices.isSignedIn ());
+				PopupWindow.Instance.CloseAll ();
+				PanelMain.Instance._currentBTC = 5;
+				again.OpenApp ("CloudSave");
+				again.Run ("tap App17_CloudSave Click_LoadCloud", "wait 1", "tap Button3", "wait 3");
+				Assert.Contains ("It's too soon since your last restore.", again.Screen);
+				Assert.Equal (new BigInteger (5), PanelMain.Instance._currentBTC);
 			}
 		}
 

@@ -92,30 +92,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SecondCloudRestoreTheSameDayIsRefusedAfterARestartThatKeepsTheSignIn ()
-		{
-			string folder;
-			using (var s = Session.Player ()) {
-				folder = s.Folder;
-				s.OpenApp ("CloudSave");
-				s.Run ("tap App17_CloudSave Click_SaveCloud", "wait 1", "tap Button3", "wait 2",
-					"tap App17_CloudSave Click_SaveCloud", "wait 1", "tap Button3", "wait 2",
-					"tap App17_CloudSave Click_LoadCloud", "wait 1", "tap Button3", "wait 3");
-				Assert.Contains ("Game Restored!", s.Screen);
-			}
-			using (var again = new Session (folder)) {
-				again.Run ("wait 12");
-				Assert.True (Prime31.PlayGameServices.isSignedIn ());
-				PopupWindow.Instance.CloseAll ();
-				PanelMain.Instance._currentBTC = 5;
-				again.OpenApp ("CloudSave");
-				again.Run ("tap App17_CloudSave Click_LoadCloud", "wait 1", "tap Button3", "wait 3");
-				Assert.Contains ("It's too soon since your last restore.", again.Screen);
-				Assert.Equal (new BigInteger (5), PanelMain.Instance._currentBTC);
-			}
-		}
-
-		[Fact]
 		public void QuitStampsTheServerTimeOfTheQuitNotOfTheStart ()
 		{
 			using (var s = Session.Player ()) {
