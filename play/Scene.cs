@@ -111,7 +111,7 @@ namespace Play
 			Tuple.Create (typeof (PopupWindow), "ButtonPrev", typeof (PopupWindow), new[] { "LabelButtonPrev" }),
 			Tuple.Create (typeof (PopupWindow), "ButtonNext", typeof (PopupWindow), new[] { "LabelButtonNext" }),
 			Tuple.Create (typeof (PopupWindow), "_EmailRewards", typeof (EmailRewards),
-				new[] { "_LabelFrom", "_LabelBody", "_LabelTask", "_LabelReward", "_LabelAction", "_sprCoin", "_sprHb" }),
+				new[] { "_LabelFrom", "_LabelBody", "_LabelTask", "_LabelReward", "_sprCoin", "_sprHb" }),
 			Tuple.Create (typeof (RandomEvent), "ButtonParent", typeof (RandomEvent), new[] { "Button1", "Button2", "Button3" }),
 			Tuple.Create (typeof (RandomEvent), "Button1", typeof (RandomEvent), new[] { "LabelButton1" }),
 			Tuple.Create (typeof (RandomEvent), "Button2", typeof (RandomEvent), new[] { "LabelButton2", "LabelHbCost" }),

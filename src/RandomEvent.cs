@@ -1242,6 +1242,9 @@ public class RandomEvent : MonoBehaviour
             yield return new WaitForSeconds(0.3f);
             i++;
         }
+        Card1BG.GetComponent<UIButton>().isEnabled = true;
+        Card2BG.GetComponent<UIButton>().isEnabled = true;
+        Card3BG.GetComponent<UIButton>().isEnabled = true;
     }
 
     /// <summary>

@@ -42,6 +42,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RevealedCardsTakeAPickAndPayTheCardAtThatPlace ()
+		{
+			using (var s = Session.Player ()) {
+				PanelMain.Instance._currentBTC = 1000;
+				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
+				Session.GiveHyperbits (5);
+				RandomEvent.Instance.Show ();
+				s.Run ("wait 2", "tap RandomCardsIcon", "wait 2", "tap ButtonReveal", "wait 3");
+				Assert.Equal (4, PanelMain.Instance._currentHyperbit);
+				RandomEvent card = RandomEvent.Instance;
+				string[] revealed = { card.Card1Icon.spriteName, card.Card2Icon.spriteName, card.Card3Icon.spriteName };
+				Assert.Equal ("", s.Run ("tap Card2BG", "wait 4"));
+				Assert.Equal (revealed [1], card.CardBigIcon.spriteName);
+				string result = card.CardBigLabelResult.text;
+				s.Run ("tap Card1BG", "wait 1");
+				Assert.Equal (result, card.CardBigLabelResult.text);
+				Assert.Equal ("Lose 1/4 of your Bitcoins!", result);
+				BigInteger before = PanelMain.Instance._currentBTC;
+				s.Run ("tap Button3", "wait 3");
+				Assert.False (card.isVisible);
+				Assert.True (PanelMain.Instance._currentBTC < before);
+			}
+		}
+
+		[Fact]
 		public void EmailArrivesAndItsRewardIsCollected ()
 		{
 			using (var s = Session.Player ()) {
@@ -50,8 +75,10 @@ namespace Tests
 				Assert.Equal ("nothing there takes a touch: EmailRewards\n", s.Run ("tap EmailRewards"));
 				PanelMain.Instance._softwareVersion = GameDB.Instance._dbVersions [2];
 				Assert.True (s.WaitFor (() => EmailRewards.Instance._goParent.activeSelf, 200));
+				Assert.Contains ("UI Root/EmailRewards/_goParent/_LabelAction: OPEN", s.Screen);
 				s.Run ("wait 1", "tap EmailRewards", "wait 2");
 				Assert.Contains ("NEW EMAIL", s.Screen);
+				Assert.DoesNotContain ("_EmailRewards/_LabelAction", s.Screen);
 				Assert.Contains ("PopupWindow/Panel/_EmailRewards/_LabelFrom: From:", s.Screen);
 				s.Run ("tap Button3", "wait 5");
 				Assert.Contains ("EmailReward", FlurryAnalytics.Events);

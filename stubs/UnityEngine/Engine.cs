@@ -215,7 +215,6 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll (Ray ray) { return new RaycastHit[0]; }
 	}
 
-	/// <summary>The platform's Java classes: there is no Java here, so a call answers with the default.</summary>
 	/// <summary>The bridge to the device's Java classes: the device clock answers
 	/// (android.os.SystemClock.elapsedRealtime, this machine's time since boot in milliseconds),
 	/// every other call answers nothing.</summary>
