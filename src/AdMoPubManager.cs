@@ -212,8 +212,9 @@ public class AdMoPubManager : MonoBehaviour
 	{
 		Debug.Log("MoPub: onAdFailedEvent");
 
-		// Retries go first: with _retryMax 2, the third failure of a request ends it.
-		if(_retryCount < _retryMax)
+		// Retries go first: with _retryMax 2, the third failure of a request ends it. A failure
+		// after the first ad has shown is not retried.
+		if(!_gotFirstAd && _retryCount < _retryMax)
 		{
 			StartCoroutine(RetryAd());
 			return;

@@ -251,6 +251,8 @@ public class AppCasino : AppBase
 
     public void OnDisable()
     {
+        // A spin still running ends here and pays out on its own page, before the page resets.
+        if (_bSpinning) { _bSpinning = false; DoNextIcon(); }
         // Resetting the page makes StartSpin ignore spins while the app is hidden.
         _currentPage = PageName.Main;
     }

@@ -493,8 +493,11 @@ public class AppCloudSave : AppBase
         // handled the press. On the main page it returns false so the caller can handle it.
         if (Instance._currentPage != PageName.Main)
         {
-            // Still show main page
-            Instance.OpenPage(new GameObject(), PageName.Main);
+            // Still show main page, growing from a new empty GameObject at the world origin that
+            // is destroyed once the page has read its position.
+            GameObject goOrigin = new GameObject();
+            Instance.OpenPage(goOrigin, PageName.Main);
+            GameObject.Destroy(goOrigin);
             return true;
         }
 

@@ -64,6 +64,7 @@ public class AppInvestments : AppBase
 
 		// The detail view always starts hidden when the app opens.
 		FullView.gameObject.SetActive(false);
+		isFullViewVisible = false;
 
 		UpdateAllBonuses();
 	}

@@ -190,8 +190,10 @@ public class AppSettings : AppBase
 		if (Instance._currentPage != PageName.Main)
 		{
 			// A new empty GameObject serves as the tween origin, so the page grows from the world
-			// origin. It is left in the scene.
-			Instance.OpenPage(new GameObject(), PageName.Main);
+			// origin. It is destroyed once the page has read its position.
+			GameObject goOrigin = new GameObject();
+			Instance.OpenPage(goOrigin, PageName.Main);
+			GameObject.Destroy(goOrigin);
 			return true;
 		}
 		return false;

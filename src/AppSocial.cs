@@ -106,7 +106,7 @@ public class AppSocial : AppBase
 			PanelMain.Instance._StatReinvests = (int)value;
 			MySettings.Save(SaveKeys.statResetsWithBonus, PanelMain.Instance._StatReinvests);
 
-			PanelMain.Instance._StatResets = (int)value;
+			PanelMain.Instance._StatResets = Mathf.Max(PanelMain.Instance._StatResets, (int)value);
 			MySettings.Save(SaveKeys.statResets, PanelMain.Instance._StatResets);
 
 			PanelMain.Instance.UpdateCoinBonuses();

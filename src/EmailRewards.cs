@@ -68,6 +68,7 @@ public class EmailRewards : MonoBehaviour {
 
 	void InitLines() {
 		_EmailRows.Clear();
+		_currentRow = 0;
 		foreach ( DB_MiscLinesRow row in DB_MiscLines.Instance.Rows ) {
 			if ( row._type != "EmailReward" )
 				continue;
@@ -323,9 +324,9 @@ public class EmailRewards : MonoBehaviour {
 			return EmailTypes.none;
 		}
 
-		// The first email of a session is always a banner offer, chosen before any share, news or
-		// random choice.
-		if ( _isFirstEmail ) {
+		// The first email of a session is a banner offer while banners are offered, chosen before
+		// any share, news or random choice.
+		if ( _isFirstEmail && BannerOffersAvailable() ) {
 			_isFirstEmail = false;
 			return EmailTypes.banner;
 		}

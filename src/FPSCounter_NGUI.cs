@@ -25,10 +25,10 @@ public class FPSCounter_NGUI: MonoBehaviour
 	
     void Update()
     {
-        timeleft -= Time.deltaTime;
+        timeleft -= Time.unscaledDeltaTime;
         // Sums per-frame rates scaled by timeScale, so a paused game reads 0; averaging rates
         // weights each frame equally rather than by its duration.
-        accum += Time.timeScale/ Time.deltaTime;
+        accum += Time.timeScale/ Time.unscaledDeltaTime;
         ++frames;
         
         if( timeleft <= 0.0 )

@@ -154,7 +154,7 @@ public class MenuItemAchieve : MenuItemBase
         float fBonus;
         foreach (string s in sp)
         {
-            fBonus = float.Parse(s);
+            fBonus = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
             if (fBonus > 0f)
                 hasBonus = true;
             RewardBonuses.Add(fBonus);

@@ -15,7 +15,7 @@ public class MenuItemInvestments : MenuItemBase
     public UILabel Price;
     public UILabel Value;
 
-    private double lastBonusRun;
+    private double lastBonusRun = -1d;
 
     public void SetEntry(InvestmentEntry _ie)
     {
@@ -71,7 +71,8 @@ public class MenuItemInvestments : MenuItemBase
     /// </summary>
     public void UpdateBonus()
     {
-        // Skips work when the logged bonus matches the last one drawn; lastBonusRun starts at 0.
+        // Skips work when the logged bonus matches the last one drawn; lastBonusRun starts at -1,
+        // below any bonus, so the first call draws.
         double dBonus = PanelMain.Instance._lastBonusLogged;
 
         if (lastBonusRun == dBonus)

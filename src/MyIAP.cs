@@ -169,11 +169,6 @@ public partial class MyIAP : MonoBehaviour {
 		if( !CheckBillingReady() ) {
 			return;
 		}
-		// These are set before the connection and busy checks, so a rejected attempt still
-		// overwrites the source used by any pending callback.
-		_purchaseSource = source;
-		_outOfMoneyPurchase = OutOfMoneyPurchase;
-
 		if(Application.internetReachability == NetworkReachability.NotReachable) {
 			PopupWindow.Instance.ShowMsg(PopupWindowStyle.Main, "NO CONNECTION", "You currently have no data connection.");
 			return;
@@ -192,6 +187,10 @@ public partial class MyIAP : MonoBehaviour {
 			PopupWindow.Instance.ShowMsg(PopupWindowStyle.Main, "BUSY", "Current transaction still in process.");
 			return;
 		}
+		// Set after the connection and busy checks, so a rejected attempt leaves the source of a
+		// pending purchase or restore alone.
+		_purchaseSource = source;
+		_outOfMoneyPurchase = OutOfMoneyPurchase;
 
 		if(_debugLogging) {
 			D.LogD("Trying to purchase: {0} - {1}", sku, _lookupSku[sku]);

@@ -37,22 +37,21 @@ public class MySettings
 
 	/// <summary>
 	/// An era of none falls back to EraManager.currentEra inside GetKeyString. The legacy migration
-	/// below saves through Save, which always uses the current era, so a migrated value only lands
-	/// on skey when era is none or the current era.
+	/// below saves through Save, which always uses the current era, so it runs only when era is none
+	/// or the current era; another era's missing key reads def.
 	/// </summary>
 	public static int LoadEra (SaveKeys key, int def, GameEra era)
 	{
 		string skey = GetKeyString (key, era);
 
 		// migrate from old settings
-		if (isLegacyMode && !PlayerPrefs.HasKey (skey))
+		if (isLegacyMode && !PlayerPrefs.HasKey (skey) && (era == GameEra.none || era == EraManager.currentEra))
 		{
 			// load old value stores in orgiinal PlayerPrefs
 			Save (key, PanelMain.Instance.SettingLoad<int> (key, def));	
 		}
 
-		// PlayerPrefs returns def when the key is still missing, for example when migration wrote
-		// under a different era key.
+		// PlayerPrefs returns def when the key is still missing, for example another era's key.
 		return PlayerPrefs.GetInt (skey, def);
 
 	}
@@ -1095,8 +1094,6 @@ public class MySettings
                 CloudItemLoad (ht, SaveKeys.achvAlertOn, GameEra.Modern);
             }
 
-            // restore ok
-            aDone.Invoke(null);
             // The restore limit starts counting only after a parse that worked.
             CloudRestoreTimerReset();
 
@@ -1109,6 +1106,9 @@ public class MySettings
 
             PanelMain.Instance.TimeTravelCheckAutoUnlock();
             PanelMain.Instance.TimeTravelCheckMigratePreMultipleEras();
+
+            // restore ok
+            aDone.Invoke(null);
         }
         catch(Exception ex)
         {

@@ -294,9 +294,8 @@ public class NewsTicker : MonoBehaviour
 	{
 		isScrolling = false;
 		Ticker.gameObject.SetActive (false);
-		// Runs on PanelMain because this component's StopAllCoroutines would not cancel it there,
-		// so it survives Announce and TickerScroll.
-		PanelMain.Instance.StartCoroutine (crStartNext ());
+		// Runs on this component, so the StopAllCoroutines of Announce and TickerScroll cancel it.
+		StartCoroutine (crStartNext ());
 	}
 
 	public void TickerResume(float delay = 0f) {

@@ -96,6 +96,10 @@ public class OfflineRewards : MonoBehaviour
 		SetVisible (false);
 		_state = ThisState.none;
 		_biOfflineTotal = 0;
+		if (_iconSlotEntry != null) {
+			PanelMain.Instance.IconSlotDone (_iconSlotEntry);
+			_iconSlotEntry = null;
+		}
 	}
 	void OnPress (bool isDown) {
 		if (!isDown)

@@ -450,7 +450,7 @@ public class PanelMain : MonoBehaviour
         TimeTravelCheckMigratePreMultipleEras();
         AppStoreEvents.Instance.CheckNewItemsAlert();
 
-        StartCoroutine(OnEventSnowCheckCR());
+        StartCoroutine("OnEventSnowCheckCR");
     }
 
     /// <summary>
@@ -524,6 +524,11 @@ public class PanelMain : MonoBehaviour
     /// </summary>
     public void OnEraPreChange(bool bCloudLoad)
     {
+        // Amounts still rolling in belong to the era being left.
+        foreach (BigInteger biAdd in _biAddValues)
+            _currentBTC += biAdd;
+        _biAddValues.Clear();
+
         if (!bCloudLoad)
         {
             SaveOfflinePauseTimers();
@@ -928,6 +933,9 @@ public class PanelMain : MonoBehaviour
             {
                 ShippingBox.SetVisible(true);
                 _isSleepMode = false;
+                // Passive income restarts from now, so the sleep is not credited.
+                _timeLastPassiveUpdate = Time.time;
+                _timeSinceLastCoinUpdate = Time.time;
             });
     }
 
@@ -3498,13 +3506,13 @@ public class PanelMain : MonoBehaviour
 
         if (!TimeTravelSequence.isTraveling)
         {
-            StartCoroutine(OnEventSnowCheckCR());
+            StartCoroutine("OnEventSnowCheckCR");
         }
     }
 
     public void OnSnowStop()
     {
-        StopCoroutine(OnEventSnowCheckCR());
+        StopCoroutine("OnEventSnowCheckCR");
         _particleSnow.gameObject.SetActive(false);
     }
 
@@ -3720,6 +3728,7 @@ public class PanelMain : MonoBehaviour
         _StatMiningTapsThisSession = 0;
         _StatTimeOnlineThisEraReinvest = 0;
         _currentBTC = 0;
+        _biAddValues.Clear();
 
         if (_softwareVersion.Version >= 25.0f)
         {
@@ -3929,7 +3938,6 @@ public class PanelMain : MonoBehaviour
             }
 
             long lNeeded = hb - _currentHyperbit;
-            SoundManager.PlaySound(SoundName.UIError, 1f, 1f);
 
             string line = String.Empty;
             line = String.Format("You need {0} more hyperbits for that.\n\nGet more?", lNeeded);
@@ -4056,13 +4064,13 @@ public class PanelMain : MonoBehaviour
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
             string pVer = SystemInfo.operatingSystem;
-            // Takes the first dotted version number from the OS string. Only its first character
-            // is read as the major version, so version 10 reads as 1.
+            // Takes the first dotted version number from the OS string; the digits before its
+            // first dot are the major version.
             Match m = Regex.Match(pVer, @"\b([0-9][0-9]*.[0-9].*)\b");
             if (m.Success)
             {
                 iOSVersionString = m.Groups[1].Value;
-                iOSMajorVersion = Int32.Parse(m.Groups[1].Value[0].ToString());
+                iOSMajorVersion = Int32.Parse(m.Groups[1].Value.Split('.')[0]);
             }
         }
 

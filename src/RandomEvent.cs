@@ -135,6 +135,8 @@ public class RandomEvent : MonoBehaviour
             // If blank, it's not an Event, it's a character response
             if (string.IsNullOrEmpty(dbEvent._eventtext))
             {
+                if (!string.IsNullOrEmpty(dbEvent._charresponse))
+                    charresponse = dbEvent._charresponse;
                 continue;
             }
 

@@ -230,9 +230,7 @@ public class ServerSettings : MonoBehaviour
                 D.LogD("ServerSettings: Error {0}", www.error);
                 yield break;
             }
-            // The body is decoded as ASCII, so non-ASCII characters in the JSON do not come
-            // through as written.
-            string strJson = System.Text.Encoding.ASCII.GetString(www.bytes);
+            string strJson = System.Text.Encoding.UTF8.GetString(www.bytes);
             Hashtable ht = JSON.jsonDecode(strJson) as Hashtable;
             if (ht == null)
             {

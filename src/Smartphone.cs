@@ -420,6 +420,7 @@ public class SmartPhone : MonoBehaviour
 	{
 		goAppsParent.SetActive(false);
 		bAppOpen = false;
+		bAppFolderOpen = false;
 		currentApp = BBAppSelection.none;
 	}
 

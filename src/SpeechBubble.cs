@@ -63,7 +63,8 @@ public class SpeechBubble : MonoBehaviour {
 		s.action = action;
 		s.delay=delay;
 		
-		// clear current queue if any
+		// stop the bubble being typed or waiting on its delay, then clear current queue if any
+		Instance.StopAllCoroutines();
 		if (Instance.lEntries.Count>0 || Instance.isVisible==true)
 			Instance.ClearQueueAndClose();		
 		
@@ -188,7 +189,7 @@ public class SpeechBubble : MonoBehaviour {
 		
 		_bAnimating = false;
 
-		SoundManager.StopSound(SoundName.talkingSounds_1);
+		SoundManager.StopSound(snd);
 		
 		// wait a bit
 		yield return new WaitForSeconds(10);

@@ -1656,7 +1656,8 @@ public class TaskSystem : MonoBehaviour {
             case 1: //close task, open phone, and tap on lottery tickets
                 WindowOff();
                 // Completion is checked first so a player who already has the goal skips the
-                // guided clicks.
+                // guided clicks; the closing window no longer holds the check back.
+                _windowState = TaskWindowState.none;
                 if (CheckTaskComplete()) {
                     return;
                 }
@@ -1688,6 +1689,7 @@ public class TaskSystem : MonoBehaviour {
                 break;
             case 1: //close task, open phone, and tap on lottery upgrade
                 WindowOff();
+                _windowState = TaskWindowState.none;
                 if (CheckTaskComplete()) {
                     return;
                 }
@@ -1742,6 +1744,7 @@ public class TaskSystem : MonoBehaviour {
                 break;
             case 1: //close task, open phone, and tap on bitminer upgrade
                 WindowOff();
+                _windowState = TaskWindowState.none;
                 if (CheckTaskComplete()) {
                     return;
                 }

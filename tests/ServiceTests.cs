@@ -107,8 +107,12 @@ namespace Tests
 				s.Run ("wait 2");
 				Assert.Equal ("Unbox 1 Hyperbits", TaskSystem.Instance._LabelTask.text);
 			}
+			// A save from before the eras were migrated, with time travel unlocked.
+			MySettings.Save (SaveKeys.timeTravelUnlocked, true);
+			UnityEngine.PlayerPrefs.Save ();
 			using (var again = new Session (folder)) {
 				again.Run ("wait 12");
+				Assert.Equal (1, MySettings.Load (SaveKeys.softwareVersion, 0));
 				Assert.Equal ("Unbox 1 Hyperbits", TaskSystem.Instance._LabelTask.text);
 				Assert.Equal (2, GameDB.Instance._dbInvestments [0].qty);
 				Assert.Equal (1.3f, PanelMain.Instance._softwareVersion.Version, 3);

@@ -24,6 +24,11 @@ namespace Tests
 				s.Run ("tap App03_Casino Click_Spin", "wait 1", "tap Button3", "wait 4");
 				Assert.True (PanelMain.Instance._currentHyperbit >= before - 1);
 				Assert.Contains ("_LabelCost: Cost: 1", s.Screen);
+				// YAY takes the won buff; YES pays the spin asked for above, which the Home button
+				// leaves while it runs: it still pays out.
+				s.Run ("tap Button2", "wait 1", "tap Button3", "tap SmartPhone Click_Home", "wait 1");
+				Assert.Equal (before - 1, PanelMain.Instance._currentHyperbit);
+				Assert.NotEqual ("play casino_start", DarkTonic.MasterAudio.MasterAudio.Played.Last (p => p.StartsWith ("play casino_")));
 			}
 		}
 

@@ -84,6 +84,10 @@ namespace Tests
 				Assert.Contains ("EmailReward", FlurryAnalytics.Events);
 				// This email asks for a banner ad, which the ad network shows.
 				Assert.True (MoPub.BannerShown);
+				// A failed refresh leaves the shown banner counted once.
+				MoPubManager.Failed ();
+				s.Run ("wait 11");
+				Assert.Equal (1, EmailRewards._BannerViewCount);
 			}
 		}
 
@@ -130,9 +134,26 @@ namespace Tests
 				Assert.NotEqual (latest, PopupWindow.Instance.LabelContent.text);
 				s.Run ("tap ButtonX", "wait 1");
 				Assert.False (PopupWindow.Instance.isVisible);
+				// A message between two lines is not cut off by the next line.
+				Assert.True (s.WaitFor (() => !NewsTicker.Instance.Ticker.gameObject.activeSelf, 60));
+				NewsTicker.Instance.OnEraChange ("Time travel!");
+				s.Run ("wait 11");
+				Assert.Equal ("Time travel!", NewsTicker.Instance.Ticker.text);
 				s.Run ("tap Avatar", "wait 3");
 				Assert.True (SpeechBubble.Instance.isVisible);
 				Assert.Contains ("SpeechBubbleParent/LabelSpeechBubble", s.Screen);
+				// A new message, given before the last one typed its first letter or before its delay
+				// ran out, is the only one written.
+				SpeechBubble.Show ("First words");
+				s.Run ("wait 0.02");
+				SpeechBubble.Show ("Second words");
+				s.Run ("wait 0.3");
+				Assert.StartsWith (SpeechBubble.Instance.LabelSpeechBubble.text, "Second words");
+				SpeechBubble.Show ("Late words", 1);
+				s.Run ("wait 0.5");
+				SpeechBubble.Show ("Third words");
+				s.Run ("wait 3");
+				Assert.Equal ("Third words", SpeechBubble.Instance.LabelSpeechBubble.text);
 			}
 		}
 

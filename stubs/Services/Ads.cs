@@ -27,6 +27,8 @@ public static class MoPubManager
 	public static event Action onAdExpandedEvent;
 	public static event Action onAdCollapsedEvent;
 	internal static void Loaded (float height) { onAdLoadedEvent?.Invoke (height); }
+	/// <summary>The network reports that the shown banner failed to load its next ad.</summary>
+	public static void Failed () { onAdFailedEvent?.Invoke (); }
 }
 
 namespace Heyzap
