@@ -38,13 +38,13 @@ public class AdMoPubManager : MonoBehaviour
 		MoPub.reportApplicationOpen(AppRater.AppBitcoinBillionaireID);
 
 		// --------------------------------------------------------------
-		_ScreenLogicalPixel = (float)Screen.dpi / 160f; // Logical pixel size
+		_ScreenLogicalPixel = Screen.dpi / 160f; // Logical pixel size
 		// Clamped so that low-dpi screens never report a logical width larger than the pixel
 		// width.
 		if(_ScreenLogicalPixel < 1f) { _ScreenLogicalPixel = 1f; } // Logical pixels can't be < 1f
 		// Example: 1536 px at 320 dpi gives a pixel factor of 2, so the width is 768 and the
 		// leaderboard unit is used.
-		xLogicalWidth = (float) Screen.width / _ScreenLogicalPixel;
+		xLogicalWidth = Screen.width / _ScreenLogicalPixel;
 		D.LogD("MoPub Logical Screen Width {0} Logical Pixel: {1}", xLogicalWidth, _ScreenLogicalPixel);
 		if (xLogicalWidth >= 728f) 
 		{ 
@@ -52,8 +52,7 @@ public class AdMoPubManager : MonoBehaviour
 		}
 
 		// --------------------------------------------------------------
-		float newAdOffset = Mathf.Floor(UIRoot.list[0].pixelSizeAdjustment * xAdOffset);
-		xAdOffset = newAdOffset;
+		xAdOffset = Mathf.Floor(UIRoot.list[0].pixelSizeAdjustment * xAdOffset);
 		// --------------------------------------------------------------
 	}
 
@@ -205,7 +204,7 @@ public class AdMoPubManager : MonoBehaviour
 		if(!isRequesting) { yield break; }
 
 		D.LogD("MoPub: Retrying {0}", _retryCount);
-		ShowBannerAd(true); // same as destroy and crate again
+		ShowBannerAd(true); // same as destroy and create again
 	}
 
 	void onAdFailedEvent()

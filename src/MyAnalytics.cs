@@ -44,19 +44,19 @@ public class MyAnalytics : MonoBehaviour
 		}
 		
 		string eventnameToLog = string.Empty;
-		string _eventdataToLog = string.Empty;
+		string eventdataToLog = string.Empty;
 		switch (eventName)
 		{
 			case MyAttributionEvent.ShareResult: 
 				eventnameToLog = eventName.ToString();  
 				// Doubled braces escape the literal JSON braces inside string.Format.
-				_eventdataToLog = string.Format("{{\"type\":\"{0}\"}}",eventData);
-				Kochava.FireEvent(eventnameToLog, _eventdataToLog);
+				eventdataToLog = string.Format("{{\"type\":\"{0}\"}}",eventData);
+				Kochava.FireEvent(eventnameToLog, eventdataToLog);
 				break;
 			case MyAttributionEvent.FBInvited: 
 				eventnameToLog = eventName.ToString(); 
-				_eventdataToLog = string.Format("{{\"amount\":\"{0}\"}}",eventData);
-				Kochava.FireEvent(eventnameToLog, _eventdataToLog);
+				eventdataToLog = string.Format("{{\"amount\":\"{0}\"}}",eventData);
+				Kochava.FireEvent(eventnameToLog, eventdataToLog);
 				break;
 			// The tutorial event goes to Kochava under its own name and to Facebook under the
 			// standard tutorial name.
@@ -89,7 +89,7 @@ public class MyAnalytics : MonoBehaviour
 			// amount is formatted with the current culture, so its decimal separator follows the
 			// device locale.
 			receipt = string.Format("{{\"sku\":\"{0}\",\"currency\":\"{1}\",\"amount\":\"{2}\"}}", 
-			                        sku.ToString(), currency, amount);
+			                        sku, currency, amount);
 			Kochava.FireEvent("IAPSuccess", receipt);
 		}
 		catch (System.Exception e)
@@ -128,14 +128,14 @@ public class MyAnalytics : MonoBehaviour
 	
 	public void CustomEvent(string eventName, Dictionary<string, string> eventData)
 	{
-		Dictionary<string, object> DBA_eventData = new Dictionary<string, object>();
+		Dictionary<string, object> analyticsData = new Dictionary<string, object>();
 		// Copies into an object-valued dictionary, the type Unity Analytics takes.
-		foreach (var _item in eventData)
+		foreach (var item in eventData)
 		{
-			DBA_eventData.Add(_item.Key, _item.Value);
+			analyticsData.Add(item.Key, item.Value);
 		}
 
-		UnityEngine.Analytics.Analytics.CustomEvent(eventName, DBA_eventData);
+		UnityEngine.Analytics.Analytics.CustomEvent(eventName, analyticsData);
 	}
 	
 	public static void DesignEvent(string eventName)

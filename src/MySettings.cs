@@ -47,7 +47,7 @@ public class MySettings
 		// migrate from old settings
 		if (isLegacyMode && !PlayerPrefs.HasKey (skey) && (era == GameEra.none || era == EraManager.currentEra))
 		{
-			// load old value stores in orgiinal PlayerPrefs
+			// load old value stores in original PlayerPrefs
 			Save (key, PanelMain.Instance.SettingLoad<int> (key, def));	
 		}
 
@@ -62,7 +62,7 @@ public class MySettings
 
         if (isLegacyMode && !PlayerPrefs.HasKey (skey))
         {
-            // load old value stores in orgiinal PlayerPrefs
+            // load old value stores in original PlayerPrefs
             Save(key, PanelMain.Instance.SettingLoad<string>(key, def));
         }
 
@@ -75,14 +75,14 @@ public class MySettings
         // migrate from old settings
         if (isLegacyMode && !PlayerPrefs.HasKey (skey))
 		{
-            // load old value stores in orgiinal PlayerPrefs
+            // load old value stores in original PlayerPrefs
 			Save (key, PanelMain.Instance.SettingLoad<bool> (key, def));	
 		}
 
 		// Bools are stored as ints, and any nonzero value reads back as true.
 		int intDef = def ? 1 : 0;
 		int i = PlayerPrefs.GetInt (skey, intDef);
-		return i == 0 ? false : true;
+		return i != 0;
 
 	}
 
@@ -95,7 +95,7 @@ public class MySettings
 		string skey = GetKeyString (key);
 		if (isLegacyMode && !PlayerPrefs.HasKey (skey))
 		{
-            // load old value stores in orgiinal PlayerPrefs
+            // load old value stores in original PlayerPrefs
 			Save (key, PanelMain.Instance.SettingLoad<long> (key, def));	
 		}
 
@@ -127,7 +127,7 @@ public class MySettings
 		string skey = GetKeyString (key);
 		if (isLegacyMode && !PlayerPrefs.HasKey (skey))
 		{
-            // load old value stores in orgiinal PlayerPrefs
+            // load old value stores in original PlayerPrefs
 			Save (key, PanelMain.Instance.SettingLoad<float> (key, def));	
 		}
 		return PlayerPrefs.GetFloat (skey, def);
@@ -143,7 +143,7 @@ public class MySettings
 		string skey = GetKeyString (key);
 		if (isLegacyMode && !PlayerPrefs.HasKey (skey))
 		{
-            // load old value stores in orgiinal PlayerPrefs
+            // load old value stores in original PlayerPrefs
 			Save (key, PanelMain.Instance.SettingLoad<double> (key, def));	
 		}
 
@@ -175,7 +175,7 @@ public class MySettings
 		string skey = GetKeyString (key);
 		if (isLegacyMode && !PlayerPrefs.HasKey (skey))
 		{
-            // load old value stores in orgiinal PlayerPrefs
+            // load old value stores in original PlayerPrefs
             // convert BigInteger 
 			Save (key, new BigInteger (PanelMain.Instance.SettingLoadRaw (key, def.ToByteArray ())));	
 		}
@@ -791,9 +791,7 @@ public class MySettings
             Save(SaveKeys.cloudInstallID, installID);
         }
 
-        string slot = string.Format("{0}{1}_{2}", _CloudSavePrefix, nSlot, installID);
-
-        return slot;
+        return string.Format("{0}{1}_{2}", _CloudSavePrefix, nSlot, installID);
 
     }
 
@@ -865,9 +863,7 @@ public class MySettings
         }
 
         string json = MyMiniJSON.JSON.jsonEncode (ht);
-        byte[] jsonBytes = Encoding.UTF8.GetBytes (json);
-
-        return jsonBytes;
+        return Encoding.UTF8.GetBytes (json);
     }
 
     /// <summary>
@@ -909,14 +905,12 @@ public class MySettings
                 switch (sk)
                 {
                     case SaveKeys.currentHyperbit:
-                        lVal = 0;
                         if (Int64.TryParse (sVal, out lVal))
                         {
                             PanelMain.Instance.SettingSavePrefsEnc (SaveKeys.currentHyperbit, lVal);
                         }
                         break;
                     case SaveKeys.premiumSpinOwned:
-                        nVal = 0;
                         if (int.TryParse (sVal, out nVal))
                         {
                             PanelMain.Instance.SettingSavePrefsEnc (SaveKeys.premiumSpinOwned, nVal);
@@ -932,7 +926,6 @@ public class MySettings
                 break;
 
             case SaveKeyType.Float:
-                fVal = 0;
                 if (float.TryParse (sVal, out fVal))
                 {
                     PlayerPrefs.SetFloat (sKey, fVal);
@@ -941,7 +934,6 @@ public class MySettings
                 break;
             case SaveKeyType.Integer:
                 // Save data from database
-                nVal = 0;
                 if (int.TryParse (sVal, out nVal))
                 {
                     PlayerPrefs.SetInt (sKey, nVal);
@@ -970,7 +962,7 @@ public class MySettings
     /// </summary>
     public static bool CloudRestoreTimerCheck()
     {
-        long lastUptime = Load(SaveKeys.cloudLastRestoreUptime, (long)0);
+        long lastUptime = Load(SaveKeys.cloudLastRestoreUptime, 0L);
         long secondsPassed = PanelMain.Instance.GetUpTimeSeconds() - lastUptime;
         D.LogD("Seconds Passed: {0}", secondsPassed);
         // Uptime restarts on reboot, which makes the difference negative, so the timer starts
@@ -1007,8 +999,7 @@ public class MySettings
 
     /// <summary>
     /// Restores a cloud JSON blob into PlayerPrefs, then reloads game state. aDone gets null on
-    /// success or an error message on failure, and in both cases the caller is told before the
-    /// reloads run.
+    /// success, after the reloads, or an error message on failure.
     /// </summary>
     public static void OnCloudDataLoaded(byte[] data, Action<string> aDone)
     {

@@ -466,16 +466,15 @@ public class ServerSettings : MonoBehaviour
             return null;
         }
        
-        Hashtable sam;
-        sam = JSON.jsonDecode(strJson) as Hashtable;
-        if (sam == null)
+        Hashtable campaign = JSON.jsonDecode(strJson) as Hashtable;
+        if (campaign == null)
         {
             D.LogW("ServerCampaignLoad: Invalid Json {0}", strJson);
             return null;
         }
         try
         {
-            if (!((bool)sam["enabled"]))
+            if (!((bool)campaign["enabled"]))
             {
                 D.Log("ServerCampaignLoad: Campaign Disabled");
                 return null;
@@ -483,18 +482,18 @@ public class ServerSettings : MonoBehaviour
         }
         catch
         {
-            D.LogW("ServerCampaignLoad: Invalid enabled {0}", sam["enabled"]);
+            D.LogW("ServerCampaignLoad: Invalid enabled {0}", campaign["enabled"]);
             return null;
         }
         try
         {
             // MiniJSON numbers come back as double, so they are unboxed as double and then cast to
             // int. Example: 7.0 becomes 7.
-            scs.id = (int)((double)sam["id"]);
+            scs.id = (int)((double)campaign["id"]);
         }
         catch
         {
-            D.LogW("ServerCampaignLoad: Invalid ID {0}", sam["id"]);
+            D.LogW("ServerCampaignLoad: Invalid ID {0}", campaign["id"]);
             return null;
         }
         // The saved id of the last viewed campaign per source hides any campaign whose id is the
@@ -508,7 +507,7 @@ public class ServerSettings : MonoBehaviour
         {
             // skipNewbs is required; when it is missing the cast throws and the campaign is
             // dropped.
-            if ((bool)sam["skipNewbs"])
+            if ((bool)campaign["skipNewbs"])
             {
                 bool timeTravelUnlocked = MySettings.Load(SaveKeys.timeTravelUnlocked, false);
                 // A player counts as new only if all three hold: software version below 3, no
@@ -522,14 +521,14 @@ public class ServerSettings : MonoBehaviour
         }
         catch
         {
-            D.LogW("ServerCampaignLoad: skipNewbs invalid {0}", sam["skipNewbs"]);
+            D.LogW("ServerCampaignLoad: skipNewbs invalid {0}", campaign["skipNewbs"]);
             return null;
         }
         if (source == IAPSource.SBSale)
         {
             try
             {
-                scs.storeBadge = (int)((double)sam["storeBadge"]);
+                scs.storeBadge = (int)((double)campaign["storeBadge"]);
 
                 if (scs.storeBadge < 1)
                 {
@@ -540,24 +539,24 @@ public class ServerSettings : MonoBehaviour
             }
             catch
             {
-                D.LogW("ServerCampaignLoad: Invalid Store Badge {0}", sam["storeBadge"]);
+                D.LogW("ServerCampaignLoad: Invalid Store Badge {0}", campaign["storeBadge"]);
                 return null;
             }
         }
 
-        if (!ServerCampaignGetStringField(sam, "title", out scs.title))
+        if (!ServerCampaignGetStringField(campaign, "title", out scs.title))
             return null;
-        if (!ServerCampaignGetStringField(sam, "content", out scs.content))
+        if (!ServerCampaignGetStringField(campaign, "content", out scs.content))
             return null;
-        if (!ServerCampaignGetStringField(sam, "icon", out scs.icon))
+        if (!ServerCampaignGetStringField(campaign, "icon", out scs.icon))
             return null;
-        if (!ServerCampaignGetStringField(sam, "btn1", out scs.btn1))
+        if (!ServerCampaignGetStringField(campaign, "btn1", out scs.btn1))
             return null;
-        if (!ServerCampaignGetStringField(sam, "btn2", out scs.btn2))
+        if (!ServerCampaignGetStringField(campaign, "btn2", out scs.btn2))
             return null;
-        if (!ServerCampaignGetStringField(sam, "btn1Action", out scs.btn1Action))
+        if (!ServerCampaignGetStringField(campaign, "btn1Action", out scs.btn1Action))
             return null;
-        if (!ServerCampaignGetStringField(sam, "btn2Action", out scs.btn2Action))
+        if (!ServerCampaignGetStringField(campaign, "btn2Action", out scs.btn2Action))
             return null;
 
         return scs;
@@ -682,7 +681,7 @@ public class ServerSettings : MonoBehaviour
         try
         {
             // A failed analytics call is reported but never stops the button action.
-            MyAnalytics.DesignEvent(string.Format("{0}:Click:{1}:{2}", scs.source.ToString(), scs.id, btnText));
+            MyAnalytics.DesignEvent(string.Format("{0}:Click:{1}:{2}", scs.source, scs.id, btnText));
         }
         catch (Exception e)
         {

@@ -25,8 +25,8 @@ public class VideoMediation : MonoBehaviour
     private static URandom.ShuffleBagCollection<MyVideoProviders> shuffleVideo;
 
     /// <summary>
-    /// Pending result callbacks: 1 means finished, 0 means failed or skipped, -1 means nothing
-    /// could be shown. Each is cleared right after it fires, so a caller hears at most one result
+    /// Pending result callbacks with a VideoResult: success when finished, failed when failed or
+    /// skipped, noAds when nothing could be shown. Each is cleared right after it fires, so a caller hears at most one result
     /// per request.
     /// </summary>
     private static System.Action<int> _aDoneVideo;
@@ -71,7 +71,7 @@ public class VideoMediation : MonoBehaviour
                 PauseGame(false);
                 if (_aDoneAd != null)
                 {
-                    _aDoneAd(1);
+                    _aDoneAd((int)VideoResult.success);
                     _aDoneAd = null;
                 }
                 break;
@@ -80,7 +80,7 @@ public class VideoMediation : MonoBehaviour
             case "failed":
                 if (_aDoneAd != null)
                 {
-                    _aDoneAd(0);
+                    _aDoneAd((int)VideoResult.failed);
                     _aDoneAd = null;
                 }
                 break;
@@ -106,7 +106,7 @@ public class VideoMediation : MonoBehaviour
             case "incentivized_result_complete":
                 if (_aDoneVideo != null)
                 {
-                    _aDoneVideo(1);
+                    _aDoneVideo((int)VideoResult.success);
                     _aDoneVideo = null;
                 }
                 // A new video is fetched after every outcome so the next request can find one
@@ -118,7 +118,7 @@ public class VideoMediation : MonoBehaviour
             case "incentivized_result_incomplete":
                 if (_aDoneVideo != null)
                 {
-                    _aDoneVideo(0);
+                    _aDoneVideo((int)VideoResult.failed);
                     _aDoneVideo = null;
                 }
                 HZIncentivizedAd.Fetch();
@@ -220,8 +220,8 @@ public class VideoMediation : MonoBehaviour
             yield break;
 
         NoAdsAvailable();
-        // -1 reports that nothing was shown, after the popup has told the player.
-        aDone(-1);
+        // noAds reports that nothing was shown, after the popup has told the player.
+        aDone((int)VideoResult.noAds);
     }
 
     private static bool TryOpenAd(MyAdLocation location, MyAdProviders providers, System.Action<int> aDone)
@@ -253,7 +253,7 @@ public class VideoMediation : MonoBehaviour
         if (TryOpenVideo(location, providers, aDone))
             yield break;
         NoVideoAdsAvailable();
-        aDone(-1);
+        aDone((int)VideoResult.noAds);
     }
 	/// <summary>
 	/// Ends a pending video request early with the given code and clears the debug timeout flag, so
