@@ -43,10 +43,10 @@ public class EraManager : MonoBehaviour
 
 	public void ReloadEra(bool bStartup, bool bCloudLoad)
 	{
-		currentEra = (GameEra)MySettings.Load(SaveKeys.EraCurrent, 1);
+		currentEra = (GameEra)MySettings.Load(SaveKeys.EraCurrent, (int)GameEra.Modern);
 		// Saved values of 0 or less, or 4 and up, fall back to Modern, so a corrupt save never
 		// reaches ChangeEra.
-		if ((int)currentEra <= 0 || (int)currentEra >= 4) currentEra = GameEra.Modern;
+		if (currentEra <= GameEra.none || currentEra >= GameEra.last) currentEra = GameEra.Modern;
 		ChangeEra(currentEra, bStartup, bCloudLoad);
 	}
 

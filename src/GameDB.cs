@@ -78,7 +78,7 @@ public class GameDB : MonoBehaviour
 		int index = 0;
 		int clickAvgPerSec = 3;
 		float currentSec = 12f;
-		foreach (InvestmentEntry se in _dbInvestments)
+		foreach (InvestmentEntry ie in _dbInvestments)
 		{
 			for (int j = 0; j < 3; j++)
 			{
@@ -89,23 +89,23 @@ public class GameDB : MonoBehaviour
 					if (ver.fValue > 0)
 					{
 						versionVal = ver.fValue * currentSec;
-						BigFloat newR = BF.num(versionVal) / BF.FromBigInt(se.value * clickAvgPerSec);
+						BigFloat newR = BF.num(versionVal) / BF.FromBigInt(ie.value * clickAvgPerSec);
 						newR = newR + BF.num(1);
 						string rs = newR.ToString();
 						decimal r = decimal.Parse(rs);
 						s += string.Format("{4},{5},{0},{1},{2},{3:0.0}x\n", 
-	                        QuameFen.SizeSuffixBig(se.value * clickAvgPerSec, "{0:0.##}"), QuameFen.SizeSuffixBig(ver.biValue, "{0:0.##}"), QuameFen.SizeSuffix((decimal)versionVal, "{0:0.#}"), 
+	                        QuameFen.SizeSuffixBig(ie.value * clickAvgPerSec, "{0:0.##}"), QuameFen.SizeSuffixBig(ver.biValue, "{0:0.##}"), QuameFen.SizeSuffix((decimal)versionVal, "{0:0.#}"), 
 	                        r, index, ver.Version);
 					}
 					else
 					{
 						invDblVal = ver.biValue * (int)currentSec;
-						BigFloat newR = BF.FromBigInt(invDblVal) / BF.FromBigInt(se.value * clickAvgPerSec);
+						BigFloat newR = BF.FromBigInt(invDblVal) / BF.FromBigInt(ie.value * clickAvgPerSec);
 						newR = newR + BF.num(1);
 						string rs = newR.ToString();
 						decimal r = decimal.Parse(rs);
 						s += string.Format("{4},{5},{0},{1},{2},{3:0.0}x\n", 
-						                   QuameFen.SizeSuffixBig(se.value * clickAvgPerSec, "{0:0.##}"), QuameFen.SizeSuffixBig(ver.biValue, "{0:0.##}"), QuameFen.SizeSuffixBig(invDblVal, "{0:0.##}"), 
+						                   QuameFen.SizeSuffixBig(ie.value * clickAvgPerSec, "{0:0.##}"), QuameFen.SizeSuffixBig(ver.biValue, "{0:0.##}"), QuameFen.SizeSuffixBig(invDblVal, "{0:0.##}"), 
 						                   r, index, ver.Version);
 					}					
 					indexVer++;
@@ -117,21 +117,21 @@ public class GameDB : MonoBehaviour
 
 	private void CreateInvestments()
 	{
-		float erableFactor = 1f;
+		float eraFactor = 1f;
 		
 		switch (EraManager.currentEra)
 		{
 		case GameEra.Modern:
-			erableFactor = 1f;
+			eraFactor = 1f;
 			break;
 		case GameEra.Prehistoric:
-			erableFactor = 1.3f;
+			eraFactor = 1.3f;
 			break;
 		case GameEra.Futuretopia:
-			erableFactor = 1.35f;
+			eraFactor = 1.35f;
 			break;
 		}
-		BigFloat startPrice = BF.num(50d * erableFactor);
+		BigFloat startPrice = BF.num(50d * eraFactor);
 		BigFloat startValue = BF.num(4);
 		string debugTapLevels = string.Empty;
 		float levelMins = 3f;
@@ -180,7 +180,7 @@ public class GameDB : MonoBehaviour
 			
 			// The next price is based on the current value, before that value is multiplied by 6.
 			// For example, in Modern with value 4 and base 1250, the next price is 5000.
-			startPrice = startValue * BF.num(startPriceBase) * BF.num(erableFactor);
+			startPrice = startValue * BF.num(startPriceBase) * BF.num(eraFactor);
 			
 			// The base grows by a factor of 1.7 until it reaches 9000, then by a flat 1100 per
 			// row.
@@ -340,17 +340,17 @@ public class GameDB : MonoBehaviour
 		softwareAddedV1 = 0.4f; 
 		softwareAddedV2 = 0.4f;
 
-		int diff = 3;
-		int oldsss = 3;
-		float divS = 6f;
-		float divV = 5f;
+		int nextPriceMultiplier = 3;
+		int priceMultiplier = 3;
+		float powerSteps = 6f;
+		float priceSteps = 5f;
 
 		BigFloat bfPowerV1 = BF.FromBigInt(iePower) * BF.num(softwareAddedV1);
 		iePower = BF.ToBigInt(bfPowerV1);
 		
 		// The tier price is three times the investment price, and its output is 40% of the
 		// investment value.
-		se.price = ie.price * oldsss;
+		se.price = ie.price * priceMultiplier;
 
 		// Outputs below 10 are stored in fValue as whole numbers and leave biValue at 0. That zero
 		// is what SoftwareNextVersion checks to choose the float path.
@@ -381,13 +381,13 @@ public class GameDB : MonoBehaviour
 		
 		float diffFloat = 0;
 		if (iePower < 10) // Floats are turned into Ints - so range is too small for careful diffs.
-			diffFloat = (float)(iePowerNext - iePower) / divS;
+			diffFloat = (float)(iePowerNext - iePower) / powerSteps;
 
 		// The gap to the next investment's output is split into sixths, and the price gap into
 		// fifths; each follow-up tier adds one step.
-		BigInteger sPower = (iePowerNext - iePower) / (int)divS;
+		BigInteger sPower = (iePowerNext - iePower) / (int)powerSteps;
 
-		BigInteger sPrice = (ieNext.price * diff - ie.price * oldsss) / (int)divV;
+		BigInteger sPrice = (ieNext.price * nextPriceMultiplier - ie.price * priceMultiplier) / (int)priceSteps;
 		
 		// ----- NEXT TIERS
 		
