@@ -17,7 +17,7 @@ public class AppBase : MonoBehaviour
 	[NonSerialized]
 	public UIScrollView uiScrollView;
 	[NonSerialized]
-	public bool isBadgeVisible;													// is badge visable for each App instance
+	public bool isBadgeVisible;													// is badge visible for each App instance
 
 	public bool isGroupParent;
 	public GameObject goBadge;

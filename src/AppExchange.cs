@@ -93,8 +93,8 @@ public class AppExchange : AppBase
             // "StoreExchange_Item 002".
             tempObject.name = String.Format("StoreExchange_Item {0:d3}", iCount);
 
-            MenuItemStoreExchange aipw = tempObject.GetComponent<MenuItemStoreExchange>();
-            aipw.SetItem(find);
+            MenuItemStoreExchange menuItem = tempObject.GetComponent<MenuItemStoreExchange>();
+            menuItem.SetItem(find);
 
             iCount++;
         }

@@ -34,7 +34,7 @@ public class AppInvestments : AppBase
 	public List<MenuItemInvestments> menuItems = new List<MenuItemInvestments>();
 	public static AppInvestments Instance = null;
 
-	#region bits_Alien_Mother_Fucker
+	#region App_Open_Close_And_Scroll
 
 	public bool _haveScrolledToSaved = false;
 
@@ -272,8 +272,8 @@ public class AppInvestments : AppBase
 
         // Offline percent and duration grow linearly with level. For example, with levelPercent 5
         // and levelMins 30, level 2 shows 10% for 1 hour and level 3 shows 15% for 1h 30m.
-        float fThis = (float)ie.offlineLevel * ie.levelPercent;
-		float fNext = (float)(ie.offlineLevel+1) * ie.levelPercent;
+        float fThis = ie.offlineLevel * ie.levelPercent;
+		float fNext = (ie.offlineLevel+1) * ie.levelPercent;
 		
 		int minutesThis = (ie.offlineLevel*ie.levelMins);
 		int minutesNext = ((ie.offlineLevel+1)*ie.levelMins);

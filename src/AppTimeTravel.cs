@@ -126,12 +126,12 @@ public class AppTimeTravel : AppBase
         // Go is hidden for the era the player is already in.
         goGoParent.SetActive(EraManager.currentEra != _selectedEra);
 
-        // Prev shows only while the value below the selected era is above zero, so index 1 is the
+        // Prev shows only while the era below the selected one is above Unknown, so Modern is the
         // lowest reachable.
-        goPrevParent.SetActive((int)_selectedEra - 1 > 0);
-        // Next shows only while the value above the selected era is under 4. From index 3 the
-        // arrow is hidden.
-        goNextParent.SetActive((int)_selectedEra + 1 < 4);  // if it's less than 4 then there are 3 possibilities ... try next one
+        goPrevParent.SetActive(_selectedEra - 1 > GameEra.Unknown);
+        // Next shows only while the era above the selected one is before last. From Futuretopia
+        // the arrow is hidden.
+        goNextParent.SetActive(_selectedEra + 1 < GameEra.last);
 
         _isEraUnlocked = isEraUnlocked(_selectedEra);
 
@@ -242,7 +242,7 @@ public class AppTimeTravel : AppBase
 
     public void Click_Prev()
     {
-        GameEra next = (GameEra)((int)_selectedEra - 1);  // can't cast to enum so easily a little plus for C# grr *****
+        GameEra next = _selectedEra - 1;
       
         // can't go less than modern
         if (next <= GameEra.Unknown) return;
@@ -255,7 +255,7 @@ public class AppTimeTravel : AppBase
     }
     public void Click_Next()
     {
-        GameEra next = (GameEra)((int)_selectedEra + 1);  // can't cast to enum so easily a little plus for C# grr *****
+        GameEra next = _selectedEra + 1;
 
         // cap at the last era
         if (next >= GameEra.last) return;
@@ -396,11 +396,11 @@ public class AppTimeTravel : AppBase
         }
         else // change era
         {
-            int cstage = MySettings.Load(SaveKeys.timeTravelPrompts, 0);
+            int promptsShown = MySettings.Load(SaveKeys.timeTravelPrompts, 0);
             
             // The explanation popup appears on the first two trips only. After the counter reaches
             // 2, travel starts with no confirmation.
-            if (cstage >= 2)
+            if (promptsShown >= 2)
             {
                 DoTimeTravel(era);
             }
@@ -408,7 +408,7 @@ public class AppTimeTravel : AppBase
             {
                 // The counter goes up when the popup is shown, so a "NOPE" answer still counts
                 // toward the two prompts.
-                MySettings.Save(SaveKeys.timeTravelPrompts, ++cstage);
+                MySettings.Save(SaveKeys.timeTravelPrompts, ++promptsShown);
 
                 body = "You will not lose anything in your current time era by time traveling, but not everything travels with you!" +
                     "\n\nYou can travel between unlocked eras as often as you would like." +

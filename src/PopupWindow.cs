@@ -428,8 +428,8 @@ public class PopupWindow : MonoBehaviour
 		    Icon.transform.localScale = new Vector3(2, 2, 1);
             // Stats and Debug are sized from LabelStats, replacing the height computed from
             // LabelContent above.
-            float fLSY = 77 + LabelStats.printedSize.y / 4.0f;
-            WindowBG.SetDimensions((int)WindowBG.localSize.x,(int)fLSY);   // Adjust window height by the height of the label...
+            float fWH = 77 + LabelStats.printedSize.y / 4.0f;
+            WindowBG.SetDimensions((int)WindowBG.localSize.x,(int)fWH);   // Adjust window height by the height of the label...
             break;
         case PopupWindowStyle.News:
             // News needs an action; a null action throws here. The -1 index tells the handler to
