@@ -45,8 +45,8 @@ public class AppHelp : AppBase
 	{
 		// The arrows are hidden at each end, so page 1 shows only Next and the last page shows
 		// only Prev.
-		_ButtonPrev.gameObject.SetActive( (_CurrentPage > 1) ? true : false );
-		_ButtonNext.gameObject.SetActive( (_CurrentPage < _TotalPages ) ? true : false );
+		_ButtonPrev.gameObject.SetActive( _CurrentPage > 1 );
+		_ButtonNext.gameObject.SetActive( _CurrentPage < _TotalPages );
 		
 		//Grab Parent GameObject
 		GameObject _go = _SprIcon.transform.parent.gameObject;

@@ -383,7 +383,7 @@ public class AppInvestments : AppBase
 	
 	public void Click_FullView_Upgrade()
 	{
-		if (PanelMain.Instance.Inv_Uprade(ieCurrentFullView, goFVButtonUpgrade)) 
+		if (PanelMain.Instance.Inv_Upgrade(ieCurrentFullView, goFVButtonUpgrade)) 
 		{
 			FullView_UpdateItem();
 		}

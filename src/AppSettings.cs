@@ -103,7 +103,7 @@ public class AppSettings : AppBase
 		// flow instead. The toggle is put back to off until that flow succeeds.
 		if (PanelMain.iOSMajorVersion >= 8 && !AppNotifications.isDeviceTokenAvailable)
 		{
-			if (_ToggleNotifications.value == true)
+			if (_ToggleNotifications.value)
 			{
 				_ToggleNotifications.value = false;
 				AppFreeStuff.Instance.StartPushEnable();

@@ -471,7 +471,7 @@ public class AppUpgrades : AppBase
 
                 // Children built from their own prefab keep the prefab's position and sprite. They
                 // are not added to lChildren, so EnsureProperPositions never moves them.
-                if (isSpecial == true) continue;
+                if (isSpecial) continue;
 
                 goEntry.transform.localPosition = new Vector3((float)(double)htEntry["xPos"], (float)(double)htEntry["yPos"], 0f);
 
@@ -1090,7 +1090,7 @@ public class AppUpgrades : AppBase
 
         SoftwareEntry se = pMain._ControllerGameDB._dbVersions[pMain._softwareVersion.id + 1];
 
-        if (PanelMain.Instance.Software_Buy(se) == true)
+        if (PanelMain.Instance.Software_Buy(se))
         {
             PanelMain.Instance.ParticleCoinBuy(sprCoinPrice.gameObject);
             UpdateSoftwareDisplay();
@@ -1120,7 +1120,7 @@ public class AppUpgrades : AppBase
                 ueScroll = ue;
 
                 //notify
-                if (GameVars.Instance.DebugFastUpgrade == true) continue;
+                if (GameVars.Instance.DebugFastUpgrade) continue;
 
                 MenuItemUpgrades miUnlock = mi;
                 string content = "Congratulations!!! You have unlocked a new room upgrade:\n[00FF00]" + ue.name + "[FFFFFF]\n\nYou can now SWITCH to it from the Upgrades list!";

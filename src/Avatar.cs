@@ -560,8 +560,8 @@ public class Avatar : MonoBehaviour
     {
         // The action is chosen by the name of the tapped sprite. Any unknown name shows a
         // placeholder popup.
-        UISprite kControl = go.GetComponent<UISprite>();
-        switch (kControl.name)
+        UISprite sprTapped = go.GetComponent<UISprite>();
+        switch (sprTapped.name)
         {
             case "Gender":
                 if (Gender == AvatarGender.female) SetGender(AvatarGender.male, true);

@@ -220,7 +220,7 @@ public class MenuItemAchieve : MenuItemBase
         string pre = LegacyPlayerPrefPrefix();
         // dbID must be set before each load or save so the keys apply to this row.
         MySettings.dbID = rowID;
-        isUnlocked = (MySettings.LoadMigratePP(pre + "u", SaveKeys.achvUnlocked, (isUnlocked ? 1 : 0)) == 0) ? false : true;
+        isUnlocked = MySettings.LoadMigratePP(pre + "u", SaveKeys.achvUnlocked, (isUnlocked ? 1 : 0)) != 0;
         tierUnlocked = MySettings.LoadMigratePP(pre + "t", SaveKeys.achvTierUnlocked, tierUnlocked);
         bool bAlert = (!(MySettings.LoadMigratePP(pre + "alert", SaveKeys.achvAlertOn, 0) == 0)); // default OFF
         goBadgeAlert.SetActive(bAlert);

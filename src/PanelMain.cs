@@ -159,7 +159,7 @@ public class PanelMain : MonoBehaviour
     private int _lastBadgeCount;
 
     [NonSerializedAttribute]
-    public long _lHBCap = 25;
+    public long _lHBCap = GameVars.HyperbitCapNormal;
 
     [NonSerializedAttribute]
     public long _lHBCurrent = -1;
@@ -3389,15 +3389,15 @@ public class PanelMain : MonoBehaviour
         {
             MySettings.Save(SaveKeys.timeTravelUnlocks, 0);
             MySettings.Save(SaveKeys.timeTravelPrehistoricUnlocked, true);
-            MySettings.Save(SaveKeys.timeTravelLastUnlocked, 2);
+            MySettings.Save(SaveKeys.timeTravelLastUnlocked, (int)GameEra.Prehistoric);
             D.Log("TimeTravelCheckMigratePreMultipleEras timeTravelPrehistoricUnlocked");
         }
 
-        int iReinvestsPren = MySettings.LoadEra(SaveKeys.statResetsWithBonus, 0, GameEra.Prehistoric);
-        if (iReinvestsPren > 0)
+        int iReinvestsPrehistoric = MySettings.LoadEra(SaveKeys.statResetsWithBonus, 0, GameEra.Prehistoric);
+        if (iReinvestsPrehistoric > 0)
         {
             MySettings.Save(SaveKeys.timeTravelUnlocks, ++iUnlocks);
-            D.Log("TimeTravelCheckMigratePreMultipleEras: Prehistoric Reinvests={0}, timeTravelUnlocks={1}", iReinvestsPren, iUnlocks);
+            D.Log("TimeTravelCheckMigratePreMultipleEras: Prehistoric Reinvests={0}, timeTravelUnlocks={1}", iReinvestsPrehistoric, iUnlocks);
         }
         else
         {
@@ -3639,7 +3639,7 @@ public class PanelMain : MonoBehaviour
         if (ie.price == 666) ie.price = 667;
     }
 
-    public bool Inv_Uprade(InvestmentEntry ie, GameObject spawnPoint)
+    public bool Inv_Upgrade(InvestmentEntry ie, GameObject spawnPoint)
     {
         int cost = ie.upgradeCost;
 
@@ -4191,7 +4191,7 @@ public class PanelMain : MonoBehaviour
         }
 
         // Local notifications default to off on iOS 8 and later, and to on elsewhere.
-        AppNotifications.isNotificationEnabled = MySettings.Load(SaveKeys.settingNotifications, (iOSMajorVersion >= 8) ? false : true);
+        AppNotifications.isNotificationEnabled = MySettings.Load(SaveKeys.settingNotifications, iOSMajorVersion < 8);
         AppNotifications.isRemoteNotificationEnabled = Application.platform == RuntimePlatform.IPhonePlayer ? MySettings.Load(SaveKeys.settingRemoteNotifications, false) : MySettings.Load(SaveKeys.settingRemoteNotifications, true);
         EmailRewards.isEnabled = MySettings.Load(SaveKeys.settingsEmailRewards, true);
 
@@ -5010,7 +5010,7 @@ public class PanelMain : MonoBehaviour
     {
         Instance.EventEnsureTime(5);
 
-        if (shouldPause == true)
+        if (shouldPause)
         {
             Time.timeScale = 0f;
             SoundManager.PauseAll(true);

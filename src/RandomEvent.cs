@@ -149,7 +149,7 @@ public class RandomEvent : MonoBehaviour
             RandomEventEntry re = new RandomEventEntry();
 
             // Throws if the database type text does not name a RandomEventType.
-            re.type = (RandomEventType)(int)Enum.Parse(typeof(RandomEventType), dbEvent._type);
+            re.type = (RandomEventType)Enum.Parse(typeof(RandomEventType), dbEvent._type);
             re.desc = dbEvent._eventtext;
             if(!string.IsNullOrEmpty(dbEvent._charresponse))
             {

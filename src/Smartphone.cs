@@ -398,7 +398,7 @@ public class SmartPhone : MonoBehaviour
 		switch (openApp) {
 			case BBAppSelection.Achievements: AppOpen(openApp, SenderAchievements, true, bEnableFastAnim); break;
 			// A param1 of 1 turns on AutoCollect for Tasks; -1 or any other value turns it off.
-			case BBAppSelection.Tasks: AppTasks.AutoCollect = (param1 == 1) ? true : false; AppOpen(openApp, SenderTasks, true, bEnableFastAnim); break;
+			case BBAppSelection.Tasks: AppTasks.AutoCollect = param1 == 1; AppOpen(openApp, SenderTasks, true, bEnableFastAnim); break;
 			case BBAppSelection.Store: AppOpen(openApp, SenderStore, true, bEnableFastAnim); break;
 			// Store is opened first so it becomes currentApp, which makes the following sub-app
 			// open inside the Store folder and gives the back button something to return to.

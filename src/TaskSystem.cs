@@ -467,13 +467,13 @@ public class TaskSystem : MonoBehaviour {
             _goalRewardTier = 5;
 			// Tier 5 times 60 times era 7 gives 2100 before scaling; ScaleTask shrinks it toward
 			// zero for early players and returns the full 2100 once the highest level reaches 10.
-			long lTmp = _goalRewardTier * 60 * iEra; //how much we would need at 1:1
-            int iBtc = (int)Math.Round(ScaleTask(lTmp)); //scalled goal amount
+			long lFullGoal = _goalRewardTier * 60 * iEra; //how much we would need at 1:1
+            int iBtc = (int)Math.Round(ScaleTask(lFullGoal)); //scalled goal amount
 
             // A 50% chance to double applies only when scaling returned the full amount, so at
             // full scale the goal becomes 4200 and the reward tier moves to 10, which later
             // selects CoinBlast2.
-            if (iBtc==lTmp && UnityEngine.Random.Range(0,2)==1) {
+            if (iBtc==lFullGoal && UnityEngine.Random.Range(0,2)==1) {
                 iBtc *= 2;
                 _goalRewardTier = 10;
             }
@@ -481,7 +481,7 @@ public class TaskSystem : MonoBehaviour {
             if (PanelMain.Instance._fTapValue > 0) {
                 // The float tap value takes priority when positive; the goal is tap value times
                 // scaled count, so a tap value of 2.5 and 2100 taps gives a 5250-coin goal.
-                _goalCoinAmt = new BigInteger(PanelMain.Instance._fTapValue * (float)iBtc);
+                _goalCoinAmt = new BigInteger(PanelMain.Instance._fTapValue * iBtc);
             }
             else {
                 _goalCoinAmt = PanelMain.Instance._biTapValue * iBtc;
@@ -544,11 +544,11 @@ public class TaskSystem : MonoBehaviour {
             int iEra = 7;
             _goalRewardTier = 5;
 			// Same base as the coin task: 5 times 60 times 7 gives 2100 taps before ScaleTask.
-			long calcRT = (_goalRewardTier * 60) * iEra;
+			long lFullGoal = (_goalRewardTier * 60) * iEra;
 
-            _goalTotal = (int)Math.Round(ScaleTask(calcRT));
+            _goalTotal = (int)Math.Round(ScaleTask(lFullGoal));
 
-            if (_goalTotal == calcRT && UnityEngine.Random.Range(0, 2) == 1) {
+            if (_goalTotal == lFullGoal && UnityEngine.Random.Range(0, 2) == 1) {
                 _goalTotal *= 2;
                 _goalRewardTier = 10;
             } 
@@ -1097,7 +1097,7 @@ public class TaskSystem : MonoBehaviour {
             }
         }
         else {
-            if (_taskComplete.gameObject.activeSelf == true) {
+            if (_taskComplete.gameObject.activeSelf) {
                 _taskComplete.gameObject.SetActive(false);
             }
         }

@@ -101,7 +101,7 @@ namespace Tests
 				InvestmentEntry lottery = GameDB.Instance._dbInvestments [0];
 				PanelMain.Instance.Inv_Buy (lottery);
 				Session.GiveHyperbits (5);
-				PanelMain.Instance.Inv_Uprade (lottery, null);
+				PanelMain.Instance.Inv_Upgrade (lottery, null);
 				Assert.Equal (1, lottery.offlineLevel);
 				s.Run ("wait 3");
 			}
@@ -164,7 +164,7 @@ namespace Tests
 				PanelMain.Instance._currentBTC = 1000;
 				PanelMain.Instance.Inv_Buy (GameDB.Instance._dbInvestments [0]);
 				Session.GiveHyperbits (5);
-				PanelMain.Instance.Inv_Uprade (GameDB.Instance._dbInvestments [0], null);
+				PanelMain.Instance.Inv_Upgrade (GameDB.Instance._dbInvestments [0], null);
 				s.Run ("wait 3");
 				Prime31.EtceteraAndroid.Scheduled.Clear ();
 				UnityEngine.PlayerLoop.SendToAll ("OnApplicationPause", true);
