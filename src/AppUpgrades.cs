@@ -548,7 +548,7 @@ public class AppUpgrades : AppBase
                     {
                         // The script name must resolve through Type.GetType to a component type,
                         // or AddComponent gets a null type.
-                        Component compScript = (Component)goEntry.AddComponent(System.Type.GetType((string)htScript["name"]));
+                        Component compScript = goEntry.AddComponent(System.Type.GetType((string)htScript["name"]));
 
                         // custom bg scroller
                         if (compScript is CustomBGScroller)

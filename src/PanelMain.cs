@@ -491,14 +491,14 @@ public class PanelMain : MonoBehaviour
     /// </summary>
     private void PersistChecks()
     {
-        BuffPassiveType _tempPassiveBuff = (BuffPassiveType)MySettings.Load(SaveKeys.passiveBuffType, 0);
-        float _tempPassiveBuffLeft = MySettings.Load(SaveKeys.passiveBuffLeft, 0f);
-        int _tempPassiveBuffMod = MySettings.Load(SaveKeys.passiveBuffMod, 0);
+        BuffPassiveType savedBuffType = (BuffPassiveType)MySettings.Load(SaveKeys.passiveBuffType, 0);
+        float savedSecondsLeft = MySettings.Load(SaveKeys.passiveBuffLeft, 0f);
+        int savedMod = MySettings.Load(SaveKeys.passiveBuffMod, 0);
 
-        if (_tempPassiveBuff != BuffPassiveType.none && _tempPassiveBuffLeft > 0)
+        if (savedBuffType != BuffPassiveType.none && savedSecondsLeft > 0)
         {
-            D.Log("Resuming {0} for {1} Seconds - Mod: {2}", _tempPassiveBuff, _tempPassiveBuffLeft, _tempPassiveBuffMod);
-            BuffStartPassive(_tempPassiveBuffLeft, _tempPassiveBuffMod, true);
+            D.Log("Resuming {0} for {1} Seconds - Mod: {2}", savedBuffType, savedSecondsLeft, savedMod);
+            BuffStartPassive(savedSecondsLeft, savedMod, true);
         }
 
         if (MySettings.Load(SaveKeys.randomEventUp, false))
@@ -506,11 +506,11 @@ public class PanelMain : MonoBehaviour
             RandomEvent.Instance.Show();
         }
 
-        _tempPassiveBuffLeft = MySettings.Load(SaveKeys.buffTurboMinerLeft, 0f);
-        _tempPassiveBuffMod = MySettings.Load(SaveKeys.buffTurboMinerMod, 0);
-        if (_tempPassiveBuffLeft > 0)
+        savedSecondsLeft = MySettings.Load(SaveKeys.buffTurboMinerLeft, 0f);
+        savedMod = MySettings.Load(SaveKeys.buffTurboMinerMod, 0);
+        if (savedSecondsLeft > 0)
         {
-            BuffTurboMinerStart(_tempPassiveBuffLeft, _tempPassiveBuffMod, true);
+            BuffTurboMinerStart(savedSecondsLeft, savedMod, true);
         }
     }
 
@@ -653,7 +653,7 @@ public class PanelMain : MonoBehaviour
         }
 
         int count = 0;
-        bool alreadyAlerted = false;
+        bool shouldAlert = false;
 
         if (_SpinDailyEnabled)
         {
@@ -673,7 +673,7 @@ public class PanelMain : MonoBehaviour
 
         if (_goPhoneBadgeParent.activeSelf == false && count > 0)
         {
-            alreadyAlerted = true;
+            shouldAlert = true;
         }
 
         _LabelPhoneBadge.text = count.ToString();
@@ -684,10 +684,10 @@ public class PanelMain : MonoBehaviour
 
             if (count > _lastBadgeCount)
             {
-                alreadyAlerted = true;
+                shouldAlert = true;
             }
 
-            if (alreadyAlerted)
+            if (shouldAlert)
             {
                 SoundManager.PlaySound(SoundName.alertBadge, 1, 1);
             }
@@ -840,24 +840,24 @@ public class PanelMain : MonoBehaviour
 
     IEnumerator crTestSpeechBubble()
     {
-        while (!Input.GetMouseButtonDown(1)) yield return (object) null;
-        while (!Input.GetMouseButtonUp(1)) yield return (object) null;
+        while (!Input.GetMouseButtonDown(1)) yield return null;
+        while (!Input.GetMouseButtonUp(1)) yield return null;
         SpeechBubble.Show("Line 1");
 
-        while (!Input.GetMouseButtonDown(1)) yield return (object) null;
-        while (!Input.GetMouseButtonUp(1)) yield return (object) null;
+        while (!Input.GetMouseButtonDown(1)) yield return null;
+        while (!Input.GetMouseButtonUp(1)) yield return null;
         SpeechBubble.Show("Line 1\nLine 2");
 
-        while (!Input.GetMouseButtonDown(1)) yield return (object) null;
-        while (!Input.GetMouseButtonUp(1)) yield return (object) null;
+        while (!Input.GetMouseButtonDown(1)) yield return null;
+        while (!Input.GetMouseButtonUp(1)) yield return null;
         SpeechBubble.Show("Line 1\nLine 2\nLine 3");
 
-        while (!Input.GetMouseButtonDown(1)) yield return (object) null;
-        while (!Input.GetMouseButtonUp(1)) yield return (object) null;
+        while (!Input.GetMouseButtonDown(1)) yield return null;
+        while (!Input.GetMouseButtonUp(1)) yield return null;
         SpeechBubble.Show("Line 1\nLine 2\nLine 3\nLine 4");
 
-        while (!Input.GetMouseButtonDown(1)) yield return (object) null;
-        while (!Input.GetMouseButtonUp(1)) yield return (object) null;
+        while (!Input.GetMouseButtonDown(1)) yield return null;
+        while (!Input.GetMouseButtonUp(1)) yield return null;
         SpeechBubble.Show("Line 1\nLine 2\nLine 3\nLine 4\nLine 5");
     }
 
@@ -1076,8 +1076,7 @@ public class PanelMain : MonoBehaviour
                 {
                     // elapsedRealtime counts time spent in deep sleep, so offline time measured
                     // with it includes time the device slept. It restarts at zero after a reboot.
-                    long uptime = systemClock.CallStatic<long>("elapsedRealtime") / 1000; // 1000 ms in a second
-                    return uptime;
+                    return systemClock.CallStatic<long>("elapsedRealtime") / 1000; // 1000 ms in a second
                 }
                 finally
                 {
@@ -1172,10 +1171,10 @@ public class PanelMain : MonoBehaviour
                     return;
                 }
 
-                DateTime dtSaved_old = DateTime.FromBinary(lSavedDate);
-                TimeSpan ts_old = DateTime.Now.Subtract(dtSaved_old);
+                DateTime dtSavedLocal = DateTime.FromBinary(lSavedDate);
+                TimeSpan tsLocal = DateTime.Now.Subtract(dtSavedLocal);
 
-                aDone((long)ts_old.TotalSeconds);
+                aDone((long)tsLocal.TotalSeconds);
             });
     }
 
@@ -1303,8 +1302,6 @@ public class PanelMain : MonoBehaviour
     /// </summary>
     public long OfflineMaxTimer()
     {
-        long lTotal = 0;
-
         double seconds;
         double maxSeconds = 0;
         foreach (InvestmentEntry ie in _ControllerGameDB._dbInvestments)
@@ -1320,9 +1317,7 @@ public class PanelMain : MonoBehaviour
             }
         }
 
-        lTotal = (long)maxSeconds;
-
-        return lTotal;
+        return (long)maxSeconds;
     }
 
     /// <summary>
@@ -1496,8 +1491,6 @@ public class PanelMain : MonoBehaviour
     /// </summary>
     public string ProcessGameText(string line)
     {
-        // Works on a copy, so the caller's string is not changed.
-        line = (string)line.Clone();
         line = line.Replace("%name%", Avatar.Instance.CharName);
 
         if (line.StartsWith("%%"))
@@ -1606,14 +1599,14 @@ public class PanelMain : MonoBehaviour
         {
             PanelMain.Instance.EventEnsureTime(50f);
 
-            if (result == 1)
+            if (result == (int)VideoMediation.VideoResult.success)
             {
                 PopupWindow.Instance.Show(PopupWindowStyle.Main, "DEBUG", "Video Reward Completed!", string.Empty, string.Empty, "OK!", string.Empty, delegate (int btnID2, string result2)
                 {
 
                 });
             }
-            else if (result == 0)
+            else if (result == (int)VideoMediation.VideoResult.failed)
             {
                 PopupWindow.Instance.Show(PopupWindowStyle.Phone, "DEBUG", "Video Reward Failed!", string.Empty, string.Empty, "OK", string.Empty, delegate (int btnID3, string result3)
                 {
@@ -1637,7 +1630,7 @@ public class PanelMain : MonoBehaviour
     private void BoxSpawnSimulation()
     {
         float nextBoxSimTime = 0;
-        int threeSum = 0;
+        int hbSum = 0;
         _simCount++;
 
         Dictionary<BoxShuffle, int> boxCounter = new Dictionary<BoxShuffle, int>();
@@ -1656,17 +1649,17 @@ public class PanelMain : MonoBehaviour
 
             if (shuffle == BoxShuffle.Hyper1)
             {
-                threeSum += 1;
+                hbSum += 1;
             }
 
             if (shuffle == BoxShuffle.Hyper2)
             {
-                threeSum += 2;
+                hbSum += 2;
             }
 
             if (shuffle == BoxShuffle.Hyper3)
             {
-                threeSum += 3;
+                hbSum += 3;
             }
 
             if (boxCounter.ContainsKey(shuffle))
@@ -1685,9 +1678,9 @@ public class PanelMain : MonoBehaviour
         }
 
 
-        _hbSimulationTotal += threeSum;
+        _hbSimulationTotal += hbSum;
         float avg = (float) _hbSimulationTotal / (float) _simCount;
-        Debug.Log(string.Format("Time Mins: {0} Hbs: {1}  Avg: {2:0.0}", nextBoxSimTime / 60f, threeSum, avg));
+        Debug.Log(string.Format("Time Mins: {0} Hbs: {1}  Avg: {2:0.0}", nextBoxSimTime / 60f, hbSum, avg));
     }
 
     public void Box_Click(GameObject goSpawnPoint)
@@ -1722,7 +1715,7 @@ public class PanelMain : MonoBehaviour
 
         BoxShuffle shuffle = _boxShuffleBag.Next();
 
-        // Hyperbite remaining check
+        // Hyperbit remaining check
         switch (shuffle)
         {
             case BoxShuffle.Hyper1:
@@ -1964,9 +1957,7 @@ public class PanelMain : MonoBehaviour
 
         TimeSpan tspanLeft = TimeSpan.FromSeconds(_timeBuffPassiveFinished - Time.time);
         
-        string line = string.Format("{0}x Investment: {1}", _iPassiveBuffMod, QuameFen.TimeSpanString(tspanLeft));
-
-        _LabelInvestStatus.text = line;
+        _LabelInvestStatus.text = string.Format("{0}x Investment: {1}", _iPassiveBuffMod, QuameFen.TimeSpanString(tspanLeft));
     }
 
     #endregion
@@ -2155,8 +2146,7 @@ public class PanelMain : MonoBehaviour
 
     public void BoxResetTimer()
     {
-        float timeNew = Time.time + UnityEngine.Random.Range(2f, 14f);
-        _timeTilNextBox = timeNew;
+        _timeTilNextBox = Time.time + UnityEngine.Random.Range(2f, 14f);
     }
 
     /// <summary>
@@ -2576,7 +2566,7 @@ public class PanelMain : MonoBehaviour
             }
         }
 
-        Vector3 new_pos = new Vector3(go.transform.localPosition.x + moveSide, go.transform.localPosition.y + 100f, 0f);
+        Vector3 newPos = new Vector3(go.transform.localPosition.x + moveSide, go.transform.localPosition.y + 100f, 0f);
 
         if (_currentTapsPerSec > 20f && mode == SpawnMode.normalTap)
         {
@@ -2588,7 +2578,7 @@ public class PanelMain : MonoBehaviour
         spr.alpha = 0f;
         LeanTween.value(spr.gameObject, delegate (float val) { spr.alpha = val; }, 0f, 1f, 0.5f);
 
-        LeanTween.moveLocal(go, new_pos, fAnimTime).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
+        LeanTween.moveLocal(go, newPos, fAnimTime).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
         {
             // Small tap and passive labels are cleared for the flight to the counter. Larger
             // amounts, hyperbits and explicit values stay visible.
@@ -3075,8 +3065,7 @@ public class PanelMain : MonoBehaviour
                     _LabelTapStatus.color = Color.white;
                 }
 
-                string text = string.Format("{0:0} tap/s", Mathf.Round(_currentTapsPerSec));
-                _LabelTapStatus.text = text;
+                _LabelTapStatus.text = string.Format("{0:0} tap/s", Mathf.Round(_currentTapsPerSec));
             }
             else
             {
@@ -3216,8 +3205,8 @@ public class PanelMain : MonoBehaviour
 
         if (AppReinvest.Instance != null)
         {
-            double dReinDebug = AppReinvest.Instance.GetUnlockedBonus();
-            dPercent += dReinDebug/100;
+            double dReinvestBonus = AppReinvest.Instance.GetUnlockedBonus();
+            dPercent += dReinvestBonus/100;
         }
 
         if (AppStorePets.Instance != null)
@@ -3268,9 +3257,6 @@ public class PanelMain : MonoBehaviour
             if (AppTimeTravel.Instance.doesLockedEraExist())
             {
                 AppTimeTravel.Instance.BadgeEnable(true);
-                // The migration flag is read before the helper below sets it. This lets the caller
-                // tell a first-run migration from one that was already done, and show the badge
-                // only in the first case.
                 line += "\n\n-> Time Travel Unlock Earned!";
             }
         }
@@ -3336,6 +3322,9 @@ public class PanelMain : MonoBehaviour
 
     public void TimeTravelCheckMigratePreMultipleEras()
     {
+        // The migration flag is read before the helper below sets it. This lets the caller
+        // tell a first-run migration from one that was already done, and show the badge
+        // only in the first case.
         bool bAlreadyMigrated = MySettings.Load(SaveKeys.timeTravelMigrationMultipleEras, false);
 
         TimeTravelCheckMigratePreMultipleErasNext();
@@ -3401,13 +3390,13 @@ public class PanelMain : MonoBehaviour
         }
         else
         {
-            int iSoftB = MySettings.LoadEra(SaveKeys.softwareVersion, 0, GameEra.Prehistoric);
+            int iVersionIndex = MySettings.LoadEra(SaveKeys.softwareVersion, 0, GameEra.Prehistoric);
             // A saved version index out of range is treated as the first version.
-            if (iSoftB < 0 || iSoftB >= _ControllerGameDB._dbVersions.Count)
+            if (iVersionIndex < 0 || iVersionIndex >= _ControllerGameDB._dbVersions.Count)
             {
-                iSoftB = 0;
+                iVersionIndex = 0;
             }
-            SoftwareEntry se = _ControllerGameDB._dbVersions[iSoftB];
+            SoftwareEntry se = _ControllerGameDB._dbVersions[iVersionIndex];
 
             if (se.Version >= 25f)
             {
@@ -3688,12 +3677,12 @@ public class PanelMain : MonoBehaviour
         // One unit is lost. The entry is reset to base values, and the remaining units are bought
         // again through Inv_BuyMath, so the price matches the new count. Owning 5 leaves 4 units,
         // with the price four steps above base.
-        int num = ie.qty - 1;
+        int qtyLeft = ie.qty - 1;
         ie.qty = 0;
         ie.price = ie.basePrice;
         ie.value = ie.baseVal;
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < qtyLeft; i++)
         {
             Inv_BuyMath(ie);
         }
@@ -3939,8 +3928,7 @@ public class PanelMain : MonoBehaviour
 
             long lNeeded = hb - _currentHyperbit;
 
-            string line = String.Empty;
-            line = String.Format("You need {0} more hyperbits for that.\n\nGet more?", lNeeded);
+            string line = String.Format("You need {0} more hyperbits for that.\n\nGet more?", lNeeded);
 
             PopupWindow.Instance.Show(PopupWindowStyle.Phone, string.Empty, line, string.Empty,
                 "NAH", string.Empty, "YES!",
@@ -4057,7 +4045,7 @@ public class PanelMain : MonoBehaviour
 
 #endregion
 
-    #region Settings Save/LoadR
+    #region Settings Save/Load
 
     private void GetiOSVersion()
     {
@@ -4087,7 +4075,7 @@ public class PanelMain : MonoBehaviour
     private void GetDeviceNameAndModel()
     {
         Regex regexClean = new Regex("[^a-zA-Z0-9]");
-        Regex regexK = new Regex("[^a-zA-Z0-9 -]");
+        Regex regexDisplay = new Regex("[^a-zA-Z0-9 -]");
 
         string pName = SystemInfo.deviceName;
         if (String.IsNullOrEmpty(pName))
@@ -4095,7 +4083,7 @@ public class PanelMain : MonoBehaviour
             pName = "UnknownDeviceName";
         }
 
-        _DeviceNameSafe = regexK.Replace(pName, String.Empty);
+        _DeviceNameSafe = regexDisplay.Replace(pName, String.Empty);
         _DeviceNameSafeFileName = regexClean.Replace(pName, String.Empty);
 
         string pModel = SystemInfo.deviceModel;
@@ -4104,7 +4092,7 @@ public class PanelMain : MonoBehaviour
             pModel = "UnknownDeviceModel";
         }
 
-        _DeviceModelSafe = regexK.Replace(pModel, String.Empty);
+        _DeviceModelSafe = regexDisplay.Replace(pModel, String.Empty);
         _DeviceModelSafeFileName = regexClean.Replace(pModel, String.Empty);
 
         _DeviceNameSafe = _DeviceNameSafe.Truncate(64);
@@ -4244,13 +4232,13 @@ public class PanelMain : MonoBehaviour
         }
 
 
-        int iSoftB = MySettings.Load(SaveKeys.softwareVersion, 0);
-        if (iSoftB < 0 || iSoftB >= _ControllerGameDB._dbVersions.Count)
+        int iVersionIndex = MySettings.Load(SaveKeys.softwareVersion, 0);
+        if (iVersionIndex < 0 || iVersionIndex >= _ControllerGameDB._dbVersions.Count)
         {
-            iSoftB = 0;
+            iVersionIndex = 0;
         }
 
-        _softwareVersion = _ControllerGameDB._dbVersions[iSoftB];
+        _softwareVersion = _ControllerGameDB._dbVersions[iVersionIndex];
 
         _StatLoseInvestment = MySettings.Load(SaveKeys.statLoseInvestment, 0);
         _StatResets = MySettings.Load(SaveKeys.statResets, 0);
@@ -4453,7 +4441,7 @@ public class PanelMain : MonoBehaviour
     {
         if (_softwareVersion.Version >= 25.0f)
         {
-            string msg = string.Format("Can't downgrade from 25.0, please Reinvest first");
+            string msg = "Can't downgrade from 25.0, please Reinvest first";
             PopupWindow.Instance.Show(PopupWindowStyle.Main, "DEBUG", msg, string.Empty, string.Empty, "OK!", string.Empty, delegate (int btnID2, string result2)
             {
 
@@ -4523,14 +4511,14 @@ public class PanelMain : MonoBehaviour
         MySettings.Save(SaveKeys.firstHbCheatCheck, true);
 
         int iLowCheck = 9000;
-        long hyperbitBase, hyperbit50;
+        long hyperbitBase, hyperbitHigh;
 
         hyperbitBase = UnityEngine.Random.Range(iLowCheck + 10, iLowCheck + 200);
-        hyperbit50 = hyperbitBase * 3;
+        hyperbitHigh = hyperbitBase * 3;
         
         if (_currentHyperbit > hyperbitBase)
         {
-            if (_currentHyperbit > hyperbit50)
+            if (_currentHyperbit > hyperbitHigh)
             {
                 _currentHyperbit = UnityEngine.Random.Range(80, 120);
             }
@@ -4961,8 +4949,7 @@ public class PanelMain : MonoBehaviour
                         return def;
                     }
 
-                    T val = ES2.Load<T>(tag, _es2SettingsFile);
-                    return val;
+                    return ES2.Load<T>(tag, _es2SettingsFile);
             }
         }
         catch (Exception e)
@@ -4992,7 +4979,7 @@ public class PanelMain : MonoBehaviour
         if (bMissing)
         {
             MySettings.Save(sk, false);
-            string line = String.Format("You found a hidden hyperbit!");
+            string line = "You found a hidden hyperbit!";
             Instance.EventEnsureTime(10f);
             SoundManager.PlaySound(SoundName.fanfare2, 1f, 1f);
             PopupWindow.Instance.Show(PopupWindowStyle.Phone, "CONGRATULATIONS", line, "GetHyperbits1", string.Empty, "YAY!", string.Empty, delegate(int id, string str)

@@ -1060,7 +1060,7 @@ public class RandomEvent : MonoBehaviour
             _isRequestingVideo = false;
             _timeStartedRequest = 0;
 
-            if (result == 1)
+            if (result == (int)VideoMediation.VideoResult.success)
             {
                 _didWatchVideo = true;
 
@@ -1095,7 +1095,7 @@ public class RandomEvent : MonoBehaviour
                 }
 
             }
-            else if (result == 0)
+            else if (result == (int)VideoMediation.VideoResult.failed)
             {
                 PopupWindow.Instance.Show(PopupWindowStyle.Phone, "OOPS", "Either something went wrong or you canceled before finishing the video.\n\nTry closing & restarting the app if this continues."
                     , string.Empty, string.Empty, "OK", string.Empty, (btnID2, result2) => { });
