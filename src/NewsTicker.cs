@@ -27,7 +27,7 @@ public class NewsTicker : MonoBehaviour
 	bool isFadeOut = false;
 	private float xMove, xEnd;
 	Vector3 pos,posEnd;
-	bool isInteruptLine = false;
+	bool isInterruptLine = false;
 	[NonSerialized] public static int CurrentRoom = 1;
 
 	private int LastRoom = -1;
@@ -76,7 +76,7 @@ public class NewsTicker : MonoBehaviour
 		{
 			// Saves the line being shown only once. A second announcement during an interruption
 			// would otherwise save the interrupting text as the line to restore.
-			if (!isInteruptLine) {
+			if (!isInterruptLine) {
 				_saveScrolling = isScrolling;
 				_saveLine = Ticker.text;
 			}
@@ -303,7 +303,7 @@ public class NewsTicker : MonoBehaviour
 		HOTween.To(Ticker, 0.5f, new TweenParms().Prop("alpha", 0, false).Ease(EaseType.Linear)
 		           .Delay(delay)
 		           .OnComplete(delegate() {
-					isInteruptLine = false;
+					isInterruptLine = false;
 					// After an interruption the saved line is scrolled again from the start
 					// instead of resuming at its old position.
 					if (_saveScrolling) {
@@ -320,13 +320,13 @@ public class NewsTicker : MonoBehaviour
 		);
 	}
 
-	public void TickerInterupt (string text) {
+	public void TickerInterrupt (string text) {
 		StopAllCoroutines ();
 		_saveScrolling = isScrolling;
 		if (_saveScrolling) {
-			if (!isInteruptLine)
+			if (!isInterruptLine)
 				_saveLine = Ticker.text;
-			isInteruptLine = true;
+			isInterruptLine = true;
 			isScrolling = false;
 			HOTween.Kill(Ticker);
 			HOTween.To (Ticker, 0.5f, new TweenParms().Prop("alpha", 0, false).Ease(EaseType.Linear)
@@ -336,7 +336,7 @@ public class NewsTicker : MonoBehaviour
 			);
 		}
 		else {
-			isInteruptLine = true;
+			isInterruptLine = true;
 			TickerScroll (text);
 		}
 	}

@@ -468,7 +468,7 @@ public class TaskSystem : MonoBehaviour {
 			// Tier 5 times 60 times era 7 gives 2100 before scaling; ScaleTask shrinks it toward
 			// zero for early players and returns the full 2100 once the highest level reaches 10.
 			long lFullGoal = _goalRewardTier * 60 * iEra; //how much we would need at 1:1
-            int iBtc = (int)Math.Round(ScaleTask(lFullGoal)); //scalled goal amount
+            int iBtc = (int)Math.Round(ScaleTask(lFullGoal)); //scaled goal amount
 
             // A 50% chance to double applies only when scaling returned the full amount, so at
             // full scale the goal becomes 4200 and the reward tier moves to 10, which later
