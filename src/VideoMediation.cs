@@ -26,8 +26,8 @@ public class VideoMediation : MonoBehaviour
 
     /// <summary>
     /// Pending result callbacks with a VideoResult: success when finished, failed when failed or
-    /// skipped, noAds when nothing could be shown. Each is cleared right after it fires, so a caller hears at most one result
-    /// per request.
+    /// skipped, noAds when nothing could be shown. Each is cleared right after it fires, so a
+    /// caller hears at most one result per request.
     /// </summary>
     private static System.Action<int> _aDoneVideo;
     private static System.Action<int> _aDoneAd;
